@@ -1,0 +1,38 @@
+namespace Zalnodor.Controls
+{
+  partial class IxdavoIconComboBox
+  {
+    /// <summary>
+    /// Required designer variable.
+    /// </summary>
+    private System.ComponentModel.IContainer components;
+
+    /// <summary>
+    /// Clean up any resources being used.
+    /// </summary>
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing)
+      {
+        if (this.components != null)
+        {
+          this.components.Dispose();
+        }
+      }
+      base.Dispose(disposing);
+    }
+
+    #region Component Designer generated code
+
+    /// <summary>
+    /// Required method for Designer support - do not modify
+    /// the contents of this method with the code editor.
+    /// </summary>
+    private void InitializeComponent()
+    {
+          this.components = new System.ComponentModel.Container();
+    }
+
+    #endregion
+  }
+}
