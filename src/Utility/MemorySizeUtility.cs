@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 
-using AMG.Lasso;
 using Zalnodor.Utility;
-using Zalnodor.Music.Database;
 using Zalnodor.Music.Types;
 
 namespace Zalnodor.Utility
