@@ -155,8 +155,8 @@ partial class EditExInfoForm
       this.gridSongs.ShowCellErrors = false;
       this.gridSongs.ShowCellToolTips = false;
       this.gridSongs.ShowRowErrors = false;
-      this.gridSongs.SortImageAscending = global::CommonImageResource.icon_sort_ascending;
-      this.gridSongs.SortImageDescending = global::CommonImageResource.icon_sort_descending;
+      this.gridSongs.SortImageAscending = global::Zalnodor.CommonImageResource.icon_sort_ascending;
+      this.gridSongs.SortImageDescending = global::Zalnodor.CommonImageResource.icon_sort_descending;
       this.gridSongs.StandardTab = true;
       // 
       // Column_SongName

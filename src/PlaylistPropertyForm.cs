@@ -946,8 +946,8 @@ namespace Zalnodor
 			this.groupBoxPreview.Controls.Add( this.preview_ButtonForward );
 			this.groupBoxPreview.Controls.Add( this.preview_ButtonBackward );
 			this.groupBoxPreview.FrameColor = System.Drawing.Color.FromArgb( ( (int)( ( (byte)( 208 ) ) ) ), ( (int)( ( (byte)( 208 ) ) ) ), ( (int)( ( (byte)( 191 ) ) ) ) );
-			this.groupBoxPreview.ImageMinus = Zalnodor.Properties.CommonImageResource.ButtonMinus;
-			this.groupBoxPreview.ImagePlus = Zalnodor.Properties.CommonImageResource.ButtonPlus;
+			this.groupBoxPreview.ImageMinus = Zalnodor.CommonImageResource.ButtonMinus;
+			this.groupBoxPreview.ImagePlus = Zalnodor.CommonImageResource.ButtonPlus;
 			resources.ApplyResources( this.groupBoxPreview, "groupBoxPreview" );
 			this.groupBoxPreview.Name = "groupBoxPreview";
 			this.groupBoxPreview.TabStop = false;
@@ -956,22 +956,22 @@ namespace Zalnodor
 			// 
 			this.preview_Volume.BackColor = System.Drawing.Color.Transparent;
 			resources.ApplyResources( this.preview_Volume, "preview_Volume" );
-			this.preview_Volume.HoverVolumeKnobImage = Zalnodor.Properties.CommonImageResource.volbtn02;
-			this.preview_Volume.InactiveVolumeKnobImage = Zalnodor.Properties.CommonImageResource.volbtn05;
+			this.preview_Volume.HoverVolumeKnobImage = Zalnodor.CommonImageResource.volbtn02;
+			this.preview_Volume.InactiveVolumeKnobImage = Zalnodor.CommonImageResource.volbtn05;
 			this.preview_Volume.LeftSpeakerIconWidth = 6;
 			this.preview_Volume.MaxVolumeValue = 100;
 			this.preview_Volume.MinimumSize = new System.Drawing.Size( 134, 0 );
 			this.preview_Volume.MinVolumeValue = 0;
 			this.preview_Volume.Name = "preview_Volume";
-			this.preview_Volume.NormalVolumeKnobImage = Zalnodor.Properties.CommonImageResource.volbtn01;
+			this.preview_Volume.NormalVolumeKnobImage = Zalnodor.CommonImageResource.volbtn01;
 			this.preview_Volume.NowVolumeValue = 50;
-			this.preview_Volume.PressedVolumeKnobImage = Zalnodor.Properties.CommonImageResource.volbtn03;
+			this.preview_Volume.PressedVolumeKnobImage = Zalnodor.CommonImageResource.volbtn03;
 			this.preview_Volume.RightSpeakerIconWidth = 15;
 			this.preview_Volume.TabStop = false;
 			this.toolTipPlaylistProperty.SetToolTip( this.preview_Volume, resources.GetString( "preview_Volume.ToolTip" ) );
 			this.preview_Volume.VolumeBarEndX = 117;
-			this.preview_Volume.VolumeBarImage = Zalnodor.Properties.CommonImageResource.VolumeBarImage;
-			this.preview_Volume.VolumeBarMuteImage = Zalnodor.Properties.CommonImageResource.VolumeBarMuteImage;
+			this.preview_Volume.VolumeBarImage = Zalnodor.CommonImageResource.VolumeBarImage;
+			this.preview_Volume.VolumeBarMuteImage = Zalnodor.CommonImageResource.VolumeBarMuteImage;
 			this.preview_Volume.VolumeBarStartX = 10;
 			this.preview_Volume.VolumeControlToolTipText = null;
 			this.preview_Volume.VolumeMute = false;
@@ -1003,7 +1003,7 @@ namespace Zalnodor
 			// 
 			// pictureBox1
 			// 
-			this.pictureBox1.Image = global::Zalnodor.Properties.CommonImageResource.library_yajirushi;
+			this.pictureBox1.Image = global::Zalnodor.CommonImageResource.library_yajirushi;
 			resources.ApplyResources( this.pictureBox1, "pictureBox1" );
 			this.pictureBox1.Name = "pictureBox1";
 			this.pictureBox1.TabStop = false;
@@ -1020,10 +1020,10 @@ namespace Zalnodor
 			this.preview_ButtonPlayPause.AutoCheck = false;
 			this.preview_ButtonPlayPause.BackColor = System.Drawing.Color.Transparent;
 			this.preview_ButtonPlayPause.Checked = false;
-			this.preview_ButtonPlayPause.CheckedHoverImage = Zalnodor.Properties.CommonImageResource.pouse_02;
-			this.preview_ButtonPlayPause.CheckedInactiveImage = Zalnodor.Properties.CommonImageResource.pouse_04;
-			this.preview_ButtonPlayPause.CheckedNormalImage = Zalnodor.Properties.CommonImageResource.pouse_01;
-			this.preview_ButtonPlayPause.CheckedPressImage = Zalnodor.Properties.CommonImageResource.pouse_03;
+			this.preview_ButtonPlayPause.CheckedHoverImage = Zalnodor.CommonImageResource.pouse_02;
+			this.preview_ButtonPlayPause.CheckedInactiveImage = Zalnodor.CommonImageResource.pouse_04;
+			this.preview_ButtonPlayPause.CheckedNormalImage = Zalnodor.CommonImageResource.pouse_01;
+			this.preview_ButtonPlayPause.CheckedPressImage = Zalnodor.CommonImageResource.pouse_03;
 			this.preview_ButtonPlayPause.IconImage = null;
 			resources.ApplyResources( this.preview_ButtonPlayPause, "preview_ButtonPlayPause" );
 			this.preview_ButtonPlayPause.Name = "preview_ButtonPlayPause";
@@ -1031,10 +1031,10 @@ namespace Zalnodor
 			this.preview_ButtonPlayPause.TabStop = false;
 			this.toolTipPlaylistProperty.SetToolTip( this.preview_ButtonPlayPause, resources.GetString( "preview_ButtonPlayPause.ToolTip" ) );
 			this.preview_ButtonPlayPause.TwoState = true;
-			this.preview_ButtonPlayPause.UncheckedHoverImage = Zalnodor.Properties.CommonImageResource.play_02;
-			this.preview_ButtonPlayPause.UncheckedInactiveImage = Zalnodor.Properties.CommonImageResource.play_04;
-			this.preview_ButtonPlayPause.UncheckedNormalImage = Zalnodor.Properties.CommonImageResource.play_01;
-			this.preview_ButtonPlayPause.UncheckedPressImage = Zalnodor.Properties.CommonImageResource.play_03;
+			this.preview_ButtonPlayPause.UncheckedHoverImage = Zalnodor.CommonImageResource.play_02;
+			this.preview_ButtonPlayPause.UncheckedInactiveImage = Zalnodor.CommonImageResource.play_04;
+			this.preview_ButtonPlayPause.UncheckedNormalImage = Zalnodor.CommonImageResource.play_01;
+			this.preview_ButtonPlayPause.UncheckedPressImage = Zalnodor.CommonImageResource.play_03;
 			this.preview_ButtonPlayPause.MouseUp += new System.Windows.Forms.MouseEventHandler( this.preview_ButtonPlayPause_MouseUp );
 			// 
 			// comboBoxFadeOutSongName
@@ -1063,10 +1063,10 @@ namespace Zalnodor
 			this.preview_ButtonForward.TabStop = false;
 			this.toolTipPlaylistProperty.SetToolTip( this.preview_ButtonForward, resources.GetString( "preview_ButtonForward.ToolTip" ) );
 			this.preview_ButtonForward.TwoState = false;
-			this.preview_ButtonForward.UncheckedHoverImage = Zalnodor.Properties.CommonImageResource.ff_02;
-			this.preview_ButtonForward.UncheckedInactiveImage = Zalnodor.Properties.CommonImageResource.ff_04;
-			this.preview_ButtonForward.UncheckedNormalImage = Zalnodor.Properties.CommonImageResource.ff_01;
-			this.preview_ButtonForward.UncheckedPressImage = Zalnodor.Properties.CommonImageResource.ff_03;
+			this.preview_ButtonForward.UncheckedHoverImage = Zalnodor.CommonImageResource.ff_02;
+			this.preview_ButtonForward.UncheckedInactiveImage = Zalnodor.CommonImageResource.ff_04;
+			this.preview_ButtonForward.UncheckedNormalImage = Zalnodor.CommonImageResource.ff_01;
+			this.preview_ButtonForward.UncheckedPressImage = Zalnodor.CommonImageResource.ff_03;
 			this.preview_ButtonForward.Click += new System.EventHandler( this.preview_ButtonForward_Click );
 			// 
 			// preview_ButtonBackward
@@ -1087,10 +1087,10 @@ namespace Zalnodor
 			this.preview_ButtonBackward.TabStop = false;
 			this.toolTipPlaylistProperty.SetToolTip( this.preview_ButtonBackward, resources.GetString( "preview_ButtonBackward.ToolTip" ) );
 			this.preview_ButtonBackward.TwoState = false;
-			this.preview_ButtonBackward.UncheckedHoverImage = Zalnodor.Properties.CommonImageResource.rew_02;
-			this.preview_ButtonBackward.UncheckedInactiveImage = Zalnodor.Properties.CommonImageResource.rew_04;
-			this.preview_ButtonBackward.UncheckedNormalImage = Zalnodor.Properties.CommonImageResource.rew_01;
-			this.preview_ButtonBackward.UncheckedPressImage = Zalnodor.Properties.CommonImageResource.rew_04;
+			this.preview_ButtonBackward.UncheckedHoverImage = Zalnodor.CommonImageResource.rew_02;
+			this.preview_ButtonBackward.UncheckedInactiveImage = Zalnodor.CommonImageResource.rew_04;
+			this.preview_ButtonBackward.UncheckedNormalImage = Zalnodor.CommonImageResource.rew_01;
+			this.preview_ButtonBackward.UncheckedPressImage = Zalnodor.CommonImageResource.rew_04;
 			this.preview_ButtonBackward.Click += new System.EventHandler( this.preview_ButtonBackward_Click );
 			// 
 			// comboBoxQuality
