@@ -9,9 +9,18 @@ namespace Zalnodor.Tests
 {
     public class BackgroundTaskManagerTests
     {
+        // The manager captures the caller's context for each request and never completes it; xunit's own
+        // context would wait for those operations at the end of the test, so a plain context stands in for
+        // the UI thread's.
+        static void UsePlainContext()
+        {
+            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+        }
+
         [Fact]
         public void RunsQueuedRequestsInOrderAndReportsFailure()
         {
+            UsePlainContext();
             var manager = new DelegateBackgroundTaskManagerImpl(1);
             var ran = new List<object>();
             var states = new List<string>();
@@ -49,6 +58,7 @@ namespace Zalnodor.Tests
         [Fact]
         public void CanceledPendingRequestNeverRuns()
         {
+            UsePlainContext();
             var manager = new DelegateBackgroundTaskManagerImpl(0);
             bool ran = false;
             int id = manager.AddRequest((i, p) => ran = true, null);
