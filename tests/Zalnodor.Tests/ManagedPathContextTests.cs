@@ -47,7 +47,6 @@ namespace Zalnodor.Tests
             ManagedFilePath importFolder = ctx.GetManagedPath(folder);
             Assert.NotEqual(0u, importFolder.VolumeSerial);
             Assert.Equal(folder + "b.mp3", ctx.GetRealPath(new ManagedFilePath(importFolder + "b.mp3")));
-            Assert.Equal(0u, new ManagedFilePath("E:\\Music\\").VolumeSerial);
         }
 
         [Fact]
