@@ -89,6 +89,7 @@ namespace Zalnodor.Tests
             Assert.Equal(4, (int)row["USER_RATING"]);
             Assert.Equal(5, (int)row["_SOM_X"]);
             Assert.Equal(2, (int)row["_ANA_F"]);
+            Assert.Equal(0, (int)row["_AMG_TRK_STS"]);
             Assert.Single(_db.GetSongAttTable().Select("SONG_ID='" + id + "'"));
 
             _db.DeleteSongs(0, new[] { id }, (i, n) => true);

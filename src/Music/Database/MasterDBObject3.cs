@@ -520,11 +520,16 @@ namespace Zalnodor.Music.Database
                         entries = query("SELECT SONG_ID, LISTSONG_ID FROM T_PLAYLISTSONG WHERE TARGET_ID=@p0 AND PLAYLIST_ID=@p1 ORDER BY SONG_ORDER",
                             targetID, GetPlaylistID(targetID, playlistName) ?? string.Empty);
                     }
+                    // ターゲットの全曲・全動画では、複数のプレイリストにある曲も 1 行
+                    Dictionary<string, object> added = new Dictionary<string, object>();
                     foreach (DataRow entry in entries.Rows)
                     {
-                        DataRow row = master.Rows.Find(entry["SONG_ID"]);
-                        if (row != null)
-                            addViewRow(table, row, (int)entry["LISTSONG_ID"]);
+                        string songID = (string)entry["SONG_ID"];
+                        DataRow row = master.Rows.Find(songID);
+                        if (row == null || (allEntries && added.ContainsKey(songID)))
+                            continue;
+                        added[songID] = null;
+                        addViewRow(table, row, (int)entry["LISTSONG_ID"]);
                     }
                 }
                 table.EndLoadData();
@@ -570,7 +575,8 @@ namespace Zalnodor.Music.Database
             public SongSnapshot(DataTable table)
             {
                 _table = table;
-                _filteredView = new DataView(table);
+                // 一覧は SnapshotTable の DefaultView を表示するので、絞り込みもそこに掛ける
+                _filteredView = table.DefaultView;
                 this.ArtistNames = new List<string>();
                 this.AlbumNames = new List<string>();
             }
