@@ -722,9 +722,6 @@ namespace Zalnodor.Controls
                 }
             }
 
-            if (prevValue != NowVolumeValue)
-                VoumeChangedEvent(NowVolumeValue);
-
             base.OnMouseWheel(e);
         }
 
