@@ -117,4 +117,49 @@ namespace Zalnodor.Tests
             Assert.Equal(new[] { true, false }, mutes);
         }
     }
+
+    public class StarRatingTests
+    {
+        // 幅120: 消去ボタン + ★5 で 19px ずつ (x=1,20,39,58,77,96)
+        class Stars : IxdavoStarRatingButton
+        {
+            public void Down(int x) { OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, 5, 0)); }
+            public void Drag(int x) { OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, x, 5, 0)); }
+            public void Up(int x) { OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, x, 5, 0)); }
+        }
+
+        [Fact]
+        public void DragPreviewsAndReleaseCommitsOnlyChanges()
+        {
+            var stars = new Stars();
+            var committed = new List<int>();
+            stars.OnSelectedChanged += (s, e) => committed.Add(((Stars)s).SelectedStars);
+
+            stars.Down(45);
+            stars.Drag(100);
+            Assert.Equal(0, stars.SelectedStars);
+            stars.Up(100);
+            stars.Down(100);
+            stars.Up(100);
+            stars.Down(5);              // 消去ボタン
+            stars.Up(5);
+            Assert.Equal(new[] { 5, 0 }, committed);
+        }
+    }
+
+    public class PlayerViewPanelTests
+    {
+        [Fact]
+        public void PanelBuildsFromItsResourcesAndHandsMenusToTheTimeBar()
+        {
+            using (var panel = new Zalnodor.AppControls.AppPlayerViewPanel())
+            {
+                var menu = new ContextMenuStrip();
+                panel.ContextMenuClimax = menu;
+                Assert.Same(menu, panel.TimeBar.ContextMenuClimax);
+                Assert.Equal(4, panel.Controls.Count);
+                Assert.True(panel.TimeBar.Width > 0 && panel.AlbumArt.Width > 0);
+            }
+        }
+    }
 }
