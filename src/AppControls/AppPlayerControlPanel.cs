@@ -30,6 +30,15 @@ namespace Zalnodor.AppControls
 			this.ButtonZapPlaybackChange = CreateButton("ButtonZapPlaybackChange", new Rectangle(136, 16, 28, 28), true);
 			this.ButtonZapPlaybackChange.AutoCheck = true;
 			this.ButtonShowSong = CreateButton("ButtonShowSong", new Rectangle(168, 16, 28, 28), false);
+			SetImages(this.ButtonBackward, CommonImageResource.rew_01, CommonImageResource.rew_02, CommonImageResource.rew_04, CommonImageResource.rew_04);
+			SetImages(this.ButtonPlayPause, CommonImageResource.play_01, CommonImageResource.play_02, CommonImageResource.play_03, CommonImageResource.play_04);
+			this.ButtonPlayPause.CheckedNormalImage = CommonImageResource.pouse_01;
+			this.ButtonPlayPause.CheckedHoverImage = CommonImageResource.pouse_02;
+			this.ButtonPlayPause.CheckedPressImage = CommonImageResource.pouse_03;
+			this.ButtonPlayPause.CheckedInactiveImage = CommonImageResource.pouse_04;
+			SetImages(this.ButtonForward, CommonImageResource.ff_01, CommonImageResource.ff_02, CommonImageResource.ff_03, CommonImageResource.ff_04);
+			this.ButtonZapPlaybackChange.IconImage = CommonImageResource.sabi_start;
+			this.ButtonShowSong.IconImage = CommonImageResource.library_yajirushi;
 
 			this.Volume = new IxdavoVolume();
 			this.Volume.Name = "Volume";
@@ -42,6 +51,12 @@ namespace Zalnodor.AppControls
 			this.Volume.VolumeBarStartX = 10;
 			this.Volume.VolumeBarEndX = 117;
 			this.Volume.TabStop = false;
+			this.Volume.VolumeBarImage = CommonImageResource.VolumeBarImage;
+			this.Volume.VolumeBarMuteImage = CommonImageResource.VolumeBarMuteImage;
+			this.Volume.NormalVolumeKnobImage = CommonImageResource.volbtn01;
+			this.Volume.HoverVolumeKnobImage = CommonImageResource.volbtn02;
+			this.Volume.PressedVolumeKnobImage = CommonImageResource.volbtn03;
+			this.Volume.InactiveVolumeKnobImage = CommonImageResource.volbtn05;
 			this.Controls.Add(this.Volume);
 
 			this.MinimumSize = new Size(196, 88);
@@ -59,6 +74,14 @@ namespace Zalnodor.AppControls
 			button.TabStop = false;
 			this.Controls.Add(button);
 			return button;
+		}
+
+		private static void SetImages(IxdavoImageButton button, Image normal, Image hover, Image press, Image inactive)
+		{
+			button.UncheckedNormalImage = normal;
+			button.UncheckedHoverImage = hover;
+			button.UncheckedPressImage = press;
+			button.UncheckedInactiveImage = inactive;
 		}
 
 		protected override void OnPaint(PaintEventArgs e)
