@@ -124,80 +124,83 @@ namespace Zalnodor.Controls
                 if (dataTable != null)
                 {
                     dataView = dataTable.DefaultView;
+                }
+            }
+            if (dataView != null)
+            {
 
-                    // ソートするカラムデータ名を取得する
-                    string sortColummName = dataGridViewColumn.DataPropertyName;
-                    if (string.IsNullOrEmpty(sortColummName))
-                    {
-                        UnlockRowSelectionChangingState();
-                        return;
-                    }
+                // ソートするカラムデータ名を取得する
+                string sortColummName = dataGridViewColumn.DataPropertyName;
+                if (string.IsNullOrEmpty(sortColummName))
+                {
+                    UnlockRowSelectionChangingState();
+                    return;
+                }
 
-                    //--- ソート対象の列に対してソートします・
+                //--- ソート対象の列に対してソートします・
 
+                if (direction == ListSortDirection.Descending)
+                {
+                    sortColummName += " DESC";
+                }
+
+                if (dataGridViewColumn.Name == "ARTIST_NAME")
+                {
+                    dataView.Sort = String.Format("{0}, ALBUM_NAME, ALBUM_TRACK", sortColummName);
+                }
+                else if (dataGridViewColumn.Name == "ALBUM_NAME")
+                {
+                    dataView.Sort = String.Format("{0}, ALBUM_TRACK, ARTIST_NAME", sortColummName);
+                }
+                else if (dataGridViewColumn.Name == "ALBUM_TRACK")
+                {
+                    dataView.Sort = String.Format("{0}, ARTIST_NAME, ALBUM_NAME", sortColummName);
+                }
+                else if (dataGridViewColumn.Name == "ANALYZE_STATUS_IMAGE")
+                {
+                    string descendigOrder = String.Empty;
                     if (direction == ListSortDirection.Descending)
                     {
-                        sortColummName += " DESC";
+                        descendigOrder = " DESC";
                     }
+                    // Analysis status sorts first, then the category value in the same
+                    // direction, then CREATED and then artist, album and track. Rows with the
+                    // same status stay grouped by category.
+                    dataView.Sort = String.Format("{0}, [_SOM_X]{1}, CREATED, ARTIST_NAME, ALBUM_NAME, ALBUM_TRACK", sortColummName, descendigOrder);
+                }
+                else if (dataGridViewColumn.Name == "PLAY_STATUS_IMAGE")
+                {
+                    // An empty Sort string puts the view back in DataTable row order.
+                    // SortOrder is set to None below, so the play column never shows a sort
+                    // direction.
+                    dataView.Sort = "";
+                }
+                else if (dataGridViewColumn.Name == "IMPORT_FOLDER")
+                {
+                    string fileNameDescOrderString = String.Empty;
+                    if (direction == ListSortDirection.Descending)
+                    {
+                        fileNameDescOrderString = " DESC";
+                    }
+                    // The folder column sorts by FILE_NAME second, in the same direction, so
+                    // files inside one folder keep the order of the chosen direction.
+                    dataView.Sort = String.Format("{0}, {1}, ARTIST_NAME, ALBUM_NAME, ALBUM_TRACK", sortColummName, "FILE_NAME" + fileNameDescOrderString);
+                }
+                else
+                {
+                    // Every other column breaks ties by artist, album and track, so equal
+                    // values keep a stable and readable order.
+                    dataView.Sort = String.Format("{0}, ARTIST_NAME, ALBUM_NAME, ALBUM_TRACK", sortColummName);
+                }
 
-                    if (dataGridViewColumn.Name == "ARTIST_NAME")
-                    {
-                        dataView.Sort = String.Format("{0}, ALBUM_NAME, ALBUM_TRACK", sortColummName);
-                    }
-                    else if (dataGridViewColumn.Name == "ALBUM_NAME")
-                    {
-                        dataView.Sort = String.Format("{0}, ALBUM_TRACK, ARTIST_NAME", sortColummName);
-                    }
-                    else if (dataGridViewColumn.Name == "ALBUM_TRACK")
-                    {
-                        dataView.Sort = String.Format("{0}, ARTIST_NAME, ALBUM_NAME", sortColummName);
-                    }
-                    else if (dataGridViewColumn.Name == "ANALYZE_STATUS_IMAGE")
-                    {
-                        string descendigOrder = String.Empty;
-                        if (direction == ListSortDirection.Descending)
-                        {
-                            descendigOrder = " DESC";
-                        }
-                        // Analysis status sorts first, then the category value in the same
-                        // direction, then CREATED and then artist, album and track. Rows with the
-                        // same status stay grouped by category.
-                        dataView.Sort = String.Format("{0}, [_SOM_X]{1}, CREATED, ARTIST_NAME, ALBUM_NAME, ALBUM_TRACK", sortColummName, descendigOrder);
-                    }
-                    else if (dataGridViewColumn.Name == "PLAY_STATUS_IMAGE")
-                    {
-                        // An empty Sort string puts the view back in DataTable row order.
-                        // SortOrder is set to None below, so the play column never shows a sort
-                        // direction.
-                        dataView.Sort = "";
-                    }
-                    else if (dataGridViewColumn.Name == "IMPORT_FOLDER")
-                    {
-                        string fileNameDescOrderString = String.Empty;
-                        if (direction == ListSortDirection.Descending)
-                        {
-                            fileNameDescOrderString = " DESC";
-                        }
-                        // The folder column sorts by FILE_NAME second, in the same direction, so
-                        // files inside one folder keep the order of the chosen direction.
-                        dataView.Sort = String.Format("{0}, {1}, ARTIST_NAME, ALBUM_NAME, ALBUM_TRACK", sortColummName, "FILE_NAME" + fileNameDescOrderString);
-                    }
-                    else
-                    {
-                        // Every other column breaks ties by artist, album and track, so equal
-                        // values keep a stable and readable order.
-                        dataView.Sort = String.Format("{0}, ARTIST_NAME, ALBUM_NAME, ALBUM_TRACK", sortColummName);
-                    }
-
-                    SortedColumn = dataGridViewColumn;
-                    if (dataGridViewColumn.Name == "PLAY_STATUS_IMAGE")
-                    {
-                        SortOrder = SortOrder.None;
-                    }
-                    else
-                    {
-                        SortOrder = direction == ListSortDirection.Ascending ? SortOrder.Ascending : SortOrder.Descending;
-                    }
+                SortedColumn = dataGridViewColumn;
+                if (dataGridViewColumn.Name == "PLAY_STATUS_IMAGE")
+                {
+                    SortOrder = SortOrder.None;
+                }
+                else
+                {
+                    SortOrder = direction == ListSortDirection.Ascending ? SortOrder.Ascending : SortOrder.Descending;
                 }
             }
             // The song-ID-to-row dictionary must be rebuilt from the new view order before the
@@ -1357,12 +1360,12 @@ namespace Zalnodor.Controls
             DataTable table = this.DataSource as DataTable;
             if (table != null)
             {
-                int rowCount = table.Rows.Count;
+                int rowCount = table.DefaultView.Count;
                 songIds = new string[rowCount];
                 DataRow row = null;
                 for (int i = 0; i < rowCount; ++i)
                 {
-                    row = table.Rows[i];
+                    row = table.DefaultView[i].Row;
                     songIds[i] = (string)row["SONG_ID"];
                 }
             }
@@ -1520,12 +1523,11 @@ namespace Zalnodor.Controls
                         int listId;
                         string key;
                         DataRow row;
-                        // This walks the DataTable rows by index up to the grid's row count, which
-                        // assumes the table has at least that many rows. It stops early once every
-                        // held key has been found.
-                        for (int i = 0; i < rowCount; i++)
+                        // This walks the displayed rows (the table's DefaultView) up to the grid's
+                        // row count. It stops early once every held key has been found.
+                        for (int i = 0; i < rowCount && i < dt.DefaultView.Count; i++)
                         {
-                            row = dt.Rows[i];
+                            row = dt.DefaultView[i].Row;
                             songId = (string)row["SONG_ID"];
                             listId = (int)row["LISTSONG_ID"];
                             key = String.Format("{0}_{1:D3}", songId, listId);
@@ -1561,11 +1563,10 @@ namespace Zalnodor.Controls
 
         private void splitKey(string key, ref string songId, ref int listId)
         {
-            // The key is split at the first "_" only. Song IDs that contain "_" would produce a
-            // wrong song ID and list ID.
-            string[] tips = key.Split(new char[]{'_'});
-            songId = tips[0];
-            listId = int.Parse(tips[1]);
+            // The key is split at the last "_", so song IDs that contain "_" stay whole.
+            int separator = key.LastIndexOf('_');
+            songId = key.Substring(0, separator);
+            listId = int.Parse(key.Substring(separator + 1));
         }
         /// <summary>
         /// 現在のレイアウトにデータを当てはめ行選択状態をロールバックするロジック。

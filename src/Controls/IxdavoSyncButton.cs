@@ -272,8 +272,9 @@ namespace Zalnodor.Controls
             //描画領域を設定
             if (this.ButtonNormalImage != null)
             {
-                // The draw area, hit region and animation frame list are rebuilt only when
-                // Location changes, not when Size or an image property changes. The image is drawn
+                // The draw area, hit region and animation frame list are rebuilt when Location
+                // changes and when the control is created, not when Size or an image property
+                // changes. The image is drawn
                 // at its own size, offset by _drawMargin. For example, a 48x48 normal image gives
                 // the rectangle (1, 1, 48, 48).
                 _drawButtonImageRect = new Rectangle(
@@ -307,6 +308,9 @@ namespace Zalnodor.Controls
         {
             //Progress用Imageを生成
             this.InitializeProgressBarImage();
+            // ApplyResources sets Location before the images, so the draw area and animation
+            // frames are built again here, once the images are set.
+            this.OnLocationChanged(EventArgs.Empty);
 
             base.OnCreateControl();
         }
