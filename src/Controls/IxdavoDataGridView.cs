@@ -3418,7 +3418,7 @@ namespace Zalnodor.Controls
                 {
                     e.FormattingApplied = true;
                     DataGridViewCellCollection cells = this.Rows[e.RowIndex].Cells;
-                    ManagedFilePath filePath = new ManagedFilePath(cells["IMPORT_FOLDER"].Value.ToString() + cells["FILE_NAME"].Value.ToString());
+                    Zalnodor.Music.File.ManagedFilePath filePath = new Zalnodor.Music.File.ManagedFilePath(cells["IMPORT_FOLDER"].Value.ToString() + cells["FILE_NAME"].Value.ToString());
                     e.Value = _managedPathContext.GetRealPath2(filePath);
                 }
             }
