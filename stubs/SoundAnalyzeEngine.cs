@@ -56,15 +56,28 @@ namespace SoundAnalyzeEngine
             double db = 10 * Math.Log10(Math.Max(total / envelope.Length, 1e-12));
             double loudness = Math.Max(0, Math.Min(1, (db + 50) / 44));
 
-            // Tempo: the strongest onset-strength autocorrelation lag between 180 and 60 BPM, to 0..1.
+            // Tempo: the strongest autocorrelation lag of the onsets (rises above a tenth of the mean
+            // level) between 180 and 60 BPM, mapped to 0..1. No onsets give 0.
+            double mean = 0;
+            foreach (float level in envelope)
+            {
+                mean += level;
+            }
+            mean /= envelope.Length;
+            double[] onset = new double[envelope.Length];
+            for (int i = 1; i < envelope.Length; i++)
+            {
+                double rise = envelope[i] - envelope[i - 1];
+                onset[i] = (rise > mean / 10) ? rise : 0;
+            }
             double tempo = 0;
             double bestCorr = 0;
             for (int lag = 60000 / 180 / BlockMs; lag <= 60000 / 60 / BlockMs; lag++)
             {
                 double corr = 0;
-                for (int i = lag + 1; i < envelope.Length; i++)
+                for (int i = lag; i < envelope.Length; i++)
                 {
-                    corr += Math.Max(0, envelope[i] - envelope[i - 1]) * Math.Max(0, envelope[i - lag] - envelope[i - lag - 1]);
+                    corr += onset[i] * onset[i - lag];
                 }
                 if (corr > bestCorr)
                 {
