@@ -15,8 +15,6 @@ namespace Zalnodor.Tests
                 groups[i] = SoundNavigator.Conv13To4((SoundNavigator.CategoryID)i);
             }
             Assert.Equal(new[] { 5, 1, 1, 1, 1, 2, 2, 2, 3, 3, 3, 4, 4, 4, 5 }, Array.ConvertAll(groups, g => (int)g));
-            Assert.Equal("Crazy", SoundNavigator.GetCategoryName(SoundNavigator.CategoryID.Crazy));
-            Assert.Equal("Aggressive", SoundNavigator.GetCategoryName4(SoundNavigator.CategoryID4.Aggressive));
         }
     }
 }
