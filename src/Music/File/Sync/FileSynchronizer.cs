@@ -836,7 +836,9 @@ namespace Zalnodor.Music.File.Sync
 					{
 						progress.CheckCancel();
 						progress.UpdateProgress(ProgressStatus.Phase.CopyFiles, LoopContext.Count, fromFiles.Count, string.Empty);
-						SourceDestInfoPair fileInfos = dictFromFiles[fromFilePath];
+						SourceDestInfoPair fileInfos;
+						// 存在しない・読み込めなかった同期対象は SyncDelete で除かれているので飛ばす
+						if (!dictFromFiles.TryGetValue(fromFilePath, out fileInfos)) continue;
 						string toFilePath = pathResolver[fromFilePath];
 						string toFolder = Path.GetDirectoryName(toFilePath);
 						string toFilePathOld = string.Empty;
