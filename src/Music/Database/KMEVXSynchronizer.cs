@@ -1,10 +1,8 @@
 using System;
 using System.IO;
-using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.Text;
 using System.Data;
 
 using Zalnodor.Music.Types;
@@ -14,6 +12,7 @@ using Zalnodor.Music.Database.DAP;
 using Zalnodor.Music.Database.DAP.DapBuilder;
 using Zalnodor.Music.Analyze;
 using Zalnodor.Utility;
+using ProgressStatus = Zalnodor.Music.File.Sync.ProgressStatus;
 
 namespace Zalnodor.Music.Database
 {
@@ -418,7 +417,7 @@ namespace Zalnodor.Music.Database
                         using (Stream dapStream = System.IO.File.Create(infoMusicDap.FullName))
                         {
                             DapWriter.Write(dapStream,
-                                DAPFeature.Sabi | DAPFeature.SlidShow,
+                                DAPFeature.Sabi | DAPFeature.SlidShow | DAPFeature.Picture,
                                 CastUtility.Cast<IDapTrack>(dictSongs.Values),
                                 CastUtility.Cast<IDapPlaylist>(dictPlaylists.Values),
                                 exPlaylists,
@@ -801,9 +800,7 @@ namespace Zalnodor.Music.Database
             IDictionary<string, SyncPictureContents> dictPicts)
         {
             long totalSize = 0;
-            // This clears the unsupported list that listupSong just filled, so unsupported songs
-            // are not kept when videos are listed.
-            unsupported.Clear();
+            // The unsupported list already holds listupSong's songs; videos are added to it.
             dictVideo.Clear();
 
             IAvailableChecker checker = AvailableMap.Default[_devExt.ModelType];
@@ -1035,7 +1032,8 @@ namespace Zalnodor.Music.Database
                 foreach (DataRow row in table.Select(sSomaticExpr))
                 {
                     string songId = (string)row["SONG_ID"];
-                    if (dictSyncSongID.ContainsKey(songId))
+                    // A song repeated in the view is put in its category once.
+                    if (dictSyncSongID.ContainsKey(songId) && !dictSongName.ContainsKey(new DAPTrackID(songId)))
                     {
                         int index = (int)row["_SOM_X"];
                         int index4 = (int)SoundNavigator.Conv13To4((SoundNavigator.CategoryID)index);
@@ -1045,8 +1043,6 @@ namespace Zalnodor.Music.Database
                         DAPTrackID track = new DAPTrackID(songId);
                         songIDByCategory[index].Add(track);
                         songIDByCategory4[index4].Add(track);
-                        // Each track is added only once. A song ID that appeared twice here would
-                        // throw on this Add.
                         dictSongName.Add(track, songName);
                     }
                 }
@@ -1141,7 +1137,7 @@ namespace Zalnodor.Music.Database
                     if (string.IsNullOrEmpty(name)) name = Path.GetFileNameWithoutExtension(file);
 
                     // The media folder prefix becomes a leading '/' path for the device.
-                    file = file.Replace(strMediaFolder, "\\").Replace('\\', '/');
+                    file = '/' + DapPath.DapRelativePath(DapPath.BaseDirectory(strMediaFolder), file);
 
                     videos.Add(new DapExtensibleVideoTrack(file, name));
                 }
@@ -1448,7 +1444,7 @@ namespace Zalnodor.Music.Database
                         case FileSyncAnswer.Skip:
                             return false;
                         case FileSyncAnswer.Stop:
-                            throw new ErrorStopException();
+                            throw new ErrorStopException(error);
                         default:
                             break;
                     }
@@ -1503,11 +1499,6 @@ namespace Zalnodor.Music.Database
                         return info.Length;
                     });
             }
-        }
-
-        private class ErrorStopException : ApplicationException
-        {
-            public ErrorStopException() { }
         }
 
         private class DAPSongTrackForSync : DAPSongTrack
