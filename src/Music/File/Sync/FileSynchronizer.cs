@@ -565,6 +565,8 @@ namespace Zalnodor.Music.File.Sync
 						fileStream.SetLength(content.Length);
 						fileStream.Seek(0, SeekOrigin.Begin);
 						fileStream.Write(content, 0, content.Length);
+						// A full disk may only show when the buffer is written, so that happens here.
+						fileStream.Flush();
 						lastException = null;
 						bOk = true;
 					}
