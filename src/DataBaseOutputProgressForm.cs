@@ -264,16 +264,16 @@ namespace Zalnodor
 				IAvailableChecker availableChecker = AvailableMap.Default["11JJN"];
 
 				string basePathLong = _rootDir;
-				// The long and short (8.3, upper-cased) root forms both end in "\". This lets the
+				// The long and short (8.3, upper-cased) root forms both end in the directory separator. This lets the
 				// Replace calls below strip the root from each path.
 				string basePathShort = FileUtil.ToShortPathName( basePathLong ).ToUpper();
-				if( !basePathLong.EndsWith( "\\" ) )
+				if( !basePathLong.EndsWith( Path.DirectorySeparatorChar.ToString() ) )
 				{
-					basePathLong += "\\";
+					basePathLong += Path.DirectorySeparatorChar.ToString();
 				}
-				if( !basePathShort.EndsWith( "\\" ) )
+				if( !basePathShort.EndsWith( Path.DirectorySeparatorChar.ToString() ) )
 				{
-					basePathShort += "\\";
+					basePathShort += Path.DirectorySeparatorChar.ToString();
 				}
 
 				// Example: with root "E:\", "E:\Music\Song.mp3" becomes "/Music/Song.mp3". That
