@@ -676,7 +676,7 @@ namespace Zalnodor
         {
             this.backgroundFP.NotifyCompletedEvent += new BackgroundFingerPrintAnalyzer.NotifyCompletedDelegate(backgroundFP_NotifyCompletedEvent);
             this.backgroundFP.NotifyLookupSuspendedResumedEvent += new BackgroundFingerPrintAnalyzer.NotifyLookupSuspendResumedEventDelegate(backgroundFP_NotifyLookupSuspendedResumedEvent);
-            this.backgroundFP.SetupForFingerPrint("http://dmr.allmusic.com", LassoConst.SAK, this._dbMaster.GetSongAttTable(), new BackgroundFingerPrintAnalyzer.FindSongDelegate(this.findSong), this._dbMaster.GetInfoTable(), _MasterDatabaseAccessor2.GetTable(this._dbMaster, SongItemsColumnNames.T_SONG_MASTER), new BackgroundFingerPrintAnalyzer.TableUpdateDelegate(updateLookupData));
+            this.backgroundFP.SetupForFingerPrint(LassoConst.Server, LassoConst.SAK, this._dbMaster.GetSongAttTable(), new BackgroundFingerPrintAnalyzer.FindSongDelegate(this.findSong), this._dbMaster.GetInfoTable(), _MasterDatabaseAccessor2.GetTable(this._dbMaster, SongItemsColumnNames.T_SONG_MASTER), new BackgroundFingerPrintAnalyzer.TableUpdateDelegate(updateLookupData));
             filelist.ButtonLassoBackAnalysis.Visible = true;
         }
 

@@ -458,7 +458,7 @@ namespace Zalnodor
         //==================
         internal static class LassoConst
         {
-            public const string Server = "http://dmr.allmusic.com";
+            public static readonly string Server = Environment.GetEnvironmentVariable("ZALNODOR_LASSO_SERVER") ?? "http://dmr.allmusic.com";
             public static readonly string SAK;
 
             /// <summary>

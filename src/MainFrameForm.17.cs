@@ -237,7 +237,7 @@ namespace Zalnodor
 			public void StartLookup(object s0, EventArgs e0)
 			{
 				AlbumTrackLookupManager lasso = new AlbumTrackLookupManager();
-				lasso.SetupForAlbumLookup("http://dmr.allmusic.com", LassoConst.SAK, Context.Owner._dbMaster.GetInfoTable(), new AlbumTrackLookupManager.SetInfoTableDelegate(Context.Owner._dbMaster.SetInfoTableValue));
+				lasso.SetupForAlbumLookup(LassoConst.Server, LassoConst.SAK, Context.Owner._dbMaster.GetInfoTable(), new AlbumTrackLookupManager.SetInfoTableDelegate(Context.Owner._dbMaster.SetInfoTableValue));
 
 				// Percentages above 100 are ignored. The bar only moves forward, and it uses the
 				// continuous style once progress is reported.
