@@ -16,7 +16,6 @@ namespace Zalnodor {
 
 	using Zalnodor.Controls;
 	using Zalnodor.Utility;
-using Zalnodor.MashupPlusMusicEditor;
 
 	public partial class MainFrameForm : Form ,IMessageFilter {
 		void InitializeLibraryTargetView() {

@@ -9,8 +9,6 @@ using Zalnodor.AppControls;
 using Zalnodor.Controls;
 using Zalnodor.DataManager;
 using Zalnodor.Lasso;
-using Zalnodor.Music.Configuration;
-using Zalnodor.Music.Engine;
 using Zalnodor.Music.File;
 using Zalnodor.Music.Database;
 using Zalnodor.Music.Types;

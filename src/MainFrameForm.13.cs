@@ -23,12 +23,9 @@ using Zalnodor.Music;
 using Zalnodor.Properties;
 using Zalnodor.Common;
 using Zalnodor.DataManager;
-using Zalnodor.Common.ExceptionWatcher;
 
-using Zalnodor.DatabaseModules.ICasBDeviceProtocol;
 using Zalnodor.Win32;
 
-using Zalnodor.iPod.IPodDevice;
 
 #endregion // Using Directives
 

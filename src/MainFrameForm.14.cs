@@ -15,7 +15,6 @@ using Zalnodor.Music.Types;
 using Zalnodor.DataManager;
 using Zalnodor.Music.Player;
 using Zalnodor.Lasso;
-using Zalnodor.Services.Player;
 using Zalnodor.Properties;
 
 #endregion

@@ -2,10 +2,8 @@ namespace Zalnodor
 {
 	using Zalnodor.AppControls;
 	using Zalnodor.Controls;
-	using Zalnodor.Controls.Dialogs;
 	using Zalnodor.DataManager;
 	using Zalnodor.Music.Analyze;
-    using Zalnodor.Music.Converter.Converters;
 	using Zalnodor.Music.Database;
     using Zalnodor.Music.Database.DAP;
     using Zalnodor.Music.Database.DAP.WWN;
@@ -14,7 +12,6 @@ namespace Zalnodor
     using Zalnodor.Music.Types;
     using Zalnodor.Properties;
 	using Zalnodor.Utility;
-    using MusicEditorVxII;
     using System;
 	using System.Collections;
 	using System.Collections.Generic;

@@ -17,11 +17,9 @@ using AMG.Lasso;
 using Zalnodor.AppControls;
 
 using Zalnodor.DataManager;
-using Zalnodor.DataManager.TableSchemaClass;
 
 using Zalnodor.Music;
 using Zalnodor.Music.Analyze;
-using Zalnodor.Music.DAL;
 using Zalnodor.Music.Player;
 using Zalnodor.Music.Types;
 

@@ -14,7 +14,6 @@ using Zalnodor.Music.File;
 using Zalnodor.Music.File.Sync;
 using Zalnodor.Music.Database;
 using Zalnodor.Music.Types;
-using Zalnodor.Music.View;
 using Zalnodor.Utility;
 using Zalnodor.Win32;
 using System.ComponentModel;

@@ -13,20 +13,15 @@ using System.Xml;
 using Zalnodor.Controls;
 using Zalnodor.Common;
 using Zalnodor.Music;
-using Zalnodor.Music.Builders;
 using Zalnodor.Music.Database;
 using Zalnodor.Music.File;
-using Zalnodor.Music.Target;
 using Zalnodor.Music.Types;
-using Zalnodor.Music.Properties;
 using Zalnodor.Properties;
 using Zalnodor.Utility;
-using Zalnodor.Utility.WMPLib;
-using Zalnodor.Win32.Win32API;
+using static Zalnodor.Win32.Win32API;
 using AxWMPLib;
 using System.Security.Cryptography;
 using System.Collections;
-using Zalnodor.MusicPlayer.DataBase;
 
 namespace Zalnodor
 {

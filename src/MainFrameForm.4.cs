@@ -4,32 +4,26 @@ using System.Windows.Forms;
 using System.Data;
 using Microsoft.Win32;
 using Zalnodor.Win32.Constants;
-using Zalnodor.Win32.Win32API;
+using static Zalnodor.Win32.Win32API;
 using Zalnodor.Utility;
 
-using Zalnodor.StructureApp;
 using Zalnodor.Common;
-using Zalnodor.DeviceManager;
 using Zalnodor.Music;
 using Zalnodor.Music.Database;
-using Zalnodor.Music.Analyze.SoundNavigator;
+using static Zalnodor.Music.Analyze.SoundNavigator;
 using Zalnodor.Music.File;
 using Zalnodor.Music.Types;
 using Zalnodor.Music.Player;
 using Zalnodor.Controls;
 using Zalnodor.DataManager;
 using Zalnodor.Properties;
-using Zalnodor.Music.Parameter;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Diagnostics;
 using Zalnodor.Lasso;
-using Zalnodor.Music.BondProtocol;
 using Zalnodor.AppControls;
-using Zalnodor.Music.Analyze.CrossFadeValueEvaluation;
-using Zalnodor.Analize;
 using System.Threading;
 
 

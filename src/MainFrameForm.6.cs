@@ -13,30 +13,16 @@ using System.Text;
 using System.Web;
 using System.Windows.Forms;
 
-using Zalnodor.Application;
 using Zalnodor.AppControls;
 using Zalnodor.Common;
 using Zalnodor.Controls;
 using Zalnodor.Lasso;
 using Zalnodor.DataManager;
-using Zalnodor.DataManager.CodeInfo;
-using Zalnodor.DataManager.CodeResources;
-using Zalnodor.Devices;
-using Zalnodor.Devices.CDTool;
-using Zalnodor.Devices.DataManager;
 using Zalnodor.Music.Analyze;
-using Zalnodor.Music.CircularCacheOnSQLite;
 using Zalnodor.Music.Database;
 using Zalnodor.Music.File;
-using Zalnodor.Music.Graphics;
-using Zalnodor.Music.Metadata.CommonInfo;
-using Zalnodor.Music.Metadata.Parser;
-using Zalnodor.Music.Metadata.TagContent;
-using Zalnodor.Music.Playback;
-using Zalnodor.Music.Playlist;
 using Zalnodor.Music.Types;
 
-using Zalnodor.Music.Drm.Wma;
 
 #endregion
 

@@ -9,25 +9,16 @@ using System.Security;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.XPath;
-using Zalnodor.ApplicationState;
 using Zalnodor.Common;
 using Zalnodor.Controls;
-using Zalnodor.Controls.Pdb;
 using Microsoft.Win32;
 using Zalnodor.DataManager;
-using Zalnodor.Diag;
-using Zalnodor.Music.Core;
 using Zalnodor.Music.Database;
-using Zalnodor.Music.DeviceControl;
 using Zalnodor.Music.Player;
-using Zalnodor.Music.Storage;
-using Zalnodor.Music.SupportCode;
 using Zalnodor.Music.Types;
 using Zalnodor.Utility;
 using Zalnodor.Win32;
-using Zalnodor.Win32.DataManager;
 using SounDecoder;
-using Zalnodor.Music.Database.Model;
 
 namespace Zalnodor
 {

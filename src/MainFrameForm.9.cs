@@ -4,19 +4,10 @@ using System.Windows.Forms;
 using Zalnodor.Music.Types;
 using Zalnodor.Music.Database;
 using Zalnodor.Controls;
-using Zalnodor.Devices;
-using Zalnodor.DeviceMediator;
-using Zalnodor.DeviceMediator.Devices;
-using Zalnodor.DeviceMediator.Filters;
 using Zalnodor.DataManager;
-using Zalnodor.StateManager;
-using Zalnodor.StateManager.State;
 using Zalnodor.Common;
 using Zalnodor.Win32;
 using API = Zalnodor.Win32.Win32API;
-using AnalyzerStatus = Zalnodor.Music.Types.Analyzer.Progress.Status;
-using AlbumArtTask = Zalnodor.Music.Analyzers.AlbumArtAnalysisManager.AlbumArtInAlbum;
-using AlbumArtTaskResult = Zalnodor.Music.Types.Analyzer.Progress;
 using SearchColumn = Zalnodor.Music.Types.SearchColumn;
 
 namespace Zalnodor

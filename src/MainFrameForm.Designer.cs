@@ -7,11 +7,7 @@ using AMG.Lasso;
 
 using Zalnodor.AppControls;
 using Zalnodor.Controls;
-using Zalnodor.Controls.Apps;
-using Zalnodor.Controls.Emp;
 using Zalnodor.Properties;
-using Zalnodor.StaticClasses;
-using Zalnodor.StaticClasses.Player;
 
 namespace Zalnodor
 {

@@ -8,45 +8,22 @@ using System.Resources;
 using System.Xml.Serialization;
 using System.Xml.XPath;
 
-using Zalnodor.StandardBrowser.Base;
 
 using AMG.Lasso;
 
-using Zalnodor.App.Playlist;
-using Zalnodor.App.UpdateInformation;
-using Zalnodor.App.Options;
-using Zalnodor.App;
-using Zalnodor.App.AppExceptionCollection;
 
 using Zalnodor.AppControls;
 using Zalnodor.Common;
 using Zalnodor.Controls;
-using Zalnodor.Controls.EventArgument;
 using Zalnodor.Music;
 using Zalnodor.Music.Analyze;
 using Zalnodor.Music.Database;
 using Zalnodor.Music.File;
-using Zalnodor.Music.Operator;
-using Zalnodor.Music.Operator.AmazonService;
-using Zalnodor.Music.Operator.WikipediaService;
 using Zalnodor.Music.Player;
-using Zalnodor.Music.Sync;
 using Zalnodor.Music.Types;
-using Zalnodor.Music.Types.EventArgument;
-using Zalnodor.Music.Update;
-using Zalnodor.Music.Utility;
 using Zalnodor.Properties;
-using Zalnodor.StandardBrowser.Base.Browser;
-using Zalnodor.StandardBrowser.Base.Browser.EventArgument;
 using Zalnodor.Utility;
-using Zalnodor.Utility.EventArgument;
-using Zalnodor.Music.Info.Database;
-using Zalnodor.Config;
-using Zalnodor.Music.Types.xml;
-using AMGOperators = Zalnodor.Music.Operator.AMGOperator;
 
-using Zalnodor.Music.TrackAnalyzer;
-using Zalnodor.Music.TrackAnalyzer.Info;
 
 namespace Zalnodor
 {
