@@ -662,15 +662,6 @@ namespace Zalnodor
 
         #endregion
 
-        private struct LassoConst
-        {
-            /// <summary>
-            /// Placeholder key passed to SetupForFingerPrint in lassoInit as the service access
-            /// key; lookups depend on a real value being supplied here.
-            /// </summary>
-            public const string SAK = "YOUR_LASSO_SAK";
-        }
-
         internal void lassoInit()
         {
             this.backgroundFP.NotifyCompletedEvent += new BackgroundFingerPrintAnalyzer.NotifyCompletedDelegate(backgroundFP_NotifyCompletedEvent);

@@ -293,8 +293,6 @@ namespace Zalnodor
 
 		private delegate bool ConfirmFalshUpdateFormDisplayDelegate(IxdavoLibraryTargetTreeNode node);
 
-		private delegate void DelegateNextPlaybackSong();
-
 		public enum MusicSommelierDataType
 		{
 			None,

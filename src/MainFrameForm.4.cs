@@ -5,6 +5,7 @@ using System.Data;
 using Microsoft.Win32;
 using Zalnodor.Win32.Constants;
 using static Zalnodor.Win32.Win32API;
+using Zalnodor.DeviceManager;
 using Zalnodor.Utility;
 
 using Zalnodor.Common;
