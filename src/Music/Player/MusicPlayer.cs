@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Zalnodor.Utility;
+using Zalnodor.ME.ExInterface.Player;
 
 namespace Zalnodor.Music.Player
 {
@@ -214,7 +215,7 @@ namespace Zalnodor.Music.Player
         /// <returns></returns>
         private bool IsExists(string filePath)
         {
-            if (File.Exists(filePath))
+            if (System.IO.File.Exists(filePath))
             {
                 return true;
             }

@@ -401,11 +401,11 @@ namespace Zalnodor.Music.Player
                 }
                 if (this.IsReady)
                 {
-                    _playingTime = (uint)(zapTime * 1000);
+                    _playingTime = (uint)(_zapTime * 1000);
                     // The fade is set up before seeking and starting, so the excerpt begins at the
                     // faded volume. Times arrive in seconds and the fade works in ms: a start of
                     // 45 becomes 45000.
-                    initializeVolumeFade((uint)(zapTime * 1000), (uint)(zapPlaybackTime * 1000), _playingTime, _originalVolume);
+                    initializeVolumeFade((uint)(_zapTime * 1000), (uint)(_zapPlaybackTime * 1000), _playingTime, _originalVolume);
 
                     SetSeekTime(_zapTime);
                     this.axQTControl.Movie.Play(1.0);

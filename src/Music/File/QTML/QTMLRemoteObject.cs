@@ -59,7 +59,7 @@ namespace Zalnodor.Music.File.QTML {
 
         /// <summary>
         /// Sleeps 2 ms on every call, then fills the request across as many chunks as needed.
-        /// Returns 0 once no further non-empty chunk is available.
+        /// Returns the bytes copied so far once no further non-empty chunk is available.
         /// </summary>
         public int Read([Out] DataType[] buffer, int offset, int count) {
             Thread.Sleep(C_READ_DELAY);
@@ -75,7 +75,7 @@ namespace Zalnodor.Music.File.QTML {
                 while ( retMove = this._Enum.MoveNext() ) {
                     if (_Enum.Current.Length != 0) { break;}
                 }
-                if (retMove == false) { return 0; }
+                if (retMove == false) { return wholeCount; }
                 _Buf = (byte[])_Enum.Current.Clone();
                 _Steram = new MemoryStream(_Buf);
                 c = this._Steram.Read(buffer, offset + wholeCount, count - wholeCount);

@@ -52,6 +52,7 @@ namespace Zalnodor.Music.File.QTML
 
 			QTMLClient.ExitMovies();
 			QTMLClient.TerminateQTML();
+			_initialialized = false;
 		}
 
 		/// <summary>

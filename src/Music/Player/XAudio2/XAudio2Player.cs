@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Zalnodor.Utility;
 using Zalnodor.ME.ExInterface.Player;
-using Zalnodor.Music.Player.Types;
 using IStreamingPlayer = Zalnodor.ME.ExInterface.Player.IStreamingPlayer;
 using PlayerErrorHandler = Zalnodor.ME.ExInterface.Player.StreamingPlayerErrorHandler;
 
@@ -119,7 +118,7 @@ namespace Zalnodor.Music.Player.XAudio2
 				
 				// エラーを通知
 				mPlayerError(sender, 
-						Music.Player.Types.MusicLibraryType.StreamingPlayer,
+						MusicLibraryType.StreamingPlayer,
 						MusicLibraryError.UNKNOWN_ERROR);
 			}
 		}
@@ -158,7 +157,7 @@ namespace Zalnodor.Music.Player.XAudio2
 					mStopMusicPlayback(
 						sender, 
 						new StopMusicPlaybackEventArgs(
-								PlaybackStopState.MediaEnded
+								PlaybackStopState.MediaEnded, null
 						));
 					_timer.Stop();
 				}
@@ -353,7 +352,7 @@ namespace Zalnodor.Music.Player.XAudio2
 				mStopMusicPlayback(
 						this,		// 再生ライブラリ
 						new StopMusicPlaybackEventArgs(
-								PlaybackStopState.UserStop	// ユーザーによる再生の停止
+								PlaybackStopState.UserStop, null	// ユーザーによる再生の停止
 				));
 			}
 		}

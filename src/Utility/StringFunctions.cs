@@ -1,0 +1,56 @@
+using System;
+using System.Globalization;
+
+namespace Zalnodor.Utility
+{
+    /// <summary>
+    /// 表示用の文字列変換
+    /// </summary>
+    public static class StringFunctions
+    {
+        /// <summary>
+        /// ライブラリに保存する日時の書式 (UTC)
+        /// </summary>
+        private const string KME_DATETIME_FORMAT = "yyyy-MM-dd HH:mm:ss";
+
+        /// <summary>
+        /// 現在のロケールの時刻区切り文字
+        /// </summary>
+        public static char GetTimeSeparateChar()
+        {
+            string separator = CultureInfo.CurrentCulture.DateTimeFormat.TimeSeparator;
+            return string.IsNullOrEmpty(separator) ? ':' : separator[0];
+        }
+
+        /// <summary>
+        /// 秒を "m:ss" (1時間以上は "h:mm:ss") にする。区切りはロケールの時刻区切り文字。
+        /// </summary>
+        public static string FormatLocalizedDuration(int seconds)
+        {
+            char sep = GetTimeSeparateChar();
+            if (seconds >= 3600)
+            {
+                return string.Format("{0}{3}{1:00}{3}{2:00}", seconds / 3600, seconds / 60 % 60, seconds % 60, sep);
+            }
+            return FormatLocalizedDuration2(seconds);
+        }
+
+        /// <summary>
+        /// 秒を時間に繰り上げずに "m:ss" にする。区切りはロケールの時刻区切り文字。
+        /// </summary>
+        public static string FormatLocalizedDuration2(int seconds)
+        {
+            return string.Format("{0}{2}{1:00}", seconds / 60, seconds % 60, GetTimeSeparateChar());
+        }
+
+        /// <summary>
+        /// ライブラリに保存された日時文字列 (UTC) を読む
+        /// </summary>
+        public static DateTime ParseKMEDateTime(string dateTime)
+        {
+            return DateTime.SpecifyKind(
+                DateTime.ParseExact(dateTime, KME_DATETIME_FORMAT, CultureInfo.InvariantCulture),
+                DateTimeKind.Utc);
+        }
+    }
+}
