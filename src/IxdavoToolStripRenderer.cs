@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using System.IO;
 using System.Xml.Serialization;
 using System.Resources;
-using Zalnodor.Windows.Forms;
 using Zalnodor;
 using Zalnodor.Controls;
 
