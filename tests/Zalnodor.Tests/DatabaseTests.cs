@@ -52,7 +52,7 @@ namespace Zalnodor.Tests
                 using (var cmd = cn.CreateCommand())
                 {
                     cmd.CommandText = sql;
-                    return cmd.ExecuteScalar();
+                    return sql.StartsWith("select") ? cmd.ExecuteScalar() : cmd.ExecuteNonQuery();
                 }
             }
         }
