@@ -53,7 +53,7 @@ namespace Zalnodor.Controls
         protected override void OnRowPrePaint(DataGridViewRowPrePaintEventArgs e)
         {
             e.PaintParts &= ~DataGridViewPaintParts.Focus;
-            if (e.RowIndex >= 0 && (e.State & DataGridViewElementStates.Selected) != 0)
+            if (e.RowIndex >= 0 && Rows[e.RowIndex].Selected)
             {
                 e.PaintParts &= ~(DataGridViewPaintParts.Background | DataGridViewPaintParts.SelectionBackground);
                 Rectangle rect = new Rectangle(e.RowBounds.Left + 1, e.RowBounds.Top,
@@ -120,11 +120,10 @@ namespace Zalnodor.Controls
                     e.Graphics.DrawRectangle(pen, e.CellBounds.X, e.CellBounds.Y, e.CellBounds.Width - 1, e.CellBounds.Height - 2);
                 }
             }
-            else if ((e.State & DataGridViewElementStates.Selected) != 0)
+            else if (Rows[e.RowIndex].Selected)
             {
                 // 選択行はグラデーションを残すため背景を描かない
                 e.Handled = true;
-                bool highlight = Focused || !_hideSelection;
                 e.Paint(e.CellBounds, DataGridViewPaintParts.All & ~(DataGridViewPaintParts.Background | DataGridViewPaintParts.SelectionBackground | DataGridViewPaintParts.ContentForeground | DataGridViewPaintParts.Focus));
                 if (e.FormattedValue is Image)
                 {
@@ -133,7 +132,7 @@ namespace Zalnodor.Controls
                 }
                 else if (e.FormattedValue != null)
                 {
-                    Color fore = highlight && Focused ? e.CellStyle.SelectionForeColor : e.CellStyle.ForeColor;
+                    Color fore = Focused ? e.CellStyle.SelectionForeColor : e.CellStyle.ForeColor;
                     TextRenderer.DrawText(e.Graphics, e.FormattedValue.ToString(), e.CellStyle.Font, e.CellBounds, fore,
                         TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix | TextFormatFlags.VerticalCenter | TextFormatFlags.PreserveGraphicsClipping);
                 }
