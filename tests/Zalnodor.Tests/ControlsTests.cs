@@ -5,6 +5,7 @@ using Zalnodor.Controls;
 
 namespace Zalnodor.Tests
 {
+    [Collection("WinForms")]
     public class PlayTimeBarTests
     {
         // 画像なし: つまみ 12px、バーは x=6..106 (1秒=1px, TimeEnd=100)、マークはバーの下 y=10..18
@@ -82,6 +83,7 @@ namespace Zalnodor.Tests
         }
     }
 
+    [Collection("WinForms")]
     public class VolumeTests
     {
         // 画像なし・高さ30: つまみ 16px、バーは x=7..117 (1目盛=1.1px)
@@ -118,6 +120,7 @@ namespace Zalnodor.Tests
         }
     }
 
+    [Collection("WinForms")]
     public class StarRatingTests
     {
         // 幅120: 消去ボタン + ★5 で 19px ずつ (x=1,20,39,58,77,96)
@@ -147,6 +150,7 @@ namespace Zalnodor.Tests
         }
     }
 
+    [Collection("WinForms")]
     public class PlayerViewPanelTests
     {
         [Fact]

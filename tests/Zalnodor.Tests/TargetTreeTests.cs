@@ -6,6 +6,7 @@ using Zalnodor.Controls;
 
 namespace Zalnodor.Tests
 {
+    [Collection("WinForms")]
     public class TargetTreeTests
     {
         static IxdavoLibraryTargetTreeView NewTree()
