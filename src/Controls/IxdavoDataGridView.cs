@@ -117,90 +117,87 @@ namespace Zalnodor.Controls
 
             // DataView の場合
             DataView dataView = this.DataSource as DataView;
-            if (dataView == null)
+            if (this.DataSource != null)
             {
                 // DataTable の場合
                 DataTable dataTable = this.DataSource as DataTable;
-                if (dataTable != null)
+                if (dataView != null || dataTable != null)
                 {
-                    dataView = dataTable.DefaultView;
-                }
-            }
-            if (dataView != null)
-            {
+                    dataView = dataView ?? dataTable.DefaultView;
 
-                // ソートするカラムデータ名を取得する
-                string sortColummName = dataGridViewColumn.DataPropertyName;
-                if (string.IsNullOrEmpty(sortColummName))
-                {
-                    UnlockRowSelectionChangingState();
-                    return;
-                }
+                    // ソートするカラムデータ名を取得する
+                    string sortColummName = dataGridViewColumn.DataPropertyName;
+                    if (string.IsNullOrEmpty(sortColummName))
+                    {
+                        UnlockRowSelectionChangingState();
+                        return;
+                    }
 
-                //--- ソート対象の列に対してソートします・
+                    //--- ソート対象の列に対してソートします・
 
-                if (direction == ListSortDirection.Descending)
-                {
-                    sortColummName += " DESC";
-                }
-
-                if (dataGridViewColumn.Name == "ARTIST_NAME")
-                {
-                    dataView.Sort = String.Format("{0}, ALBUM_NAME, ALBUM_TRACK", sortColummName);
-                }
-                else if (dataGridViewColumn.Name == "ALBUM_NAME")
-                {
-                    dataView.Sort = String.Format("{0}, ALBUM_TRACK, ARTIST_NAME", sortColummName);
-                }
-                else if (dataGridViewColumn.Name == "ALBUM_TRACK")
-                {
-                    dataView.Sort = String.Format("{0}, ARTIST_NAME, ALBUM_NAME", sortColummName);
-                }
-                else if (dataGridViewColumn.Name == "ANALYZE_STATUS_IMAGE")
-                {
-                    string descendigOrder = String.Empty;
                     if (direction == ListSortDirection.Descending)
                     {
-                        descendigOrder = " DESC";
+                        sortColummName += " DESC";
                     }
-                    // Analysis status sorts first, then the category value in the same
-                    // direction, then CREATED and then artist, album and track. Rows with the
-                    // same status stay grouped by category.
-                    dataView.Sort = String.Format("{0}, [_SOM_X]{1}, CREATED, ARTIST_NAME, ALBUM_NAME, ALBUM_TRACK", sortColummName, descendigOrder);
-                }
-                else if (dataGridViewColumn.Name == "PLAY_STATUS_IMAGE")
-                {
-                    // An empty Sort string puts the view back in DataTable row order.
-                    // SortOrder is set to None below, so the play column never shows a sort
-                    // direction.
-                    dataView.Sort = "";
-                }
-                else if (dataGridViewColumn.Name == "IMPORT_FOLDER")
-                {
-                    string fileNameDescOrderString = String.Empty;
-                    if (direction == ListSortDirection.Descending)
-                    {
-                        fileNameDescOrderString = " DESC";
-                    }
-                    // The folder column sorts by FILE_NAME second, in the same direction, so
-                    // files inside one folder keep the order of the chosen direction.
-                    dataView.Sort = String.Format("{0}, {1}, ARTIST_NAME, ALBUM_NAME, ALBUM_TRACK", sortColummName, "FILE_NAME" + fileNameDescOrderString);
-                }
-                else
-                {
-                    // Every other column breaks ties by artist, album and track, so equal
-                    // values keep a stable and readable order.
-                    dataView.Sort = String.Format("{0}, ARTIST_NAME, ALBUM_NAME, ALBUM_TRACK", sortColummName);
-                }
 
-                SortedColumn = dataGridViewColumn;
-                if (dataGridViewColumn.Name == "PLAY_STATUS_IMAGE")
-                {
-                    SortOrder = SortOrder.None;
-                }
-                else
-                {
-                    SortOrder = direction == ListSortDirection.Ascending ? SortOrder.Ascending : SortOrder.Descending;
+                    if (dataGridViewColumn.Name == "ARTIST_NAME")
+                    {
+                        dataView.Sort = String.Format("{0}, ALBUM_NAME, ALBUM_TRACK", sortColummName);
+                    }
+                    else if (dataGridViewColumn.Name == "ALBUM_NAME")
+                    {
+                        dataView.Sort = String.Format("{0}, ALBUM_TRACK, ARTIST_NAME", sortColummName);
+                    }
+                    else if (dataGridViewColumn.Name == "ALBUM_TRACK")
+                    {
+                        dataView.Sort = String.Format("{0}, ARTIST_NAME, ALBUM_NAME", sortColummName);
+                    }
+                    else if (dataGridViewColumn.Name == "ANALYZE_STATUS_IMAGE")
+                    {
+                        string descendigOrder = String.Empty;
+                        if (direction == ListSortDirection.Descending)
+                        {
+                            descendigOrder = " DESC";
+                        }
+                        // Analysis status sorts first, then the category value in the same
+                        // direction, then CREATED and then artist, album and track. Rows with the
+                        // same status stay grouped by category.
+                        dataView.Sort = String.Format("{0}, [_SOM_X]{1}, CREATED, ARTIST_NAME, ALBUM_NAME, ALBUM_TRACK", sortColummName, descendigOrder);
+                    }
+                    else if (dataGridViewColumn.Name == "PLAY_STATUS_IMAGE")
+                    {
+                        // An empty Sort string puts the view back in DataTable row order.
+                        // SortOrder is set to None below, so the play column never shows a sort
+                        // direction.
+                        dataView.Sort = "";
+                    }
+                    else if (dataGridViewColumn.Name == "IMPORT_FOLDER")
+                    {
+                        string fileNameDescOrderString = String.Empty;
+                        if (direction == ListSortDirection.Descending)
+                        {
+                            fileNameDescOrderString = " DESC";
+                        }
+                        // The folder column sorts by FILE_NAME second, in the same direction, so
+                        // files inside one folder keep the order of the chosen direction.
+                        dataView.Sort = String.Format("{0}, {1}, ARTIST_NAME, ALBUM_NAME, ALBUM_TRACK", sortColummName, "FILE_NAME" + fileNameDescOrderString);
+                    }
+                    else
+                    {
+                        // Every other column breaks ties by artist, album and track, so equal
+                        // values keep a stable and readable order.
+                        dataView.Sort = String.Format("{0}, ARTIST_NAME, ALBUM_NAME, ALBUM_TRACK", sortColummName);
+                    }
+
+                    SortedColumn = dataGridViewColumn;
+                    if (dataGridViewColumn.Name == "PLAY_STATUS_IMAGE")
+                    {
+                        SortOrder = SortOrder.None;
+                    }
+                    else
+                    {
+                        SortOrder = direction == ListSortDirection.Ascending ? SortOrder.Ascending : SortOrder.Descending;
+                    }
                 }
             }
             // The song-ID-to-row dictionary must be rebuilt from the new view order before the
@@ -1523,9 +1520,10 @@ namespace Zalnodor.Controls
                         int listId;
                         string key;
                         DataRow row;
-                        // This walks the displayed rows (the table's DefaultView) up to the grid's
-                        // row count. It stops early once every held key has been found.
-                        for (int i = 0; i < rowCount && i < dt.DefaultView.Count; i++)
+                        // This walks the displayed rows (the table's DefaultView) by index up to
+                        // the grid's row count, which assumes the view has at least that many
+                        // rows. It stops early once every held key has been found.
+                        for (int i = 0; i < rowCount; i++)
                         {
                             row = dt.DefaultView[i].Row;
                             songId = (string)row["SONG_ID"];
