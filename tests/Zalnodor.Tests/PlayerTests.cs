@@ -21,39 +21,6 @@ namespace Zalnodor.Tests
         public PlayerTests() { Directory.CreateDirectory(_dir); }
         public void Dispose() { Directory.Delete(_dir, true); }
 
-        // WinForms のコントロールとタイマーは全テストで一つのスレッドに置く
-        static readonly BlockingCollection<Action> UiQueue = new BlockingCollection<Action>();
-        static readonly Thread UiThread = StartUi();
-
-        static Thread StartUi()
-        {
-            var t = new Thread(() => { foreach (Action a in UiQueue.GetConsumingEnumerable()) a(); });
-            t.IsBackground = true;
-            t.SetApartmentState(ApartmentState.STA);
-            t.Start();
-            return t;
-        }
-
-        // xunit のワーカーを塞がないよう、終わりを Task で待つ
-        static Task OnUi(Action body)
-        {
-            var done = new TaskCompletionSource<bool>();
-            UiQueue.Add(() => { try { body(); done.SetResult(true); } catch (Exception e) { done.SetException(e); } });
-            return done.Task;
-        }
-
-        static bool PumpUntil(Func<bool> cond, int timeoutMs = 5000)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
-            while (!cond())
-            {
-                if (DateTime.Now > end) return false;
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-            return true;
-        }
-
         /// 8 kHz mono 16bit silence
         string MakeWav(string name, double seconds)
         {
@@ -111,7 +78,7 @@ namespace Zalnodor.Tests
         [Fact]
         public Task WavPlaysOnMediaPlayerWithPauseSeekStopVolumeAndEnd()
         {
-            return OnUi(() =>
+            return Ui.Run(() =>
             {
                 var wmp = new AxWindowsMediaPlayer();
                 WMPWrapper.ControlBuilderInjection = dummy => wmp;
@@ -124,7 +91,7 @@ namespace Zalnodor.Tests
                 Assert.Equal(PlayState.Ready, player.PlayState);
 
                 player.Play();
-                Assert.True(PumpUntil(() => rec.Position >= 1));
+                Assert.True(Ui.PumpUntil(() => rec.Position >= 1));
                 player.Pause();
                 Assert.Equal(PlayState.Paused, player.PlayState);
                 double paused = wmp.Ctlcontrols.currentPosition;
@@ -147,7 +114,7 @@ namespace Zalnodor.Tests
                 Assert.Equal(0, rec.Position);
 
                 player.Play();
-                Assert.True(PumpUntil(() => rec.Stops.Contains(PlaybackStopState.MediaEnded)));
+                Assert.True(Ui.PumpUntil(() => rec.Stops.Contains(PlaybackStopState.MediaEnded)));
                 Assert.Equal(PlayState.Stopped, player.PlayState);
                 // 読み込み前のリセットが UserStop を通知するので最初は Stopped
                 Assert.Equal(new[] { PlayState.Stopped, PlayState.Ready, PlayState.Playing, PlayState.Paused, PlayState.Playing, PlayState.Stopped, PlayState.Playing, PlayState.Stopped }, rec.States.ToArray());
@@ -158,7 +125,7 @@ namespace Zalnodor.Tests
         [Fact]
         public Task FlacStreamsThroughLibFlacWithSeekAndZapEnd()
         {
-            return OnUi(() =>
+            return Ui.Run(() =>
             {
                 var wmp = new AxWindowsMediaPlayer();
                 WMPWrapper.ControlBuilderInjection = dummy => wmp;
@@ -170,16 +137,16 @@ namespace Zalnodor.Tests
                 Assert.Equal("", wmp.URL);
 
                 player.Play();
-                Assert.True(PumpUntil(() => rec.Position >= 1));
+                Assert.True(Ui.PumpUntil(() => rec.Position >= 1));
                 player.SeekPosition = 2;
-                Assert.True(PumpUntil(() => rec.Stops.Contains(PlaybackStopState.MediaEnded), 2500));
+                Assert.True(Ui.PumpUntil(() => rec.Stops.Contains(PlaybackStopState.MediaEnded), 2500));
 
                 // サビ(1秒目から1秒間)は 3 秒の曲の終わりより先に終わる
                 rec.Stops.Clear();
                 DateTime start = DateTime.Now;
                 player.ZapPlay(1, 1);
                 Assert.Equal(PlayState.ZapPlaying, player.PlayState);
-                Assert.True(PumpUntil(() => rec.Stops.Contains(PlaybackStopState.MediaEnded)));
+                Assert.True(Ui.PumpUntil(() => rec.Stops.Contains(PlaybackStopState.MediaEnded)));
                 Assert.True((DateTime.Now - start).TotalSeconds < 1.9);
                 player.Dispose();
             });
@@ -188,7 +155,7 @@ namespace Zalnodor.Tests
         [Fact]
         public Task CrossfadePreviewStartsAndStops()
         {
-            return OnUi(() =>
+            return Ui.Run(() =>
             {
                 var preview = new CrossfadePreviewPlayer();
                 var states = new List<CrossfadePreviewPlayStateChangedEventArgs>();
@@ -202,7 +169,7 @@ namespace Zalnodor.Tests
                 Assert.True(preview.SetPreviewFileInfo(MakeWav("out.wav", 8), Path.Combine(_dir, "in.wav"), 2));
                 preview.Play(false);
                 Assert.Equal(CrossfadePreviewPlayState.Playing, preview.PlayState);
-                Assert.True(PumpUntil(() => position > 0.3));
+                Assert.True(Ui.PumpUntil(() => position > 0.3));
                 preview.Stop();
                 Assert.Equal(-1, position);
                 Assert.Equal(new[] { CrossfadePreviewPlayState.Ready, CrossfadePreviewPlayState.Playing, CrossfadePreviewPlayState.Stop },

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
@@ -44,35 +45,38 @@ namespace Zalnodor.Tests
         }
 
         [Fact]
-        public void SortUsesTieBreakersOnTableAndViewSourcesAndKeepsSelection()
+        public Task SortUsesTieBreakersOnTableAndViewSourcesAndKeepsSelection()
         {
-            using (var form = new Form())
+            return Ui.Run(() =>
             {
-                var table = Songs();
-                var grid = Grid(form, table);
-                int sorted = 0;
-                grid.OnColumnSorted += (s, e) => sorted++;
+                using (var form = new Form())
+                {
+                    var table = Songs();
+                    var grid = Grid(form, table);
+                    int sorted = 0;
+                    grid.OnColumnSorted += (s, e) => sorted++;
 
-                grid.ClearSelection();
-                grid.ClearRowSelectionChangingState();      // 結び付け直後の状態を捨てる
-                grid.Rows[1].Selected = true;               // s_2
-                grid.Rows[3].Selected = true;               // s_4
-                grid.Sort(grid.Columns["ARTIST_NAME"], System.ComponentModel.ListSortDirection.Ascending);
+                    grid.ClearSelection();
+                    grid.ClearRowSelectionChangingState();      // 結び付け直後の状態を捨てる
+                    grid.Rows[1].Selected = true;               // s_2
+                    grid.Rows[3].Selected = true;               // s_4
+                    grid.Sort(grid.Columns["ARTIST_NAME"], System.ComponentModel.ListSortDirection.Ascending);
 
-                Assert.Equal("ARTIST_NAME, ALBUM_NAME, ALBUM_TRACK", table.DefaultView.Sort);
-                Assert.Equal(new[] { "s_4", "s_2", "s_3", "s_1" }, Shown(grid));
-                Assert.Equal(SortOrder.Ascending, grid.SortOrder);
-                Assert.Equal(new[] { "s_2", "s_4" }, grid.SelectedRows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["SONG_ID"].Value).OrderBy(x => x).ToArray());
-                Assert.Equal(new[] { "s_4", "s_2", "s_3", "s_1" }, grid.GetSongIds());
+                    Assert.Equal("ARTIST_NAME, ALBUM_NAME, ALBUM_TRACK", table.DefaultView.Sort);
+                    Assert.Equal(new[] { "s_4", "s_2", "s_3", "s_1" }, Shown(grid));
+                    Assert.Equal(SortOrder.Ascending, grid.SortOrder);
+                    Assert.Equal(new[] { "s_2", "s_4" }, grid.SelectedRows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["SONG_ID"].Value).OrderBy(x => x).ToArray());
+                    Assert.Equal(new[] { "s_4", "s_2", "s_3", "s_1" }, grid.GetSongIds());
 
-                var view = new DataView(Songs());
-                var viewGrid = Grid(form, view);
-                viewGrid.Sort(viewGrid.Columns["ALBUM_NAME"], System.ComponentModel.ListSortDirection.Descending);
-                Assert.Equal("ALBUM_NAME DESC, ALBUM_TRACK, ARTIST_NAME", view.Sort);
-                Assert.Equal(SortOrder.Descending, viewGrid.SortOrder);
-                Assert.Equal("s_2", Shown(viewGrid)[0]);
-                Assert.Equal(1, sorted);
-            }
+                    var view = new DataView(Songs());
+                    var viewGrid = Grid(form, view);
+                    viewGrid.Sort(viewGrid.Columns["ALBUM_NAME"], System.ComponentModel.ListSortDirection.Descending);
+                    Assert.Equal("ALBUM_NAME DESC, ALBUM_TRACK, ARTIST_NAME", view.Sort);
+                    Assert.Equal(SortOrder.Descending, viewGrid.SortOrder);
+                    Assert.Equal("s_2", Shown(viewGrid)[0]);
+                    Assert.Equal(1, sorted);
+                }
+            });
         }
     }
 }
