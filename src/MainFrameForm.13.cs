@@ -666,7 +666,7 @@ namespace Zalnodor
                 this.RefreshFileListView();
             });
 
-            this._musicPlayer.ChangePlayFileInfo += new EventHandler(this.ChangePlayFileInfoHandler);
+            this._musicPlayer.ChangePlayFileInfo += new EventHandler(this.VideoCheck);
 
             playerPanel.toolTip.SetToolTip(this.playerView.TimeBar, Resources.String_ClimaxPositionGauge);
 

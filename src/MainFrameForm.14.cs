@@ -457,7 +457,7 @@ namespace Zalnodor
             if (-1 < rowIndex)
             {
                 PlaybackSongReady result = this.UpdatePlayerPanelInfo(rowIndex, PlaybackSearchDirection.None);
-                if (result == PlaybackSongReady.Success)
+                if (result == PlaybackSongReady.Ok)
                 {
                     // Playback is reset before loading the new file; nothing plays if the file
                     // info cannot be set.

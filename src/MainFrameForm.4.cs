@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Data;
 using Microsoft.Win32;
 using Zalnodor.Win32.Constants;
+using Zalnodor.Win32;
 using static Zalnodor.Win32.Win32API;
 using Zalnodor.DeviceManager;
 using Zalnodor.Utility;

@@ -12,7 +12,7 @@ namespace Zalnodor
 		{
 			// The video flag comes from the selected tree node, not from the focused control. It
 			// is stored on the clipboard so paste can refuse to mix music and video.
-			bool isVideo = this.nodeIsVideo(_selectedTargetNode);
+			bool isVideo = nodeIsVideo(_selectedTargetNode);
 
 			// The focused control decides what is copied, checked in the order grid, tree, then
 			// artist/album lists. If none of them has focus, nothing is copied.
@@ -455,7 +455,7 @@ namespace Zalnodor
 
 			using(OptionSettingForm optionWindow =new OptionSettingForm(_dbMaster, _userSettingAccesser, this.filelist.DataGridView, this.mainMenu_ToolMenu_UpdateLibrary_Click))
 			{
-				bool isVideo = this.nodeIsVideo(_selectedTargetNode);
+				bool isVideo = nodeIsVideo(_selectedTargetNode);
 				if (isVideo)
 				{
 					optionWindow.SetupVideoBrowseMode();
@@ -969,7 +969,7 @@ namespace Zalnodor
 						// music cannot be pasted under a video node or video under a music node.
 						bool isVideo = (bool)clipboardData.GetData(Music.Types.DragDropDataFormats.IsVideo);
 						if (IsAllowDropToPlaylist(this._selectedTargetNode)
-							&& isVideo == this.nodeIsVideo(this._selectedTargetNode))
+							&& isVideo == nodeIsVideo(this._selectedTargetNode))
 						{
 							return true;
 						}

@@ -62,8 +62,8 @@ namespace Zalnodor
         private IMasterDatabase2 _dbMaster;
         private ISongSnapshot _songSnapshot;
         private string _dbConnectionString;
-        private Dictionary<uint, DeleteTargetPlaylistItem> _deletePlaylistByImportedKME2DB;
-        private SearchType _inputSearchType = SearchType.ALL;
+        private Dictionary<uint, DeleteTargetPlaylistItem> _deletePlaylistByImportedSOLBETOR2DB;
+        private SearchType _inputSearchType = SearchType.All;
 
         private AxWMPLib.AxWindowsMediaPlayer videoWMP;
         private AxQTOControlLib.AxQTControl videoQT;

@@ -6,7 +6,7 @@ namespace Zalnodor
     /// <summary>
     /// プレーヤパネルの情報
     /// </summary>
-    public static class PlayerPanelInfo
+    public class PlayerPanelInfo
     {
         // 楽曲情報
 
@@ -15,7 +15,7 @@ namespace Zalnodor
         /// </summary>
         [Category("楽曲情報")]
         [Description("ソングIDを指定します。")]
-        public static string SongID
+        public string SongID
         {
             // A null SongID is the only "no track" state that IsReady tests.
             get { return _songId; }
@@ -27,7 +27,7 @@ namespace Zalnodor
         /// </summary>
         [Category("楽曲情報")]
         [Description("ターゲットIDを指定します。")]
-        public static UInt32 TargetID
+        public UInt32 TargetID
         {
             // This ID is unsigned, unlike the int IDs below, so it cannot use the -1 unset marker;
             // its default is 0.
@@ -40,7 +40,7 @@ namespace Zalnodor
         /// </summary>
         [Category("楽曲情報")]
         [Description("マスタソングIDを指定します。")]
-        public static string MasterSongID
+        public string MasterSongID
         {
             get { return _masterSongId; }
             set { _masterSongId = value; }
@@ -51,7 +51,7 @@ namespace Zalnodor
         /// </summary>
         [Category("楽曲情報")]
         [Description("楽曲情報が設定されているかを取得します。")]
-        public static bool IsReady
+        public bool IsReady
         {
             get
             {
@@ -70,7 +70,7 @@ namespace Zalnodor
         /// </summary>
         [Category("楽曲情報")]
         [Description("サビ開始位置が設定されているかを取得/設定します。")]
-        public static bool IsZapReady
+        public bool IsZapReady
         {
             // This is a stored flag, not derived from ZapTime, so setting ZapTime does not change
             // it.
@@ -83,7 +83,7 @@ namespace Zalnodor
         /// </summary>
         [Category("楽曲情報")]
         [Description("ファイルパスを取得/設定します。")]
-        public static string FilePath
+        public string FilePath
         {
             get { return _filePath; }
             set { _filePath = value; }
@@ -94,7 +94,7 @@ namespace Zalnodor
         /// </summary>
         [Category("楽曲情報")]
         [Description("再生時間を取得/設定します。")]
-        public static int Duration
+        public int Duration
         {
             get { return _duration; }
             set { _duration = value; }
@@ -105,7 +105,7 @@ namespace Zalnodor
         /// </summary>
         [Category("楽曲情報")]
         [Description("印象値Xを取得/設定します。")]
-        public static int ValueX
+        public int ValueX
         {
             get { return _valueX; }
             set { _valueX = value; }
@@ -116,7 +116,7 @@ namespace Zalnodor
         /// </summary>
         [Category("楽曲情報")]
         [Description("印象値Yを取得/設定します。")]
-        public static int ValueY
+        public int ValueY
         {
             get { return _valueY; }
             set { _valueY = value; }
@@ -127,7 +127,7 @@ namespace Zalnodor
         /// </summary>
         [Category("楽曲情報")]
         [Description("サビ位置を取得/設定します。")]
-        public static int ZapTime
+        public int ZapTime
         {
             get { return _zapTime; }
             set { _zapTime = value; }
@@ -138,7 +138,7 @@ namespace Zalnodor
         /// </summary>
         [Category("楽曲情報")]
         [Description("オリジナルのサビ位置を取得/設定します。")]
-        public static int OriginalZapTime
+        public int OriginalZapTime
         {
             get { return _originalZapTime; }
             set { _originalZapTime = value; }
@@ -149,7 +149,7 @@ namespace Zalnodor
         /// </summary>
         [Category("楽曲情報")]
         [Description("プレイリスト名の取得/設定します。")]
-        public static string PlaylistName
+        public string PlaylistName
         {
             get { return _playlistName; }
             set { _playlistName = value; }
@@ -160,7 +160,7 @@ namespace Zalnodor
         /// </summary>
         [Category("楽曲情報")]
         [Description("リストソングIDの取得/設定します。")]
-        public static int ListSongId
+        public int ListSongId
         {
             get { return _listSongId; }
             set { _listSongId = value; }
@@ -171,7 +171,7 @@ namespace Zalnodor
         /// </summary>
         [Category("楽曲情報")]
         [Description("行インデックス番号の取得/設定します。")]
-        public static int RowIndex
+        public int RowIndex
         {
             get { return _rowIndex; }
             set { _rowIndex = value; }
@@ -182,7 +182,7 @@ namespace Zalnodor
         /// </summary>
         [Category("楽曲情報")]
         [Description("ユーザー設定サビ位置有無の取得/設定します。")]
-        public static bool IsUserZapSetting
+        public bool IsUserZapSetting
         {
             get { return _userZapSetting; }
             set { _userZapSetting = value; }
@@ -193,7 +193,7 @@ namespace Zalnodor
         /// </summary>
         [Category("楽曲情報")]
         [Description("サビ再生時間の取得/設定します。")]
-        public static int ZapPlayTime
+        public int ZapPlayTime
         {
             get { return _zapPlaybackTime; }
             set { _zapPlaybackTime = value; }
@@ -203,31 +203,31 @@ namespace Zalnodor
         /// All state is static, so the panel holds one current track per process. Nothing here is
         /// locked, and no setter checks its value.
         /// </summary>
-        private static string _songId = null;
-        private static UInt32 _targetId = 0;
-        private static string _masterSongId = null;
-        private static bool _zapReady = false;
-        private static string _filePath = null;
-        private static int _duration = 0;
-        private static int _valueX = 0;
-        private static int _valueY = 0;
+        private string _songId = null;
+        private UInt32 _targetId = 0;
+        private string _masterSongId = null;
+        private bool _zapReady = false;
+        private string _filePath = null;
+        private int _duration = 0;
+        private int _valueX = 0;
+        private int _valueY = 0;
         /// <summary>
         /// ZapTime starts at 0, which looks like a valid position, so check IsZapReady rather than
         /// the value.
         /// </summary>
-        private static int _zapTime = 0;
+        private int _zapTime = 0;
         /// <summary>
         /// Kept apart from ZapTime so the original position survives a change to ZapTime.
         /// IsUserZapSetting is a separate flag that neither setter updates.
         /// </summary>
-        private static int _originalZapTime = 0;
-        private static string _playlistName = null;
+        private int _originalZapTime = 0;
+        private string _playlistName = null;
         /// <summary>
         /// These three fields start at -1 as their unset marker, unlike the 0 defaults above.
         /// </summary>
-        private static int _listSongId = -1;
-        private static int _rowIndex = -1;
-        private static bool _userZapSetting = false;
-        private static int _zapPlaybackTime = -1;
+        private int _listSongId = -1;
+        private int _rowIndex = -1;
+        private bool _userZapSetting = false;
+        private int _zapPlaybackTime = -1;
     }
 }

@@ -34,7 +34,7 @@ namespace Zalnodor.DataManager
             public bool EnableWMV = true;
             public bool EnableAVI = true;
             public int BackgroundAnalysis = 1;
-            public uint LookupMaskFlag;
+            public uint LookupMaskFlag = 0xFF;
             public string LookupLanguage = "";
         }
 

@@ -44,6 +44,31 @@ namespace Zalnodor.Utility
         }
 
         /// <summary>
+        /// 時・分・秒を "h:mm:ss" にする。区切りはロケールの時刻区切り文字。
+        /// </summary>
+        public static string FormatLocalizedTime(int hours, int minutes, int seconds)
+        {
+            char sep = GetTimeSeparateChar();
+            return string.Format("{0}{3}{1:00}{3}{2:00}", hours, minutes, seconds, sep);
+        }
+
+        /// <summary>
+        /// 分・秒を "m:ss" にする。区切りはロケールの時刻区切り文字。
+        /// </summary>
+        public static string FormatLocalizedTime(int minutes, int seconds)
+        {
+            return string.Format("{0}{2}{1:00}", minutes, seconds, GetTimeSeparateChar());
+        }
+
+        /// <summary>
+        /// 日時を ISO 8601 形式 (UTC, "yyyy-MM-ddTHH:mm:ssZ") にする
+        /// </summary>
+        public static string FormatISO8601DateTime(DateTime dateTime)
+        {
+            return dateTime.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
         /// ライブラリに保存された日時文字列 (UTC) を読む
         /// </summary>
         public static DateTime ParseKMEDateTime(string dateTime)

@@ -118,6 +118,17 @@ namespace Zalnodor.Music.Database
         /// <summary>再取込み: タグ・アルバムアート・取込み日と、ファイルの情報 (0x1000: フォルダ・形式・サイズ・時間など)</summary>
         ForReCreate = 0x1000 | 0x01FF | PicData | InputDate
     }
+
+    /// <summary>
+    /// 曲一覧の "_1" カラムの状態ビット
+    /// </summary>
+    [Flags]
+    public enum SONG_STATE
+    {
+        None = 0,
+        /// <summary>ダイナミックプレイリストの曲</summary>
+        DYNAMIC_PLAYLIST_SONG = 0x01
+    }
 }
 
 namespace Zalnodor.Music.Database.DataTables
