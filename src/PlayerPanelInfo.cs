@@ -200,8 +200,8 @@ namespace Zalnodor
         }
 
         /// <summary>
-        /// All state is static, so the panel holds one current track per process. Nothing here is
-        /// locked, and no setter checks its value.
+        /// The main window holds one instance for its current track. Nothing here is locked, and no
+        /// setter checks its value.
         /// </summary>
         private string _songId = null;
         private UInt32 _targetId = 0;
