@@ -1,9 +1,11 @@
 // Stand-in for the outside song analysis engine that SongAnalyze calls (the mood category and climax
 // ("sabi") analysis). No served package does this work. This plain stand-in decodes the file's PCM
-// (WAV read directly) and measures it: the loudest stretch is the climax, and the category comes
-// from the overall loudness and a tempo estimate. Files it cannot decode give a failure result.
+// (WAV read directly, FLAC through libFLAC by way of SounDecoder.NativeFlacDecoder) and measures it:
+// the loudest stretch is the climax, and the category comes from the overall loudness and a tempo
+// estimate. Files it cannot decode (other formats, broken files) give a failure result.
 using System;
 using System.IO;
+using SounDecoder;
 using Zalnodor.Utility;
 
 namespace SoundAnalyzeEngine
@@ -24,7 +26,26 @@ namespace SoundAnalyzeEngine
             float[] envelope;
             using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
-                envelope = ReadWaveEnvelope(stream, progress);
+                byte[] magic = new byte[4];
+                if (stream.Read(magic, 0, 4) == 4 && magic[0] == 'f' && magic[1] == 'L' && magic[2] == 'a' && magic[3] == 'C')
+                {
+                    stream.Position = 0;
+                    using (NativeFlacDecoder decoder = new NativeFlacDecoder(stream))
+                    {
+                        decoder.Open();
+                        SoundFormat format = decoder.Format;
+                        if (format.Channels == 0 || format.BitsPerSample % 8 != 0 || format.BitsPerSample == 0 || format.SampleRate == 0)
+                        {
+                            return false;
+                        }
+                        envelope = ReadEnvelope(decoder.Read, decoder.Length, format.Channels, format.SampleRate, format.BitsPerSample / 8, false, progress);
+                    }
+                }
+                else
+                {
+                    stream.Position = 0;
+                    envelope = ReadWaveEnvelope(stream, progress);
+                }
             }
             if (envelope == null || envelope.Length == 0)
             {
@@ -135,24 +156,32 @@ namespace SoundAnalyzeEngine
                     {
                         return null;
                     }
-                    return ReadEnvelope(reader, Math.Min(size, stream.Length - stream.Position), channels, rate, bits / 8, isFloat, progress);
+                    long frames = Math.Min(size, stream.Length - stream.Position) / (channels * bits / 8);
+                    return ReadEnvelope(stream.Read, frames, channels, rate, bits / 8, isFloat, progress);
                 }
                 stream.Position = next;
             }
             return null;
         }
 
-        private static float[] ReadEnvelope(BinaryReader reader, long dataSize, int channels, int rate, int bytes, bool isFloat, FunctionDelegate<bool, int, int> progress)
+        /// <summary>
+        /// Reads frames of interleaved little-endian PCM through read into an RMS envelope of BlockMs blocks.
+        /// </summary>
+        private static float[] ReadEnvelope(Func<byte[], int, int, int> read, long frames, int channels, int rate, int bytes, bool isFloat, FunctionDelegate<bool, int, int> progress)
         {
             int frameSize = channels * bytes;
             int blockFrames = Math.Max(1, rate * BlockMs / 1000);
-            long frames = dataSize / frameSize;
             float[] envelope = new float[frames / blockFrames];
             byte[] buffer = new byte[blockFrames * frameSize];
             int lastPercent = -1;
             for (int block = 0; block < envelope.Length; block++)
             {
-                if (reader.Read(buffer, 0, buffer.Length) < buffer.Length)
+                int filled = 0;
+                for (int n = 1; filled < buffer.Length && n > 0; filled += n)
+                {
+                    n = read(buffer, filled, buffer.Length - filled);
+                }
+                if (filled < buffer.Length)
                 {
                     Array.Resize(ref envelope, block);
                     break;
