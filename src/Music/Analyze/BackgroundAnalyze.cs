@@ -295,7 +295,8 @@ namespace Zalnodor.Music.Analyze
             }
             lock (_sync)
             {
-                if (_stop && result != BackAnalyisResult.FatalError)
+                // A stop makes the analysis give up; the song stays waiting.
+                if (_stop && result == BackAnalyisResult.Failed)
                 {
                     result = BackAnalyisResult.Canceled;
                 }
