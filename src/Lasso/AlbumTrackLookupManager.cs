@@ -246,6 +246,7 @@ namespace Zalnodor.Lasso
                 intValues[0] = 2; // status
                 strValues[0] = document.DocumentElement.OuterXml; // result
                 strValues[1] = albumName; //AlbumName
+                SetInfoTableValue(1, task.albumID, intValues, strValues);
                 doneLookupCount++;
                 // Re-budgets to the real track count. For example, 10 expected and 12 returned
                 // adds 4.
@@ -304,8 +305,6 @@ namespace Zalnodor.Lasso
                         }
                     }
                 }
-
-                SetInfoTableValue(1, task.albumID, intValues, strValues);
             }
             else
             {
