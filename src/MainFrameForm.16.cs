@@ -17,11 +17,9 @@ using AMG.Lasso;
 using Zalnodor.AppControls;
 
 using Zalnodor.DataManager;
-using Zalnodor.DataManager.TableSchemaClass;
 
 using Zalnodor.Music;
 using Zalnodor.Music.Analyze;
-using Zalnodor.Music.DAL;
 using Zalnodor.Music.Player;
 using Zalnodor.Music.Types;
 
@@ -458,7 +456,7 @@ namespace Zalnodor
         //==================
         internal static class LassoConst
         {
-            public const string Server = "http://dmr.allmusic.com";
+            public static readonly string Server = Environment.GetEnvironmentVariable("ZALNODOR_LASSO_SERVER") ?? "http://dmr.allmusic.com";
             public static readonly string SAK;
 
             /// <summary>

@@ -565,6 +565,8 @@ namespace Zalnodor.Music.File.Sync
 						fileStream.SetLength(content.Length);
 						fileStream.Seek(0, SeekOrigin.Begin);
 						fileStream.Write(content, 0, content.Length);
+						// A full disk may only show when the buffer is written, so that happens here.
+						fileStream.Flush();
 						lastException = null;
 						bOk = true;
 					}
@@ -836,7 +838,9 @@ namespace Zalnodor.Music.File.Sync
 					{
 						progress.CheckCancel();
 						progress.UpdateProgress(ProgressStatus.Phase.CopyFiles, LoopContext.Count, fromFiles.Count, string.Empty);
-						SourceDestInfoPair fileInfos = dictFromFiles[fromFilePath];
+						SourceDestInfoPair fileInfos;
+						// 存在しない・読み込めなかった同期対象は SyncDelete で除かれているので飛ばす
+						if (!dictFromFiles.TryGetValue(fromFilePath, out fileInfos)) continue;
 						string toFilePath = pathResolver[fromFilePath];
 						string toFolder = Path.GetDirectoryName(toFilePath);
 						string toFilePathOld = string.Empty;
