@@ -788,6 +788,10 @@ namespace Zalnodor
             {
                 GC.Collect();
             }
+            catch (NotImplementedException)
+            {
+                // Mono has no MemoryFailPoint
+            }
         }
 
         private void fileAccessBackgroundWorker_ProgressChanged(object? sender, System.ComponentModel.ProgressChangedEventArgs e)
