@@ -6,7 +6,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using Zalnodor.Music.Database;
-using Zalnodor.Music.File;
+using Zalnodor.Music.Types;
 using Zalnodor.Utility;
 
 namespace Zalnodor.Tests
@@ -67,16 +67,14 @@ namespace Zalnodor.Tests
         /// The form's own entry: FilePaths, then its worker (Load, which asks about analysis, is not run).
         /// Returns the imported count; overwrite questions get <paramref name="answer"/>.
         /// </summary>
-        private int Import(DialogResult answer, out int asked)
+        private int Import(DialogResult answer, out int asked, string playlist = null)
         {
             var old = SynchronizationContext.Current;
-            // Mono's WindowsFormsSynchronizationContext posts to the thread that first made one; this one posts to this test's loop.
             var context = new QueueContext();
-            SynchronizationContext.SetSynchronizationContext(context);
             int questions = 0;
             try
             {
-                using (var form = new MusicFileImportForm(_db, false, 0, null, false, "", "", "", ""))
+                using (var form = new MusicFileImportForm(_db, false, 0, playlist, false, "", "", "", ""))
                 using (var timer = new System.Windows.Forms.Timer { Interval = 20 })
                 {
                     form.FilePaths = new[] { _dir };
@@ -95,6 +93,9 @@ namespace Zalnodor.Tests
                     };
                     timer.Start();
                     var worker = (STABackgroundWorker)typeof(MusicFileImportForm).GetField("_staBackgroundWorker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                    // set after the form is made (making a control installs Mono's WindowsFormsSynchronizationContext,
+                    // which posts to the thread that first made one): the worker's events then come to this test's loop
+                    SynchronizationContext.SetSynchronizationContext(context);
                     bool done = false;
                     worker.RunWorkerCompleted += delegate { done = true; };
                     worker.RunWorkerAsync(form.FilePaths);
@@ -151,6 +152,15 @@ namespace Zalnodor.Tests
             // the song ID is the file's stored path, so importing again adds no second row
             Import(DialogResult.Yes, out asked);
             Assert.Equal(2, _db.GetTable("T_SONG_MASTER").Rows.Count);
+        }
+
+        [Fact]
+        public void ImportIntoAPlaylistAddsTheSongsToItAtTheEnd()
+        {
+            _db.AddNewPlaylist(0, "List", PlaylistContentsKind.Song);
+            int asked;
+            Assert.Equal(2, Import(DialogResult.Yes, out asked, "List"));
+            Assert.Equal(2, _db.ReadPlaylistSong(0, "List").Count);
         }
 
         [Fact(Skip = "needs the library to store each file's time (FILE_CREATE_DATE) and GetFileDateTimeDictionary to key it by the real path")]
