@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Reflection;
-using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
 using Zalnodor.Music.Database;
@@ -69,64 +69,33 @@ namespace Zalnodor.Tests
         /// </summary>
         private int Import(DialogResult answer, out int asked, string playlist = null)
         {
-            var old = SynchronizationContext.Current;
-            var context = new QueueContext();
             int questions = 0;
-            try
+            using (var form = new MusicFileImportForm(_db, false, 0, playlist, false, "", "", "", ""))
+            using (var timer = new System.Windows.Forms.Timer { Interval = 20 })
             {
-                using (var form = new MusicFileImportForm(_db, false, 0, playlist, false, "", "", "", ""))
-                using (var timer = new System.Windows.Forms.Timer { Interval = 20 })
+                form.FilePaths = new[] { _dir };
+                IntPtr handle = form.Handle;
+                timer.Tick += delegate
                 {
-                    form.FilePaths = new[] { _dir };
-                    IntPtr handle = form.Handle;
-                    timer.Tick += delegate
+                    foreach (Form f in Application.OpenForms)
                     {
-                        foreach (Form f in Application.OpenForms)
+                        if (f is ConfirmImportFileOverwriteForm && f.Visible)
                         {
-                            if (f is ConfirmImportFileOverwriteForm && f.Visible)
-                            {
-                                questions++;
-                                f.DialogResult = answer;
-                                break;
-                            }
+                            questions++;
+                            f.DialogResult = answer;
+                            break;
                         }
-                    };
-                    timer.Start();
-                    var worker = (STABackgroundWorker)typeof(MusicFileImportForm).GetField("_staBackgroundWorker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-                    // set after the form is made (making a control installs Mono's WindowsFormsSynchronizationContext,
-                    // which posts to the thread that first made one): the worker's events then come to this test's loop
-                    SynchronizationContext.SetSynchronizationContext(context);
-                    bool done = false;
-                    worker.RunWorkerCompleted += delegate { done = true; };
-                    worker.RunWorkerAsync(form.FilePaths);
-                    for (int i = 0; !done && i < 2000; i++)
-                    {
-                        Application.DoEvents();
-                        context.Run();
-                        Thread.Sleep(5);
                     }
-                    Assert.True(done);
-                    form.Close();
-                    asked = questions;
-                    return form.ImportedFileNumber;
-                }
-            }
-            finally
-            {
-                SynchronizationContext.SetSynchronizationContext(old);
-            }
-        }
-
-        private class QueueContext : SynchronizationContext
-        {
-            private readonly System.Collections.Concurrent.ConcurrentQueue<Action> _queue = new System.Collections.Concurrent.ConcurrentQueue<Action>();
-
-            public override void Post(SendOrPostCallback d, object state) { _queue.Enqueue(() => d(state)); }
-
-            public void Run()
-            {
-                Action a;
-                while (_queue.TryDequeue(out a)) a();
+                };
+                timer.Start();
+                var worker = (STABackgroundWorker)typeof(MusicFileImportForm).GetField("_staBackgroundWorker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                bool done = false;
+                worker.RunWorkerCompleted += delegate { done = true; };
+                worker.RunWorkerAsync(form.FilePaths);
+                Assert.True(Ui.PumpUntil(() => done, 10000));
+                form.Close();
+                asked = questions;
+                return form.ImportedFileNumber;
             }
         }
 
@@ -136,7 +105,7 @@ namespace Zalnodor.Tests
         }
 
         [Fact]
-        public void FolderImportReadsTagsAndFormatAndSkipsUnsupportedFiles()
+        public Task FolderImportReadsTagsAndFormatAndSkipsUnsupportedFiles() => Ui.Run(() =>
         {
             int asked;
             Assert.Equal(2, Import(DialogResult.Yes, out asked));
@@ -152,19 +121,19 @@ namespace Zalnodor.Tests
             // the song ID is the file's stored path, so importing again adds no second row
             Import(DialogResult.Yes, out asked);
             Assert.Equal(2, _db.GetTable("T_SONG_MASTER").Rows.Count);
-        }
+        });
 
         [Fact]
-        public void ImportIntoAPlaylistAddsTheSongsToItAtTheEnd()
+        public Task ImportIntoAPlaylistAddsTheSongsToItAtTheEnd() => Ui.Run(() =>
         {
             _db.AddNewPlaylist(0, "List", PlaylistContentsKind.Song);
             int asked;
             Assert.Equal(2, Import(DialogResult.Yes, out asked, "List"));
             Assert.Equal(2, _db.ReadPlaylistSong(0, "List").Count);
-        }
+        });
 
         [Fact(Skip = "needs the library to store each file's time (FILE_CREATE_DATE) and GetFileDateTimeDictionary to key it by the real path")]
-        public void UnchangedFilesAreSkippedAndAChangedFileIsAskedAbout()
+        public Task UnchangedFilesAreSkippedAndAChangedFileIsAskedAbout() => Ui.Run(() =>
         {
             int asked;
             Import(DialogResult.Yes, out asked);
@@ -180,6 +149,6 @@ namespace Zalnodor.Tests
             Assert.Equal(1, Import(DialogResult.Yes, out asked));
             Assert.Equal(1, asked);
             Assert.Equal(wav["SONG_ID"], Row("Wave Song 2")["SONG_ID"]);
-        }
+        });
     }
 }
