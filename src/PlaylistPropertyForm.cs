@@ -218,6 +218,14 @@ namespace Zalnodor
 			// プレイリストIDを取得
 			_playlistId = _dbMaster.GetPlaylistID( _targetId, this.textBoxPlaylistName.Text );
 
+			// プレイリストの曲をフェードアウト曲の候補にする
+			_playlistSongIds = _dbMaster.ReadPlaylistSong( _targetId, this.textBoxPlaylistName.Text );
+			foreach ( string songId in _playlistSongIds )
+			{
+				ISongInfo songInfo = _dbMaster.FindSongByID( _targetId, songId );
+				this.comboBoxFadeOutSongName.Items.Add( songInfo != null ? songInfo.SONG_NAME : songId );
+			}
+
 			// プレイリストアトリビュートからクロスフェード情報を取得
 			PlaylistAttTableInfo crossfadeInfo =
 				_dbMaster.GetPlaylistTableInfo( _targetId, _playlistId, 2001, 1 );
