@@ -44,6 +44,7 @@ namespace Zalnodor
         private readonly IxdavoDataGridView _dataGridView;
         private readonly EventHandler _updateLibraryHandler;
         private bool _isDeleteArtistAlbumInfo;
+        private bool _videoBrowseMode;
 
         private TabControl tabControl;
         private TabPage tabPageGeneral;
@@ -99,6 +100,7 @@ namespace Zalnodor
         /// </summary>
         public void SetupVideoBrowseMode()
         {
+            _videoBrowseMode = true;
             checkBoxBackgroundAnalysis.Visible = false;
             tabControl.TabPages.Remove(tabPageLookup);
         }
@@ -226,12 +228,10 @@ namespace Zalnodor
             fileType.EnableAVI = checkBoxAVI.Checked;
             _setting.SaveFileSettingInfo(fileType);
 
-            if (checkBoxBackgroundAnalysis.Visible)
+            if (!_videoBrowseMode)
             {
                 _setting.SaveBackgroundAnalysisSetting(checkBoxBackgroundAnalysis.Checked ? 1 : 0);
-            }
-            if (tabControl.TabPages.Contains(tabPageLookup))
-            {
+
                 uint mask = 0;
                 for (int i = 0; i < _lookupReplaceItems.Length; i++)
                 {
