@@ -34,7 +34,6 @@ namespace Zalnodor
         private readonly bool _multi;
         private readonly TextBox[] _textBoxes = new TextBox[_fields.GetLength(0)];
         private readonly CheckBox[] _changeBoxes = new CheckBox[_fields.GetLength(0)];
-        private bool _isLassoInfoEdited;
 
         private NumericUpDown numericRating;
         private CheckBox checkBoxRating;
@@ -76,10 +75,7 @@ namespace Zalnodor
         /// <summary>
         /// 楽曲検索の情報を書き換えたか (キャンセルで閉じても)
         /// </summary>
-        public bool IsLassoInfoEdited
-        {
-            get { return _isLassoInfoEdited; }
-        }
+        public bool IsLassoInfoEdited { get; private set; }
 
         /// <summary>
         /// Web 検索するアーティスト名
