@@ -17,7 +17,7 @@ using System.Xml;
 
 namespace LassoLocal
 {
-    public class LassoLocalServer : IDisposable
+    public partial class LassoLocalServer : IDisposable
     {
         private readonly XmlDocument catalogue = new XmlDocument();
         private readonly HttpListener listener = new HttpListener();
@@ -103,6 +103,9 @@ namespace LassoLocal
                             }
                         }
                     }
+                    break;
+                case "toc":
+                    found.AddRange(FindToc(query["toc"]));
                     break;
                 case "performer":
                     found.AddRange(Find("/catalogue/performer", "performerID", query["performerID"], 1));

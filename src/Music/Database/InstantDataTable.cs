@@ -35,5 +35,11 @@ namespace Zalnodor.Music.Database
             : base(columnName, typeof(string))
         {
         }
+
+        public StrColumn(string columnName, string defaultValue)
+            : this(columnName)
+        {
+            this.DefaultValue = defaultValue;
+        }
     }
 }

@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace Zalnodor.Music.Database.DAP.WWN
+{
+    /// <summary>
+    /// dap3 ファイル (TOC マスタ、dbupdateresponse.dap3) の 1 ディスク分。
+    /// ファイルはリトルエンディアン: "DAP3"、バージョン(int)、シリアル番号、件数(int)、そして各ディスク。
+    /// 文字列は長さ (バイト数、7bit 可変長) 付きの UTF-16LE。
+    /// </summary>
+    public class Dap3TocMaster
+    {
+        public const int Version = 1;
+        private static readonly byte[] Magic = Encoding.ASCII.GetBytes("DAP3");
+
+        public string Toc;
+        public string AlbumID;
+        public int MediaNum;
+        public string Title;
+        public string ArtistName;
+        public readonly List<Track> Tracks = new List<Track>();
+        /// <summary>アルバムアート (PNG)。無ければ長さ 0</summary>
+        public byte[] AlbumArt = new byte[0];
+
+        public class Track
+        {
+            public string TrackID;
+            public string Title;
+            /// <summary>演奏時間 (応答の time そのまま)</summary>
+            public int Time;
+            /// <summary>ジャンル (WWNMetaDesc の d_id)</summary>
+            public string GenreID;
+        }
+
+        /// <summary>
+        /// dap3 ファイルの全ディスクを読みます。形式が違えば InvalidDataException。
+        /// </summary>
+        public static IList<Dap3TocMaster> Read(string path)
+        {
+            List<Dap3TocMaster> list = new List<Dap3TocMaster>();
+            using (BinaryReader r = new BinaryReader(System.IO.File.OpenRead(path), Encoding.Unicode))
+            {
+                if (Encoding.ASCII.GetString(r.ReadBytes(4)) != "DAP3" || r.ReadInt32() != Version)
+                {
+                    throw new InvalidDataException(path);
+                }
+                r.ReadString(); // シリアル番号
+                for (int n = r.ReadInt32(); 0 < n; n--)
+                {
+                    Dap3TocMaster m = new Dap3TocMaster();
+                    m.Toc = r.ReadString();
+                    m.AlbumID = r.ReadString();
+                    m.MediaNum = r.ReadInt32();
+                    m.Title = r.ReadString();
+                    m.ArtistName = r.ReadString();
+                    for (int t = r.ReadInt32(); 0 < t; t--)
+                    {
+                        Track track = new Track();
+                        track.TrackID = r.ReadString();
+                        track.Title = r.ReadString();
+                        track.Time = r.ReadInt32();
+                        track.GenreID = r.ReadString();
+                        m.Tracks.Add(track);
+                    }
+                    m.AlbumArt = r.ReadBytes(r.ReadInt32());
+                    list.Add(m);
+                }
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// シリアル番号とディスクを dap3 ファイルに書きます (上書き)。
+        /// </summary>
+        public static void Write(string path, string serialNumber, IList<Dap3TocMaster> masters)
+        {
+            using (BinaryWriter w = new BinaryWriter(System.IO.File.Create(path), Encoding.Unicode))
+            {
+                w.Write(Magic);
+                w.Write(Version);
+                w.Write(serialNumber ?? string.Empty);
+                w.Write(masters.Count);
+                foreach (Dap3TocMaster m in masters)
+                {
+                    w.Write(m.Toc);
+                    w.Write(m.AlbumID);
+                    w.Write(m.MediaNum);
+                    w.Write(m.Title);
+                    w.Write(m.ArtistName);
+                    w.Write(m.Tracks.Count);
+                    foreach (Track track in m.Tracks)
+                    {
+                        w.Write(track.TrackID);
+                        w.Write(track.Title);
+                        w.Write(track.Time);
+                        w.Write(track.GenreID);
+                    }
+                    w.Write(m.AlbumArt.Length);
+                    w.Write(m.AlbumArt);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Globalization;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using Zalnodor.Lasso;
+
+namespace Zalnodor
+{
+    /// <summary>
+    /// 要求された TOC を Lasso サーバーに問い合わせる (toc?toc=..)。問い合わせ中は進捗ダイアログを表示します。
+    /// </summary>
+    public class TocGetterProgressGui
+    {
+        private readonly CultureInfo _culture;
+
+        /// <summary>TOC ごとの応答 (dmrResponse)。要求された TOC はすべて入ります</summary>
+        public readonly IDictionary<string, XmlDocument> foundTocs = new Dictionary<string, XmlDocument>();
+
+        /// <summary>Abort で終わったときの例外</summary>
+        public Exception OccuredException;
+
+        public TocGetterProgressGui(CultureInfo culture)
+        {
+            _culture = culture;
+        }
+
+        /// <summary>
+        /// AMG TOC 文字列 (各トラックの開始位置とリードアウトを空白で区切ったもの) のトラック数
+        /// </summary>
+        public static int GetSongCountFromAMGTocString(string toc)
+        {
+            string[] offsets = (toc ?? string.Empty).Split(new char[] { ' ', '+' }, StringSplitOptions.RemoveEmptyEntries);
+            return Math.Max(0, offsets.Length - 1);
+        }
+
+        /// <summary>
+        /// 全 TOC を問い合わせます。OK: 完了、Cancel: 利用者が中止、Abort: 失敗 (OccuredException)。
+        /// </summary>
+        public DialogResult Run(TocRequest tocs)
+        {
+            // サーバーは設定 (環境変数 ZALNODOR_LASSO_SERVER) で変えられる。サービスキーは MainFrameForm の LassoConst が持つ
+            string server = Environment.GetEnvironmentVariable("ZALNODOR_LASSO_SERVER") ?? "http://dmr.allmusic.com";
+            foundTocs.Clear();
+            OccuredException = null;
+
+            ManualResetEvent evRunning = new ManualResetEvent(true);
+            using (Form form = new Form())
+            {
+                Label label = new Label();
+                ProgressBar bar = new ProgressBar();
+                Button cancelButton = new Button();
+                label.Location = new Point(12, 12);
+                label.Size = new Size(296, 20);
+                label.Text = Properties.Resources.String_Message_Wait;
+                bar.Location = new Point(12, 36);
+                bar.Size = new Size(296, 18);
+                bar.Maximum = Math.Max(1, tocs.RequestToc.Count);
+                cancelButton.Location = new Point(233, 62);
+                cancelButton.Size = new Size(75, 24);
+                cancelButton.Text = "Cancel";
+                cancelButton.DialogResult = DialogResult.Cancel;
+                form.ClientSize = new Size(320, 96);
+                form.Controls.AddRange(new Control[] { label, bar, cancelButton });
+                form.CancelButton = cancelButton;
+                form.Text = Application.ProductName;
+                form.FormBorderStyle = FormBorderStyle.FixedDialog;
+                form.MaximizeBox = false;
+                form.MinimizeBox = false;
+                form.ShowInTaskbar = false;
+                form.StartPosition = FormStartPosition.CenterParent;
+
+                bool closed = false;
+                form.FormClosed += delegate { closed = true; };
+                form.Shown += delegate
+                {
+                    SynchronizationContext ui = SynchronizationContext.Current;
+                    Thread worker = new Thread(delegate()
+                    {
+                        DialogResult result = DialogResult.OK;
+                        try
+                        {
+                            foreach (string toc in tocs.RequestToc)
+                            {
+                                if (closed)
+                                {
+                                    return;
+                                }
+                                XmlDocument doc = LassoRequest.Send(evRunning, server, string.Empty, _culture, "toc", "toc", toc);
+                                ui.Post(delegate
+                                {
+                                    if (!closed)
+                                    {
+                                        foundTocs[toc] = doc;
+                                        bar.Value = Math.Min(bar.Maximum, foundTocs.Count);
+                                    }
+                                }, null);
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            OccuredException = ex;
+                            result = DialogResult.Abort;
+                        }
+                        // 応答を入れる Post の後に閉じる
+                        ui.Post(delegate
+                        {
+                            if (!closed)
+                            {
+                                form.DialogResult = result;
+                            }
+                        }, null);
+                    });
+                    worker.IsBackground = true;
+                    worker.Start();
+                };
+                return form.ShowDialog();
+            }
+        }
+    }
+}
