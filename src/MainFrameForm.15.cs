@@ -210,6 +210,7 @@ namespace Zalnodor
 			var dictAlbums				= new Dictionary<string, LookupAlbumDisplayItem>();		// GUIでの表示・ソート用:val={TOCID,タイトル,AlbumID}
 
 			var tocApp					= new TocGetterProgressGui(GetLookupCulture());
+			var context					= new TocLookupContext { driveInfo = driveInfo, lstTocAlbum = lstTocAlbum, dictAlbumTrackCount = dictAlbumTrackCount, tocApp = tocApp, Owner = this, tocs = tocs };
 			// Cancel returns to the caller, Abort means the lookup failed, and any other result
 			// goes on to album selection.
 			switch (tocApp.Run(tocs))
@@ -242,6 +243,7 @@ namespace Zalnodor
 					try
 					{
 						//--- ボタン・クリック・イベントのサブスクライブ
+						frmSelect.dataGridView.CellContentClick		+= new AlbumSelectHandler { Context = context, frmSelect = frmSelect }.DataGridView_CellContentClick;
 						frmSelect.dataGridView.CellContentClick		+= delegate(object sender, DataGridViewCellEventArgs funcArgs) 
 						{
 							// A header click has row index -1 and is ignored.
@@ -284,7 +286,7 @@ namespace Zalnodor
 							{
 								var targetUrl = new StringBuilder();
 								targetUrl.Append(Resources.String_Url_HtmlWikipedia_Format);
-								targetUrl.Replace("{0}", WebUtility.NormalizeForWikipedia(frmSelect.dataGridView.CurrentRow.Cells["Title"].Value as string));
+								targetUrl.Replace("{0}", WebUtility.NormalizeForWikipedia(frmSelect.dataGridView.CurrentRow.Cells["Column_Title"].Value as string));
 								WebUtility.Search(frmSelect, targetUrl.ToString());
 							}
 						};
@@ -297,9 +299,9 @@ namespace Zalnodor
 								targetUrl.Replace(
 									"{0}",
 									 WebUtility.NormalizeForAmazon(
-										frmSelect.dataGridView.CurrentRow.Cells["ArtistName"].Value as string
+										frmSelect.dataGridView.CurrentRow.Cells["Column_ArtistName"].Value as string
 										+ " "
-										+ frmSelect.dataGridView.CurrentRow.Cells["Title"].Value as string
+										+ frmSelect.dataGridView.CurrentRow.Cells["Column_Title"].Value as string
 									)
 								);
 								WebUtility.Search(frmSelect, targetUrl.ToString());
@@ -309,6 +311,7 @@ namespace Zalnodor
 
 						foreach (string sTocID in tocs.RequestToc)
 						{
+							if (context.IsOutputTarget(sTocID) == false) continue;
 							// TOCs with no usable response document, or with no album element, add
 							// no row, so the dialog can list fewer rows than were requested.
 							var xml = tocApp.foundTocs[sTocID];
@@ -428,7 +431,15 @@ namespace Zalnodor
 				}
 				//-- Tocの取得
 				if (lstTocAlbum.Count != 0)
-				{	//-------------------------------------------------------------------------------
+				{	//-- アルバム・トラック情報の取得 (情報テーブル 1004 を埋める)
+					var lookup = new AlbumLookupRunner { Context = context, frmProgress = new ProgressForm() };
+					lookup.frmProgress.Shown += lookup.StartLookup;
+					lookup.frmProgress.cancelButton.Click += lookup.CloseProgress;
+					if (lookup.frmProgress.ShowDialog() != DialogResult.OK || IsAlive() == false)
+					{
+						return false;
+					}
+					//-------------------------------------------------------------------------------
 					//-- Tocの書き込み
 					//-------------------------------------------------------------------------------
 					var frmProgress								= new ProgressForm();
@@ -441,7 +452,7 @@ namespace Zalnodor
 					frmProgress.fileImportProgressBar.Maximum	= 100;
 					frmProgress.fileImportProgressBar.Value		= 0;
 
-					IList<string> failAlbums					= null;
+					IList<string> failAlbums					= new List<string>();
 
 					//--- ボタン・クリック・イベントのサブスクライブ
 					frmProgress.cancelButton.Click += delegate(object sender, EventArgs funcArgs)
