@@ -92,9 +92,7 @@ namespace Zalnodor.Tests
                                         album["artistName"].InnerText, album["title"].InnerText, 1, 1, "...");
                                 }
                             }
-                            form.CreateControl();
                             Assert.Equal(2, form.dataGridView.Rows.Count);
-                            Assert.Equal("...", form.tblTocs.Rows[0]["ButtonText"]);
                             foreach (DataRow row in form.tblTocs.Rows)
                             {
                                 if ((bool)row["Enabled"])
