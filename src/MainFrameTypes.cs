@@ -20,4 +20,15 @@ namespace Zalnodor
         /// <summary>登録せずにデータベースだけ作る</summary>
         CreateDataBaseOnlyWithoutResistration
     }
+
+    /// <summary>
+    /// ターゲット登録時に作る既定のスマートプレイリスト
+    /// </summary>
+    public enum DefaultSmartPlaylistTypes
+    {
+        LatestResisteredSongs,
+        LatestReleasedSongs,
+        FavariteSongs,
+        NotSynchronizedSongs
+    }
 }
