@@ -1010,6 +1010,8 @@ namespace Zalnodor
 		{
 			if (_backgroundAnalyzeModule != null)
 			{
+				// 一曲指定の解析は設定によらず再開する
+				_pinpointAnalyzeModule.Resume();
 				// バックグラウンド解析設定を取得
 				int setting = this._userSettingAccesser.LoadBackgroundAnalysisSetting();
 
