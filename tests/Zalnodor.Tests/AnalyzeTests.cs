@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -38,9 +37,7 @@ namespace Zalnodor.Tests
         public BackgroundAnalyzeTests()
         {
             Directory.CreateDirectory(_dir);
-            var bytes = (byte[])typeof(MasterDBObject3).Assembly.GetType("Zalnodor.Properties.Resources")
-                .GetProperty("empty_zalnodor_db", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            File.WriteAllBytes(Path.Combine(_dir, "library.db"), bytes);
+            DatabaseUpdater.CreateDatabase(Path.Combine(_dir, "library.db"));
             _db = DatabaseObjectBuilder.CreateMasterDBObject2();
             _db.OpenDatabase(Path.Combine(_dir, "library.db"));
             Assert.NotEqual(IntPtr.Zero, _owner.Handle);

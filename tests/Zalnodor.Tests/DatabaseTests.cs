@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SQLite;
 using System.Drawing;
 using System.IO;
-using System.Reflection;
 using Xunit;
 using Zalnodor.Music.Database;
 using Zalnodor.Music.File;
@@ -19,10 +18,7 @@ namespace Zalnodor.Tests
 
         public DatabaseTests()
         {
-            // DatabaseUpdater.CreateDatabase が書くのと同じ Resources.empty_zalnodor_db
-            var bytes = (byte[])typeof(MasterDBObject3).Assembly.GetType("Zalnodor.Properties.Resources")
-                .GetProperty("empty_zalnodor_db", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            File.WriteAllBytes(_path, bytes);
+            DatabaseUpdater.CreateDatabase(_path);
             _db = DatabaseObjectBuilder.CreateMasterDBObject2();
             _db.OpenDatabase(_path);
         }

@@ -21,9 +21,7 @@ namespace Zalnodor.Tests
 
         public DialogTests()
         {
-            var bytes = (byte[])typeof(MasterDBObject3).Assembly.GetType("Zalnodor.Properties.Resources")
-                .GetProperty("empty_zalnodor_db", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            File.WriteAllBytes(_path, bytes);
+            DatabaseUpdater.CreateDatabase(_path);
             _db = DatabaseObjectBuilder.CreateMasterDBObject2();
             _db.OpenDatabase(_path);
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
-using System.Reflection;
 using Xunit;
 using Zalnodor.Music.Database;
 using Zalnodor.Music.File;
@@ -35,8 +34,7 @@ namespace Zalnodor.Tests
             Directory.CreateDirectory(_lib);
             Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", Path.Combine(_root, "drives"));
             string dbPath = Path.Combine(_root, "zalnodor.db");
-            File.WriteAllBytes(dbPath, (byte[])typeof(MasterDBObject3).Assembly.GetType("Zalnodor.Properties.Resources")
-                .GetProperty("empty_zalnodor_db", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
+            DatabaseUpdater.CreateDatabase(dbPath);
             _db = DatabaseObjectBuilder.CreateMasterDBObject2();
             _db.OpenDatabase(dbPath);
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using LassoLocal;
@@ -42,9 +41,7 @@ namespace Zalnodor.Tests
         public LassoLookupTests()
         {
             Directory.CreateDirectory(dir);
-            var bytes = (byte[])typeof(MasterDBObject3).Assembly.GetType("Zalnodor.Properties.Resources")
-                .GetProperty("empty_zalnodor_db", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            File.WriteAllBytes(Path.Combine(dir, "z.db"), bytes);
+            DatabaseUpdater.CreateDatabase(Path.Combine(dir, "z.db"));
             db = DatabaseObjectBuilder.CreateMasterDBObject2();
             db.OpenDatabase(Path.Combine(dir, "z.db"));
         }

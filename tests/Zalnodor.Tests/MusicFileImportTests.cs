@@ -21,9 +21,7 @@ namespace Zalnodor.Tests
         {
             Directory.CreateDirectory(Path.Combine(_dir, "sub"));
             _dbPath = Path.Combine(_dir, "library.db");
-            var bytes = (byte[])typeof(MasterDBObject3).Assembly.GetType("Zalnodor.Properties.Resources")
-                .GetProperty("empty_zalnodor_db", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            File.WriteAllBytes(_dbPath, bytes);
+            DatabaseUpdater.CreateDatabase(_dbPath);
             _db = DatabaseObjectBuilder.CreateMasterDBObject2();
             _db.OpenDatabase(_dbPath);
 
