@@ -165,7 +165,7 @@ namespace Zalnodor.Tests
             other.CloseDatabase();
             Assert.Equal("Renamed", back.TargetName);
             Assert.Equal(7633u, back.TargetSize);
-            Assert.Equal("1234ABCD\\\\zalnodor.dap", back.SystemFolder.ToString());
+            Assert.Equal("1234ABCD\\zalnodor.dap", back.SystemFolder.ToString());
             TargetExtendInfo readInfo = TargetExtendInfo.GetTargetExtendInfo(back);
             Assert.Equal("KME-VX2", readInfo.ModelName);
             Assert.True(readInfo.EnableAlbumArt);

@@ -37,7 +37,8 @@ namespace Zalnodor.Music.Types
         /// </summary>
         public static StandardTargetDevice CreateUSBDevice(string name, IManagedFilePath root, uint sizeMiB, IPictureContents icon, FileMask fileMask)
         {
-            IManagedFilePath system = new ManagedFilePath(root + "\\" + SystemFolderName);
+            // root は区切り文字で終わる (ManagedFilePath のフォルダ)
+            IManagedFilePath system = new ManagedFilePath(root + SystemFolderName);
             return new StandardTargetDevice(root.VolumeSerial, name, TargetKind.USB, sizeMiB, root, system, root, root, icon, fileMask);
         }
 
