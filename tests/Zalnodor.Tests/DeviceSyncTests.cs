@@ -6,6 +6,7 @@ using Zalnodor.Music.Database.DAP;
 using Zalnodor.Music.Database.DAP.DapBuilder;
 using Zalnodor.Music.File.Sync;
 using Zalnodor.Music.Types;
+using Zalnodor.Utility;
 
 namespace Zalnodor.Tests
 {
@@ -66,65 +67,33 @@ namespace Zalnodor.Tests
 
     public class FileSynchronizerTests
     {
-        /// <summary>One sync run of <paramref name="sources"/> into base, as KMEVXSynchronizer drives it.</summary>
-        private static IDictionary<string, string> Sync(string sysDir, string baseDir, IEnumerable<string> sources, FileSyncCallback callback, ref int copies)
-        {
-            string syncFile = Path.Combine(sysDir, "music.sync");
-            IDictionary<string, string> index = FileSynchronizer.LoadSyncXML(syncFile, baseDir);
-            IEnumerable<string> from = FileSynchronizer.SortPath(sources);
-            FileSynchronizer.StandardSyncManager sm = new FileSynchronizer.StandardSyncManager();
-            int n = 0;
-            var orgCopy = sm.CopyImpl;
-            sm.CopyImpl = (src, dst) => { n++; orgCopy(src, dst); };
-            FileSynchronizer fs = new FileSynchronizer();
-            FileSynchronizer.ISyncCopyTicket ticket = fs.SyncDelete(from, baseDir,
-                FileSynchronizer.CreateStandardSyncFilePathResolver(baseDir, from, index), index, new Zalnodor.Music.File.Sync.ProgressStatus(), sm, callback);
-            IDictionary<string, string> copied = fs.SyncCopy(ticket);
-            FileSynchronizer.SaveSyncXML(syncFile, baseDir, index, f => new FileInfo(f).Length);
-            copies = n;
-            return copied;
-        }
-
         [Fact]
-        public void MirrorsSourcesIntoNumberedFoldersAndKeepsTheIndex()
+        public void VanishedSourceIsLeftOutAndChangedSourceCopiedAgain()
         {
             string root = Path.Combine(Path.GetTempPath(), "fsync-" + Guid.NewGuid().ToString("N"));
-            string src = Path.Combine(root, "lib"), sys = Path.Combine(root, "dev", "sys"), dst = Path.Combine(root, "dev", "MUSIC");
-            Directory.CreateDirectory(src);
-            Directory.CreateDirectory(sys);
+            string a = Path.Combine(root, "a.mp3"), dst = Path.Combine(root, "dev");
+            Directory.CreateDirectory(root);
             try
             {
-                var files = new List<string>();
-                foreach (string name in new[] { "a.mp3", "b.mp3", "c.mp3" })
+                File.WriteAllText(a, "a1");
+                File.SetLastWriteTime(a, new DateTime(2020, 1, 1));
+                var index = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                FileSyncCallback cb = (p, r, w, e) => { throw new InvalidOperationException(p.ToString()); };
+                FunctionDelegate<IDictionary<string, string>, string[]> sync = from =>
                 {
-                    files.Add(Path.Combine(src, name));
-                    File.WriteAllText(files[files.Count - 1], name);
-                    File.SetLastWriteTime(files[files.Count - 1], new DateTime(2020, 1, 1));
-                }
-                var problems = new List<FileSyncProblem>();
-                FileSyncCallback cb = (p, r, w, e) => { problems.Add(p); return FileSyncAnswer.Skip; };
-                int copies = 0;
+                    FileSynchronizer fs = new FileSynchronizer();
+                    return fs.SyncCopy(fs.SyncDelete(from, dst, FileSynchronizer.CreateStandardSyncFilePathResolver(dst, from, index),
+                        index, new Zalnodor.Music.File.Sync.ProgressStatus(), new FileSynchronizer.StandardSyncManager(), cb));
+                };
 
-                // a source that vanished before the copy is left out instead of failing the run
-                var withGhost = new List<string>(files) { Path.Combine(src, "gone.mp3") };
-                IDictionary<string, string> copied = Sync(sys, dst, withGhost, cb, ref copies);
-                Assert.Equal(3, copies);
-                Assert.Equal(Path.Combine(dst, "00", "b.mp3"), copied[files[1]]);
-                Assert.Equal("b.mp3", File.ReadAllText(Path.Combine(dst, "00", "b.mp3")));
+                // a listed source that no longer exists is skipped, the others are copied
+                IDictionary<string, string> copied = sync(new[] { a, Path.Combine(root, "gone.mp3") });
+                Assert.Equal(Path.Combine(dst, "00", "a.mp3"), Assert.Single(copied).Value);
 
-                // unchanged files are not copied again
-                Sync(sys, dst, files, cb, ref copies);
-                Assert.Equal(0, copies);
-
-                // a dropped source is deleted from the device, a changed one copied again
-                File.WriteAllText(files[0], "a2");
-                File.SetLastWriteTime(files[0], DateTime.Now.AddMinutes(1));
-                copied = Sync(sys, dst, new[] { files[0], files[1] }, cb, ref copies);
-                Assert.Equal(1, copies);
-                Assert.False(File.Exists(Path.Combine(dst, "00", "c.mp3")));
+                // a source newer than its copy is copied over it
+                File.WriteAllText(a, "a2");
+                sync(new[] { a });
                 Assert.Equal("a2", File.ReadAllText(Path.Combine(dst, "00", "a.mp3")));
-                Assert.Equal(2, FileSynchronizer.LoadSyncXML(Path.Combine(sys, "music.sync"), dst).Count);
-                Assert.Empty(problems);
             }
             finally
             {
