@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 
 namespace Zalnodor.Music.Database
@@ -12,7 +13,31 @@ namespace Zalnodor.Music.Database
             : base(tableName)
         {
             this.Columns.AddRange(columns);
+            List<DataColumn> keys = new List<DataColumn>();
+            foreach (DataColumn column in columns)
+            {
+                StrColumn str = column as StrColumn;
+                if (str != null && str.Kind == ColumnKindType.PrimaryKey)
+                {
+                    keys.Add(column);
+                }
+            }
+            if (keys.Count > 0)
+            {
+                this.PrimaryKey = keys.ToArray();
+            }
         }
+    }
+
+    /// <summary>
+    /// 列の種類
+    /// </summary>
+    public enum ColumnKindType
+    {
+        /// <summary>主キー</summary>
+        PrimaryKey,
+        /// <summary>null を許す</summary>
+        AllowNull
     }
 
     /// <summary>
@@ -35,6 +60,18 @@ namespace Zalnodor.Music.Database
             : base(columnName, typeof(string))
         {
         }
+
+        public StrColumn(string columnName, ColumnKindType kind)
+            : this(columnName)
+        {
+            this.Kind = kind;
+            this.AllowDBNull = kind == ColumnKindType.AllowNull;
+        }
+
+        /// <summary>
+        /// 列の種類。指定のない列は null を許す既定のまま
+        /// </summary>
+        public ColumnKindType? Kind { get; private set; }
 
         public StrColumn(string columnName, string defaultValue)
             : this(columnName)
