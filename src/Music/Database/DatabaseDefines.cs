@@ -144,7 +144,7 @@ namespace Zalnodor.Music.Database.DataTables
             "SONG_ID", "TARGET_ID:i", "SONG_NAME", "ARTIST_NAME", "ALBUM_NAME", "GENRE_NAME", "ALBUM_TRACK:i", "YEAR",
             "DURATION:i", "FILE_SIZE:i", "FILE_NAME", "IMPORT_FOLDER", "FILE_EXT", "ENC_TYPE", "BIT_RATE:i", "SAMPLE_RATE:i",
             "SAMPLE_BIT:i", "SAMPLE_CH:i", "PICT_ID", "USER_RATING:i", "PLAY_STATUS:i", "COMPOSER_NAME", "WRITER_NAME",
-            "CONDUCTOR_NAME", "PUBLISHER", "FILE_CREATE_DATE", "CREATED", "MODIFIED", "SYNCHRONIZED",
+            "CONDUCTOR_NAME", "DESCRIPTION", "PUBLISHER", "FILE_CREATE_DATE", "CREATED", "MODIFIED", "SYNCHRONIZED",
             "_ANA_F:i", "_SOM_X:i", "_SOM_Y:i", "_SOM_STAT:i", "_ZAP_S:i", "_USR_ZAP_S:i", "_USR_ZAP_T:i",
             "_AMG_TRK_STS:i", "_AMG_TRK_STS_SORT:i", "_AMG_TRK_ID", "_AMG_ART_STS:i", "_AMG_ART_ID",
             "_AMG_ALB_STS:i", "_AMG_ALB_ID", "_AMG_INF_TRK_STS:i", "_AMG_INF_TRK_NAM",
