@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
@@ -127,12 +128,35 @@ namespace Zalnodor.Tests
             Assert.Empty(_db.GetAllPlaylistNames(7, PlaylistContentsKind.All));
             Assert.Empty(_db.GetTable("T_PLAYLIST").Rows);
 
-            // CleanupEvery の削除文で、曲と属性も消える
+            // CleanupEvery で消え、曲と属性も消える
             _db.CloseDatabase();
-            Scalar("delete from T_PLAYLIST where SYNC_ACTION = 3 ;");
+            DatabaseUpdater.CleanupEvery(_path);
+            Assert.Equal(0L, Scalar("select count(*) from T_PLAYLIST"));
             Assert.Equal(0L, Scalar("select count(*) from T_PLAYLISTSONG"));
             Assert.Equal(0L, Scalar("select count(*) from T_PLAYLISTATT"));
             _db.OpenDatabase(_path);
+        }
+
+        [Fact]
+        public void TargetsOfUnsupportedModelsAreDeletedAndReported()
+        {
+            foreach (var pair in new[] { new { Serial = "1234ABCD\\", Model = "KME-VX2" }, new { Serial = "5678EF01\\", Model = "OLD-1" } })
+            {
+                ITargetDevice dev = StandardTargetDevice.CreateUSBDevice(pair.Model, new ManagedFilePath(pair.Serial), 100, null, FileMask.MP3);
+                TargetExtendInfo info = default(TargetExtendInfo);
+                info.ModelName = pair.Model;
+                TargetExtendInfo.SetTargetExtendInfo(dev, info);
+                _db.AddDevice(dev);
+                _db.AddNewPlaylist(dev.TargetID, "P", PlaylistContentsKind.Song);
+            }
+
+            var deleted = new List<TargetModel>();
+            DatabaseUpdater.DeleteUnavailableTarget(_db, ModelBrowseForm.GetSOLBETORModels(ModelBrowseForm.DeviceType.USB), deleted);
+
+            Assert.Equal(new uint[] { 0x1234ABCD }, _db.ReadDevices().Keys.ToArray());
+            TargetModel gone = Assert.Single(deleted);
+            Assert.Equal(0x5678EF01u, gone.ID);
+            Assert.Equal("P", Assert.Single(gone.Playlists).Name);
         }
 
         [Fact]
