@@ -3345,6 +3345,14 @@ namespace Zalnodor.Controls
             }
             set
             {
+                // A data-bound grid cannot take a row count: its rows are read again from the
+                // data source instead, so the grid shows the source's current rows.
+                CurrencyManager manager = (this.DataSource != null && this.BindingContext != null) ? this.BindingContext[this.DataSource] as CurrencyManager : null;
+                if (manager != null)
+                {
+                    manager.Refresh();
+                    return;
+                }
                 try
                 {
                     // Failures from the base setter are logged and swallowed, so they do not reach

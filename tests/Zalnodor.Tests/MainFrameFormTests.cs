@@ -16,6 +16,15 @@ namespace Zalnodor.Tests
             return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
         }
 
+        static object Call(object o, string name, params object[] args)
+        {
+            foreach (MethodInfo m in o.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic))
+            {
+                if (m.Name == name && m.GetParameters().Length == args.Length && (args.Length == 0 || m.GetParameters()[0].ParameterType == args[0].GetType())) { return m.Invoke(o, args); }
+            }
+            throw new MissingMethodException(name);
+        }
+
         /// <summary>
         /// Builds the window as Program does, on a new user's home, answers the first-run question and any
         /// message box No, runs the job and closes the window.
@@ -63,6 +72,28 @@ namespace Zalnodor.Tests
             Assert.True(File.Exists(Field<string>(form, "_localAppDataPath")));
             form.Close();
             Assert.True(Directory.GetFiles(Path.Combine(home, "config"), "UserSetting.xml", SearchOption.AllDirectories).Length == 1);
+        });
+
+        [Fact]
+        public Task ImportedSongIsListedAndPlays() => WithWindow((form, home) =>
+        {
+            string wav = Path.Combine(home, "song.wav");
+            int data = 8000 * 2 * 3;
+            using (var w = new BinaryWriter(File.Create(wav)))
+            {
+                w.Write("RIFF".ToCharArray()); w.Write(36 + data); w.Write("WAVEfmt ".ToCharArray());
+                w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
+                w.Write("data".ToCharArray()); w.Write(data); w.Write(new byte[data]);
+            }
+            Assert.Equal(1, (int)Call(form, "FileImportExecute", wav, false));
+            var grid = Field<Zalnodor.AppControls.AppFileListBrowsePanel>(form, "filelist").DataGridView;
+            Assert.True(Ui.PumpUntil(() => grid.Rows.Count == 1));
+
+            Call(form, "PlaybackStartByIndex", 0);
+            var player = Field<Zalnodor.Music.Player.MusicPlayer>(form, "_musicPlayer");
+            Assert.Equal(Zalnodor.Music.Player.PlayState.Playing, player.PlayState);
+            Call(form, "PlaybackProcedure");
+            Assert.Equal(Zalnodor.Music.Player.PlayState.Paused, player.PlayState);
         });
     }
 }
