@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.IO;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
 using LassoLocal;
 using Xunit;
 using Zalnodor.Lasso;
+using Zalnodor.Music.Database;
 using Zalnodor.Music.Database.DAP.WWN;
 
 namespace Zalnodor.Tests
@@ -34,7 +34,7 @@ namespace Zalnodor.Tests
             Directory.CreateDirectory(Path.Combine(dir, "zalnodor.dap"));
             request = Path.Combine(dir, "zalnodor.dap", "dbupdaterequest.xml");
             File.WriteAllText(request, "<dbUpdateRequest serialNumber='SN1'><toc>150 9000 20000</toc><toc>150 5000</toc>"
-                + "<toc>150 777</toc><outputFilter><toc>150 5000</toc></outputFilter><master file='old.dap3'/></dbUpdateRequest>");
+                + "<toc>150 777</toc><outputFilter><toc>150 9000 20000</toc><toc>150 5000</toc></outputFilter><master file='old.dap3'/></dbUpdateRequest>");
             var old = new Dap3TocMaster { Toc = "150 3000", AlbumID = "A0", MediaNum = 1, Title = "Old", ArtistName = "Was" };
             Dap3TocMaster.Write(Path.Combine(dir, "zalnodor.dap", "old.dap3"), "SN1", new[] { old });
         }
@@ -86,7 +86,7 @@ namespace Zalnodor.Tests
                             foreach (string toc in req.RequestToc)
                             {
                                 var album = tocApp.foundTocs[toc].SelectSingleNode("/dmrResponse/album");
-                                if (album != null)
+                                if (album != null && req.OutputFilter.Contains(toc))
                                 {
                                     form.tblTocs.Rows.Add(true, toc, album["albumID"].InnerText, "1", null,
                                         album["artistName"].InnerText, album["title"].InnerText, 1, 1, "...");
@@ -103,14 +103,25 @@ namespace Zalnodor.Tests
                         }
                     });
 
-                    // アルバムの問い合わせは A1 にだけ答えが来た
-                    var info = new DataTable();
-                    foreach (string c in new[] { "ATT_ID", "ATT_SUB_ID", "KEY", "INT_VALUE1", "STR_VALUE1" })
-                        info.Columns.Add(c, c.StartsWith("INT") || c.StartsWith("ATT") ? typeof(int) : typeof(string));
-                    var task = new AlbumLookupTask(new ManualResetEvent(true), server.Url, "", CultureInfo.InvariantCulture, "A1");
-                    task.Exec(0, null);
-                    info.Rows.Add(1004, 1, "A1", 2, task.GetResult().OuterXml);
-
+                    // アルバムの問い合わせ (MainFrameForm の AlbumLookupRunner と同じ) は、A2 に答えの無いサーバーへ
+                    string catalogue2 = Path.Combine(dir, "catalogue2.xml");
+                    File.WriteAllText(catalogue2, Catalogue.Substring(0, Catalogue.IndexOf("  <album><albumID>A2")) + "</catalogue>");
+                    DatabaseUpdater.CreateDatabase(Path.Combine(dir, "z.db"));
+                    var db = DatabaseObjectBuilder.CreateMasterDBObject2();
+                    db.OpenDatabase(Path.Combine(dir, "z.db"));
+                    using (var server2 = new LassoLocalServer(catalogue2, 0))
+                    {
+                        await Ui.Run(() =>
+                        {
+                            bool done = false;
+                            var lasso = new AlbumTrackLookupManager();
+                            lasso.SetupForAlbumLookup(server2.Url, "", db.GetInfoTable(), db.SetInfoTableValue);
+                            lasso.NotifyCompletedEvent += r => done = true;
+                            lasso.StartAlbumsLookup(CultureInfo.InvariantCulture, new List<string> { "A1", "A2" }, new Dictionary<string, int> { { "A1", 2 }, { "A2", 1 } });
+                            Assert.True(Ui.PumpUntil(() => done, 30000));
+                        });
+                    }
+                    var info = db.GetInfoTable();
                     string response = Path.Combine(dir, "zalnodor.dap", "dbupdateresponse.dap3");
                     var fails = WWNDataBuilder.Write(response, chosen, info, req.SerialNumber, s => true, req.ReadDap3Masters());
 
@@ -125,6 +136,7 @@ namespace Zalnodor.Tests
                     File.Delete(response);
                     Assert.Throws<OperationCanceledException>(() => WWNDataBuilder.Write(response, chosen, info, "SN1", s => false, req.ReadDap3Masters()));
                     Assert.False(File.Exists(response));
+                    db.CloseDatabase();
                     server.Dispose();
                     await Ui.Run(() =>
                     {
