@@ -41,7 +41,7 @@ namespace Zalnodor
         /// </summary>
         public DialogResult Run(TocRequest tocs)
         {
-            // サーバーは設定 (環境変数 ZALNODOR_LASSO_SERVER) で変えられる。サービスキーは MainFrameForm の LassoConst が持つ
+            // サーバーは LassoConst と同じ設定 (環境変数 ZALNODOR_LASSO_SERVER) を、問い合わせのたびに読む
             string server = Environment.GetEnvironmentVariable("ZALNODOR_LASSO_SERVER") ?? "http://dmr.allmusic.com";
             foundTocs.Clear();
             OccuredException = null;
@@ -88,7 +88,7 @@ namespace Zalnodor
                                 {
                                     return;
                                 }
-                                XmlDocument doc = LassoRequest.Send(evRunning, server, string.Empty, _culture, "toc", "toc", toc);
+                                XmlDocument doc = LassoRequest.Send(evRunning, server, MainFrameForm.LassoConst.SAK, _culture, "toc", "toc", toc);
                                 ui.Post(delegate
                                 {
                                     if (!closed)
