@@ -75,10 +75,10 @@ namespace Zalnodor.Tests
                 try
                 {
                     var req = new TocRequest(request);
-                    var tocApp = new TocGetterProgressGui(CultureInfo.InvariantCulture);
                     var chosen = new Dictionary<string, WWNDataBuilder.CDTocEntry>();
                     await Ui.Run(() =>
                     {
+                        var tocApp = new TocGetterProgressGui(CultureInfo.InvariantCulture);
                         Assert.Equal(DialogResult.OK, tocApp.Run(req));
                         Assert.Null(tocApp.foundTocs["150 777"].SelectSingleNode("/dmrResponse/album"));
                         using (var form = new FlashUpdate_AlbumSelectForm())
@@ -140,6 +140,7 @@ namespace Zalnodor.Tests
                     server.Dispose();
                     await Ui.Run(() =>
                     {
+                        var tocApp = new TocGetterProgressGui(CultureInfo.InvariantCulture);
                         Assert.Equal(DialogResult.Abort, tocApp.Run(req));
                         Assert.IsType<AMG.Lasso.CommunicationException>(tocApp.OccuredException);
                     });

@@ -15,6 +15,16 @@ namespace Zalnodor.Tests
         static readonly BlockingCollection<Action> Queue = new BlockingCollection<Action>();
         static readonly Thread Thread = Start();
 
+        /// <summary>
+        /// Mono also sends Windows Forms' posted work to the thread that made the first control, so that
+        /// thread is this one: a control is made here as soon as the test assembly loads.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void MakeTheFirstControlHere()
+        {
+            Run(() => { using (var control = new Control()) { control.CreateControl(); } }).Wait();
+        }
+
         static Thread Start()
         {
             var t = new Thread(() => { foreach (Action a in Queue.GetConsumingEnumerable()) a(); });
@@ -43,5 +53,14 @@ namespace Zalnodor.Tests
             }
             return true;
         }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>The compiler's module initializer marker, which .NET Framework 4.8 does not ship.</summary>
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    sealed class ModuleInitializerAttribute : Attribute
+    {
     }
 }
