@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Concurrent;
 using System.Data;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
@@ -91,11 +93,36 @@ namespace Zalnodor.Tests
                 var worker = (STABackgroundWorker)typeof(MusicFileImportForm).GetField("_staBackgroundWorker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
                 bool done = false;
                 worker.RunWorkerCompleted += delegate { done = true; };
-                worker.RunWorkerAsync(form.FilePaths);
-                Assert.True(Ui.PumpUntil(() => done, 10000));
+                // Mono's WindowsFormsSynchronizationContext posts to the thread that first made one, which need not
+                // be this one: the worker's events come to this loop through a context of its own
+                var old = SynchronizationContext.Current;
+                var context = new QueueContext();
+                SynchronizationContext.SetSynchronizationContext(context);
+                try
+                {
+                    worker.RunWorkerAsync(form.FilePaths);
+                    Assert.True(Ui.PumpUntil(() => { context.Run(); return done; }, 10000));
+                }
+                finally
+                {
+                    SynchronizationContext.SetSynchronizationContext(old);
+                }
                 form.Close();
                 asked = questions;
                 return form.ImportedFileNumber;
+            }
+        }
+
+        private class QueueContext : SynchronizationContext
+        {
+            private readonly ConcurrentQueue<Action> _queue = new ConcurrentQueue<Action>();
+
+            public override void Post(SendOrPostCallback d, object state) { _queue.Enqueue(() => d(state)); }
+
+            public void Run()
+            {
+                Action a;
+                while (_queue.TryDequeue(out a)) a();
             }
         }
 
