@@ -457,7 +457,7 @@ namespace Zalnodor
             if (-1 < rowIndex)
             {
                 PlaybackSongReady result = this.UpdatePlayerPanelInfo(rowIndex, PlaybackSearchDirection.None);
-                if (result == PlaybackSongReady.Success)
+                if (result == PlaybackSongReady.Ok)
                 {
                     // Playback is reset before loading the new file; nothing plays if the file
                     // info cannot be set.
@@ -661,15 +661,6 @@ namespace Zalnodor
         }
 
         #endregion
-
-        private struct LassoConst
-        {
-            /// <summary>
-            /// Placeholder key passed to SetupForFingerPrint in lassoInit as the service access
-            /// key; lookups depend on a real value being supplied here.
-            /// </summary>
-            public const string SAK = "YOUR_LASSO_SAK";
-        }
 
         internal void lassoInit()
         {
