@@ -160,7 +160,7 @@ namespace Zalnodor.Tests
                         Field<CheckBox>(f, "checkBoxWMA").Checked = false;
                         Field<CheckBox>(f, "checkBoxBackgroundAnalysis").Checked = false;
                         Field<CheckedListBox>(f, "listDisplayItems").SetItemChecked(0, false);
-                        Field<CheckedListBox>(f, "listLookupReplace").SetItemChecked(1, true);
+                        Field<CheckedListBox>(f, "listLookupReplace").SetItemChecked(1, false);
                         Field<ComboBox>(f, "comboBoxSameName").SelectedIndex = 2;
                         Field<ListBox>(f, "listBoxWatchFolders").Items.Add("/music");
                         f.GetType().GetMethod("buttonUpdateLibrary_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { f, EventArgs.Empty });
@@ -173,7 +173,7 @@ namespace Zalnodor.Tests
                     Assert.Equal(FileMask.All & ~FileMask.WMA, loaded.LoadFileSettingFileMask());
                     Assert.Equal(0, loaded.LoadBackgroundAnalysisSetting());
                     Assert.False(loaded.Items[0].visible);
-                    Assert.Equal(2u, loaded.LoadLookupSongSettingInfo().MaskFlag);
+                    Assert.Equal(0xFDu, loaded.LoadLookupSongSettingInfo().MaskFlag);
                     Assert.Equal(2, loaded.SameNameSetting);
                 }
                 finally
