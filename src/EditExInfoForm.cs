@@ -202,7 +202,31 @@ namespace Zalnodor {
   
         static void
         StandardUpdateHandler(IMasterDatabase2 db, IList<String> targetSongs, string amgArtistID, string amgAlbumID) {
-            return;
+            // The song's lookup attribute 1004/1 keeps the artist ID in STR_VALUE2 and the album ID in
+            // STR_VALUE4; its other values are kept.
+            Dictionary<string, DataRow> atts = new Dictionary<string, DataRow>();
+            foreach (DataRow row in db.GetSongAttTable().Rows) {
+                if ((int)row["ATT_ID"] == 1004 && (int)row["ATT_SUB_ID"] == 1) {
+                    atts[(string)row["SONG_ID"]] = row;
+                }
+            }
+            using (IDbTransaction transaction = db.BeginTrans()) {
+                foreach (string song in targetSongs) {
+                    int[] ints = new int[5];
+                    string[] strs = new string[] { "", "", "", "", "" };
+                    DataRow row;
+                    if (atts.TryGetValue(song, out row)) {
+                        for (int i = 0; i < 5; i++) {
+                            ints[i] = row["INT_VALUE" + (i + 1)] is int ? (int)row["INT_VALUE" + (i + 1)] : 0;
+                            strs[i] = row["STR_VALUE" + (i + 1)] as string ?? "";
+                        }
+                    }
+                    strs[1] = amgArtistID;
+                    strs[3] = amgAlbumID;
+                    db.SetSongAtt(song, 1004, 1, ints, strs);
+                }
+                transaction.Commit();
+            }
         }
 
         void

@@ -42,6 +42,7 @@ namespace Zalnodor
         private Button buttonAlbumArt;
         private Button buttonClearAlbumArt;
         private Button buttonLookupInfo;
+        private Button buttonExInfo;
         private Button buttonWebSearch;
         private ContextMenuStrip contextMenuWebSearch;
         public ToolStripMenuItem contextMenuWebSearch_Artist;
@@ -99,6 +100,7 @@ namespace Zalnodor
         public void SetupVideoBrowseMode()
         {
             buttonLookupInfo.Visible = false;
+            buttonExInfo.Visible = false;
         }
 
         protected override void OnLoad(EventArgs e)
@@ -182,6 +184,20 @@ namespace Zalnodor
                 if (!string.IsNullOrEmpty(value) && _textBoxes[i].Enabled)
                 {
                     _textBoxes[i].Text = value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// 楽曲検索のアーティスト・アルバムを曲に割り当てます (すぐに書くので、キャンセルで閉じても変わっています)。
+        /// </summary>
+        private void buttonExInfo_Click(object sender, EventArgs e)
+        {
+            using (EditExInfoForm form = new EditExInfoForm())
+            {
+                if (form.ShowDialog(_dbMaster, _songIds) == DialogResult.OK)
+                {
+                    IsLassoInfoEdited = true;
                 }
             }
         }
@@ -289,6 +305,11 @@ namespace Zalnodor
             this.buttonLookupInfo.Text = "Looked-up info";
             this.buttonLookupInfo.Visible = !_multi;
             this.buttonLookupInfo.Click += new EventHandler(this.buttonLookupInfo_Click);
+            this.buttonExInfo = new Button();
+            this.buttonExInfo.AutoSize = true;
+            this.buttonExInfo.Location = new Point(16, y + 36);
+            this.buttonExInfo.Text = "Artist/album info...";
+            this.buttonExInfo.Click += new EventHandler(this.buttonExInfo_Click);
             this.contextMenuWebSearch_Artist = new ToolStripMenuItem(Properties.Resources.String_WebSearchArtist);
             this.contextMenuWebSearch_Album = new ToolStripMenuItem(Properties.Resources.String_WebSearchAlbum);
             this.contextMenuWebSearch = new ContextMenuStrip();
@@ -316,7 +337,7 @@ namespace Zalnodor
             this.ClientSize = new Size(368, y + 72);
             this.Controls.AddRange(new Control[] {
                 this.checkBoxRating, this.numericRating, this.checkBoxAlbumArt, this.pictureBoxAlbumArt, this.buttonAlbumArt,
-                this.buttonClearAlbumArt, this.buttonLookupInfo, this.buttonWebSearch, this.buttonOk, this.buttonCancel });
+                this.buttonClearAlbumArt, this.buttonLookupInfo, this.buttonExInfo, this.buttonWebSearch, this.buttonOk, this.buttonCancel });
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
