@@ -157,7 +157,7 @@ namespace Zalnodor.Tests
             Assert.Equal(2, _db.ReadPlaylistSong(0, "List").Count);
         });
 
-        [Fact(Skip = "needs the library to store each file's time (FILE_CREATE_DATE) and GetFileDateTimeDictionary to key it by the real path")]
+        [Fact]
         public Task UnchangedFilesAreSkippedAndAChangedFileIsAskedAbout() => Ui.Run(() =>
         {
             int asked;

@@ -414,6 +414,13 @@ namespace Zalnodor.Music.Database
                     set("SAMPLE_RATE", values.SAMPLE_RATE);
                     set("SAMPLE_BIT", values.SAMPLE_BIT);
                     set("SAMPLE_CH", values.SAMPLE_CH);
+                    // 取り込んだファイルの更新日時 (UTC)。次の取り込みで変わっていないファイルを見分けるのに使う
+                    if (values.FILE_DIR != null)
+                    {
+                        string realPath = ManagedPathContext.Create().GetRealPath2(new ManagedFilePath(values.FILE_DIR.ToString() + values.FILE_NAME));
+                        if (System.IO.File.Exists(realPath))
+                            set("FILE_CREATE_DATE", System.IO.File.GetLastWriteTimeUtc(realPath).ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", System.Globalization.CultureInfo.InvariantCulture));
+                    }
                 }
                 string now = nowString();
                 if ((mask & UpdateSongsMask.InputDate) != 0) set("CREATED", now);
@@ -465,13 +472,15 @@ namespace Zalnodor.Music.Database
             lock (_lockObject)
             {
                 Dictionary<string, DateTime> dict = new Dictionary<string, DateTime>();
+                ManagedPathContext context = ManagedPathContext.Create();
                 foreach (DataRow row in _T_SONG_MASTER.Table.Rows)
                 {
                     if (songIDs != null && !songIDs.Contains((string)row["SONG_ID"]))
                         continue;
                     DateTime time;
                     DateTime.TryParse((string)row["FILE_CREATE_DATE"], null, System.Globalization.DateTimeStyles.AdjustToUniversal, out time);
-                    dict[Path.Combine((string)row["IMPORT_FOLDER"], (string)row["FILE_NAME"])] = time;
+                    // 取り込みは実際のパスで引く
+                    dict[context.GetRealPath2(new ManagedFilePath((string)row["IMPORT_FOLDER"] + (string)row["FILE_NAME"]))] = time;
                 }
                 return dict;
             }
