@@ -89,6 +89,11 @@ namespace Zalnodor.Tests
 
                 var rows = _db.GetTable("T_SONG_MASTER").Rows.Cast<System.Data.DataRow>();
                 Assert.Equal(new[] { latest, mid }, SmartPlaylistFunction.SelectSongs(read, rows).Select(r => (string)r["SONG_ID"]));
+                // ライブラリのスマートプレイリストとして (属性 2002/1) 開くと同じ曲が並ぶ
+                _db.AddNewPlaylist(0, "Recent", PlaylistContentsKind.Song);
+                _db.SetPlaylistAtt(0, _db.GetPlaylistID(0, "Recent"), 2002, 1, new[] { 1 }, new[] { SmartPlaylistFunction.ToString(read) });
+                using (var view = _db.CreateCustomFilteredView(0, "Recent", null, null))
+                    Assert.Equal(new[] { latest, mid }, view.Cast<System.Data.DataRowView>().Select(r => (string)r["SONG_ID"]));
 
                 // いずれかに一致 + 制限なし
                 read.AndMatch = false;

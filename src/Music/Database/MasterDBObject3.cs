@@ -526,8 +526,31 @@ namespace Zalnodor.Music.Database
                     }
                     else
                     {
+                        string playlistID = GetPlaylistID(targetID, playlistName) ?? string.Empty;
                         entries = query("SELECT SONG_ID, LISTSONG_ID FROM T_PLAYLISTSONG WHERE TARGET_ID=@p0 AND PLAYLIST_ID=@p1 ORDER BY SONG_ORDER",
-                            targetID, GetPlaylistID(targetID, playlistName) ?? string.Empty);
+                            targetID, playlistID);
+                        // スマートプレイリスト (属性 2002/1 のルール) は、自動更新するもの、まだ曲のないものをライブラリから選び直す
+                        PlaylistAttTableInfo rule = GetPlaylistTableInfo(targetID, playlistID, 2002, 1);
+                        if (rule != null && !string.IsNullOrEmpty(rule.STR_VALUE1))
+                        {
+                            SmartPlaylistProperty prop = SmartPlaylistFunction.FromString(rule.STR_VALUE1);
+                            if (prop.AutoUpdate || entries.Rows.Count == 0)
+                            {
+                                List<DataRow> songs = new List<DataRow>();
+                                foreach (DataRow row in master.Rows)
+                                {
+                                    if (!isVideo(row))
+                                        songs.Add(row);
+                                }
+                                int listSongID = 0;
+                                foreach (DataRow row in SmartPlaylistFunction.SelectSongs(prop, songs))
+                                    addViewRow(table, row, ++listSongID);
+                                table.EndLoadData();
+                                DataView selected = new DataView(table);
+                                selected.RowFilter = makeFilter(artistNames, albumNames, SearchColumn.None, null);
+                                return selected;
+                            }
+                        }
                     }
                     // ターゲットの全曲・全動画では、複数のプレイリストにある曲も 1 行
                     Dictionary<string, object> added = new Dictionary<string, object>();
