@@ -160,6 +160,26 @@ namespace Zalnodor.Tests
         }
 
         [Fact]
+        public void SmartPlaylistsWithAnUnknownAlgorithmAreDeletedAndReported()
+        {
+            ITargetDevice dev = StandardTargetDevice.CreateUSBDevice("Stick", new ManagedFilePath("1234ABCD\\"), 100, null, FileMask.MP3);
+            _db.AddDevice(dev);
+            foreach (var pair in new[] { new { Name = "Known", Value = "Calm,Upbeat" }, new { Name = "Unknown", Value = "Calm,Gone" } })
+            {
+                _db.AddNewPlaylist(dev.TargetID, pair.Name, PlaylistContentsKind.Song);
+                var prop = new SmartPlaylistProperty();
+                prop.Rules.Add(new SmartPlaylistRuleRecord { Target = SmartPlaylistTarget.AnalyzedResult, Value = pair.Value });
+                _db.SetPlaylistAtt(dev.TargetID, _db.GetPlaylistID(dev.TargetID, pair.Name), 2002, 1, new[] { 0 }, new[] { SmartPlaylistFunction.ToString(prop) });
+            }
+
+            var deleted = new List<TargetModel>();
+            DatabaseUpdater.DeleteUnavailableDynamicPlaylist(_db, deleted);
+
+            Assert.Equal(new[] { "Known" }, _db.GetAllPlaylistNames(dev.TargetID, PlaylistContentsKind.All).Values.ToArray());
+            Assert.Equal("Unknown", Assert.Single(Assert.Single(deleted).Playlists).Name);
+        }
+
+        [Fact]
         public void DeviceIsStoredWithExtendedInfoAndDeleted()
         {
             ITargetDevice dev;
