@@ -705,7 +705,7 @@ namespace Zalnodor
             bool getResult = dictionary.TryGetValue(targetId, out device);
             if (getResult)
             {
-                ulong totalDeviceSize = device.TargetSize * 1024 * 1024;
+                ulong totalDeviceSize = (ulong)device.TargetSize * 1024 * 1024;
                 if (totalDeviceSize < totalTrackSize)
                 {
                     string message = Properties.Resources.String_WriteError_NoFreeAreaForWritting;
