@@ -597,7 +597,7 @@ namespace Zalnodor
 				case WindowMessage.WM_DEVICECHANGE:
 					DeviceChangeWindowMessageHandler(m.WParam, m.LParam);
 					break;
-				case 1025:
+				case (int)Win32API.WM.WM_KMM_UPDATELIBRARY:
 					UpUpdateLibraryUserMessaheHandler(m.WParam.ToInt32());
 					break;
 			}

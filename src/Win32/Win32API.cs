@@ -51,8 +51,8 @@ namespace Zalnodor.Win32
         /// </summary>
         public enum WM
         {
-            // WM_USER + 1
-            WM_KMM_UPDATELIBRARY = 0x0401
+            // WM_APP + 1: Mono's Windows Forms sends its own mouse-enter message as WM_USER + 1
+            WM_KMM_UPDATELIBRARY = 0x8001
         }
 
         public enum WMessages
