@@ -50,6 +50,23 @@ namespace Zalnodor.Controls
             Invalidate();
         }
 
+        /// <summary>
+        /// The width of the visible columns. Mono's Columns.GetColumnsWidth always answers 0, which
+        /// leaves the selection gradient with no width.
+        /// </summary>
+        internal static int GetVisibleColumnsWidth(DataGridView grid)
+        {
+            int width = 0;
+            foreach (DataGridViewColumn column in grid.Columns)
+            {
+                if (column.Visible)
+                {
+                    width += column.Width;
+                }
+            }
+            return width;
+        }
+
         protected override void OnRowPrePaint(DataGridViewRowPrePaintEventArgs e)
         {
             e.PaintParts &= ~DataGridViewPaintParts.Focus;
@@ -57,7 +74,7 @@ namespace Zalnodor.Controls
             {
                 e.PaintParts &= ~(DataGridViewPaintParts.Background | DataGridViewPaintParts.SelectionBackground);
                 Rectangle rect = new Rectangle(e.RowBounds.Left + 1, e.RowBounds.Top,
-                    Columns.GetColumnsWidth(DataGridViewElementStates.Visible) - HorizontalScrollingOffset, e.RowBounds.Height);
+                    GetVisibleColumnsWidth(this) - HorizontalScrollingOffset, e.RowBounds.Height);
                 if (rect.Width > 0 && rect.Height > 0)
                 {
                     if (Focused)

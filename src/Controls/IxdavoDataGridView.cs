@@ -3641,7 +3641,7 @@ namespace Zalnodor.Controls
                 // Empty space to the right of the last column is not filled.
                 Rectangle newRect = new Rectangle(rect.Left + 1,
                                                    e.RowBounds.Top,
-                                                   this.Columns.GetColumnsWidth(DataGridViewElementStates.Visible) - this.HorizontalScrollingOffset,
+                                                   IxdavoBasicDataGridView.GetVisibleColumnsWidth(this) - this.HorizontalScrollingOffset,
                                                    e.RowBounds.Height);
 
                 if ((e.State & DataGridViewElementStates.Selected) == DataGridViewElementStates.Selected)

@@ -1,10 +1,19 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
+using Zalnodor.AppControls;
+using Zalnodor.DataManager;
 using Zalnodor.Controls;
+using Zalnodor.Music.Database;
+using Zalnodor.Music.File;
+using Zalnodor.Music.Types;
+using Timer = System.Windows.Forms.Timer;
 
 namespace Zalnodor.Tests
 {
@@ -20,55 +29,141 @@ namespace Zalnodor.Tests
         {
             foreach (MethodInfo m in o.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic))
             {
-                if (m.Name == name && m.GetParameters().Length == args.Length && (args.Length == 0 || m.GetParameters()[0].ParameterType == args[0].GetType())) { return m.Invoke(o, args); }
+                if (m.Name == name && m.GetParameters().Length == args.Length && (args.Length == 0 || m.GetParameters()[0].ParameterType.IsInstanceOfType(args[0]))) { return m.Invoke(o, args); }
             }
             throw new MissingMethodException(name);
         }
 
+        /// <summary>Runs a menu or button handler of the window as its control would.</summary>
+        static void Click(MainFrameForm form, string handler)
+        {
+            Call(form, handler, form, EventArgs.Empty);
+        }
+
+        static DataGridView Grid(MainFrameForm form) => Field<AppFileListBrowsePanel>(form, "filelist").DataGridView;
+
+        static IxdavoLibraryTargetTreeView Tree(MainFrameForm form) => Field<IxdavoLibraryTargetTreeView>(form, "libraryTargetTreeView");
+
+        static TreeNode Node(TreeNodeCollection nodes, string path)
+        {
+            foreach (TreeNode n in nodes)
+            {
+                if (n.FullPath == path) { return n; }
+                TreeNode found = Node(n.Nodes, path);
+                if (found != null) { return found; }
+            }
+            return null;
+        }
+
+        static void Select(MainFrameForm form, string path)
+        {
+            Tree(form).SelectedNode = Node(Tree(form).Nodes, path);
+            Application.DoEvents();
+        }
+
+        /// <summary>Three seconds of silent 16-bit mono WAV.</summary>
+        static string Wav(string home, string name)
+        {
+            string wav = Path.Combine(home, name + ".wav");
+            int data = 8000 * 2 * 3;
+            using (var w = new BinaryWriter(File.Create(wav)))
+            {
+                w.Write("RIFF".ToCharArray()); w.Write(36 + data); w.Write("WAVEfmt ".ToCharArray());
+                w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
+                w.Write("data".ToCharArray()); w.Write(data); w.Write(new byte[data]);
+            }
+            return wav;
+        }
+
+        static void Import(MainFrameForm form, string home, params string[] names)
+        {
+            foreach (string name in names)
+            {
+                Assert.Equal(1, (int)Call(form, "FileImportExecute", Wav(home, name), false));
+            }
+            Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == names.Length));
+        }
+
         /// <summary>
-        /// Builds the window as Program does, on a new user's home, answers the first-run question and any
-        /// message box No, runs the job and closes the window.
+        /// The library of a previous run that registered the drive E: as the target "Stick".
         /// </summary>
-        static Task WithWindow(Action<MainFrameForm, string> job) => Ui.Run(() =>
+        static void RegisteredStick(string home)
+        {
+            Directory.CreateDirectory(Path.Combine(home, "drives", "E:", "zalnodor.dap"));
+            string dbPath = (Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\DALVITRO_ZALNODOR_Corporation\\KMEVX2\\zalnodor.db").Replace('\\', '/');
+            Directory.CreateDirectory(Path.GetDirectoryName(dbPath));
+            DatabaseUpdater.CreateDatabase(dbPath);
+            IMasterDatabase2 db = DatabaseObjectBuilder.CreateMasterDBObject2();
+            db.OpenDatabase(dbPath);
+            using (Bitmap icon = new Bitmap(16, 16))
+            {
+                ITargetDevice dev = StandardTargetDevice.CreateUSBDevice("Stick", ManagedPathContext.Create().GetManagedPathForRemovableTarget("E:"), 64, PictureContents.FromImage(icon), FileMask.All);
+                TargetExtendInfo ext = default(TargetExtendInfo);
+                ext.ModelType = "11JJN";
+                ext.ModelName = "Model 11JJN";
+                TargetExtendInfo.SetTargetExtendInfo(dev, ext);
+                db.AddDevice(dev);
+            }
+            db.CloseDatabase();
+        }
+
+        /// <summary>
+        /// Builds the window as Program does, on a new user's home, runs the job and closes the window.
+        /// Each dialog the window opens goes to <paramref name="answer"/>; by default it is answered No.
+        /// An exception that reaches the message loop fails the test.
+        /// </summary>
+        static Task WithWindow(Action<MainFrameForm, string> job, Action<string> prepare = null, Action<Form> answer = null) => Ui.Run(() =>
         {
             string home = Path.Combine(Path.GetTempPath(), "zal-home-" + Guid.NewGuid().ToString("N"));
-            string oldData = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-            string oldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(home, "data"));
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(home, "config"));
-            var answer = new Timer { Interval = 100 };
-            answer.Tick += (s, e) =>
+            var variables = new Dictionary<string, string> { { "XDG_DATA_HOME", "data" }, { "XDG_CONFIG_HOME", "config" }, { "ZALNODOR_DRIVES", "drives" } };
+            var old = new Dictionary<string, string>();
+            foreach (var v in variables)
+            {
+                old[v.Key] = Environment.GetEnvironmentVariable(v.Key);
+                Environment.SetEnvironmentVariable(v.Key, Path.Combine(home, v.Value));
+            }
+            var errors = new List<Exception>();
+            ThreadExceptionEventHandler onError = (s, e) => errors.Add(e.Exception);
+            Application.ThreadException += onError;
+            var answered = new HashSet<Form>();
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
             {
                 foreach (Form f in new System.Collections.ArrayList(Application.OpenForms))
                 {
-                    if (f is ConfirmStartupFileImportForm || f.GetType().Name == "MessageBoxForm") { f.DialogResult = DialogResult.No; }
+                    if (f is MainFrameForm || f is SplashScreenForm || !f.Modal || !answered.Add(f)) { continue; }
+                    if (answer != null && !(f is ConfirmStartupFileImportForm)) { answer(f); } else { f.DialogResult = DialogResult.No; }
                 }
             };
-            answer.Start();
+            timer.Start();
             try
             {
+                prepare?.Invoke(home);
                 var form = new MainFrameForm();
                 form.Show();
-                var tree = Field<IxdavoLibraryTargetTreeView>(form, "libraryTargetTreeView");
-                Assert.True(Ui.PumpUntil(() => tree.Nodes.Count > 0, 10000));
+                Assert.True(Ui.PumpUntil(() => Tree(form).Nodes.Count > 0, 10000));
                 job(form, home);
                 form.Close();
                 Ui.PumpUntil(() => form.IsDisposed, 5000);
+                // The program ends with its window; here the next test's window follows in the same process
+                Application.Idle -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), form, "Application_Idle");
+                Assert.True(errors.Count == 0, string.Join("\n", errors));
             }
             finally
             {
-                answer.Stop();
-                Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldData);
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfig);
+                timer.Stop();
+                Application.ThreadException -= onError;
+                foreach (var v in old) { Environment.SetEnvironmentVariable(v.Key, v.Value); }
                 try { Directory.Delete(home, true); } catch (IOException) { }
             }
         });
 
+        static bool IsMessageBox(Form f) => f.GetType().Name == "MessageBoxForm";
+
         [Fact]
         public Task WindowOpensOnANewEmptyLibraryAndClosingSavesTheSettings() => WithWindow((form, home) =>
         {
-            var tree = Field<IxdavoLibraryTargetTreeView>(form, "libraryTargetTreeView");
-            Assert.Equal("Library", tree.Nodes[0].Text);
+            Assert.Equal("Library", Tree(form).Nodes[0].Text);
             Assert.True(File.Exists(Field<string>(form, "_localAppDataPath")));
             form.Close();
             Assert.True(Directory.GetFiles(Path.Combine(home, "config"), "UserSetting.xml", SearchOption.AllDirectories).Length == 1);
@@ -77,23 +172,82 @@ namespace Zalnodor.Tests
         [Fact]
         public Task ImportedSongIsListedAndPlays() => WithWindow((form, home) =>
         {
-            string wav = Path.Combine(home, "song.wav");
-            int data = 8000 * 2 * 3;
-            using (var w = new BinaryWriter(File.Create(wav)))
-            {
-                w.Write("RIFF".ToCharArray()); w.Write(36 + data); w.Write("WAVEfmt ".ToCharArray());
-                w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
-                w.Write("data".ToCharArray()); w.Write(data); w.Write(new byte[data]);
-            }
-            Assert.Equal(1, (int)Call(form, "FileImportExecute", wav, false));
-            var grid = Field<Zalnodor.AppControls.AppFileListBrowsePanel>(form, "filelist").DataGridView;
-            Assert.True(Ui.PumpUntil(() => grid.Rows.Count == 1));
+            Import(form, home, "song");
+            Grid(form).Rows[0].Selected = true;
+            Application.DoEvents();
 
             Call(form, "PlaybackStartByIndex", 0);
             var player = Field<Zalnodor.Music.Player.MusicPlayer>(form, "_musicPlayer");
             Assert.Equal(Zalnodor.Music.Player.PlayState.Playing, player.PlayState);
             Call(form, "PlaybackProcedure");
             Assert.Equal(Zalnodor.Music.Player.PlayState.Paused, player.PlayState);
+        });
+
+        [Fact]
+        public Task TreeSelectionFiltersTheSongList() => WithWindow((form, home) =>
+        {
+            Import(form, home, "song");
+            Select(form, "Library\\All videos");
+            Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 0));
+            Select(form, "Library\\All songs");
+            Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 1));
+        });
+
+        [Fact]
+        public Task SearchTextFiltersTheSongList() => WithWindow((form, home) =>
+        {
+            Import(form, home, "alpha", "beta");
+            Field<AppSearchPanel>(form, "searchPanel").SearchText.Text = "alp";
+            Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 1));
+            Field<AppSearchPanel>(form, "searchPanel").SearchText.Text = "";
+            Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 2));
+        });
+
+        [Fact]
+        public Task NewPlaylistOnTheTargetTakesPastedSongs() => WithWindow((form, home) =>
+        {
+            Import(form, home, "song");
+            Select(form, "Stick");
+            Click(form, "mainMenu_FileMenu_NewPlaylist_Click");
+            Assert.NotNull(Node(Tree(form).Nodes, "Stick\\" + Properties.Resources.String_NewPlaylistName));
+
+            Select(form, "Library\\All songs");
+            Grid(form).Focus();
+            Grid(form).Rows[0].Selected = true;
+            Click(form, "mainMenu_EditMenu_Copy_Click");
+            Select(form, "Stick\\" + Properties.Resources.String_NewPlaylistName);
+            Tree(form).Focus();
+            Click(form, "mainMenu_EditMenu_Paste_Click");
+            Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 1));
+        }, RegisteredStick);
+
+        [Fact]
+        public Task DeleteRemovesTheSelectedSongFromTheLibrary() => WithWindow((form, home) =>
+        {
+            Import(form, home, "alpha", "beta");
+            Grid(form).Focus();
+            Grid(form).ClearSelection();
+            Grid(form).Rows[0].Selected = true;
+            Click(form, "mainMenu_EditMenu_Delete_Click");
+            Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 1));
+            Assert.Equal(1, Field<IMasterDatabase2>(form, "_dbMaster").GetTable("T_SONG_MASTER").Rows.Count);
+            Assert.True(File.Exists(Path.Combine(home, "alpha.wav")) && File.Exists(Path.Combine(home, "beta.wav")));
+        }, answer: f => f.DialogResult = IsMessageBox(f) ? DialogResult.Yes : DialogResult.No);
+
+        [Fact]
+        public Task OptionsAreSavedOnOk() => WithWindow((form, home) =>
+        {
+            Click(form, "mainMenu_ToolMenu_OptionSetting_Click");
+            Assert.Equal(FileMask.None, Field<UserSettingAccesser>(form, "_userSettingAccesser").LoadFileSettingFileMask() & FileMask.WAV);
+            Assert.Contains("<EnableWAV>false</EnableWAV>", File.ReadAllText(Directory.GetFiles(Path.Combine(home, "config"), "UserSetting.xml", SearchOption.AllDirectories)[0]));
+        }, answer: f =>
+        {
+            if (f is OptionSettingForm)
+            {
+                Field<CheckBox>(f, "checkBoxWAV").Checked = false;
+                Field<Button>(f, "buttonOk").PerformClick();
+            }
+            else { f.DialogResult = DialogResult.No; }
         });
     }
 }
