@@ -204,7 +204,7 @@ namespace Zalnodor.Tests
         });
 
         [Fact]
-        public Task NewPlaylistOnTheTargetTakesPastedSongs() => WithWindow((form, home) =>
+        public Task NewPlaylistTakesPastedSongsAndSyncWritesThemToTheTarget() => WithWindow((form, home) =>
         {
             Import(form, home, "song");
             Select(form, "Stick");
@@ -219,7 +219,24 @@ namespace Zalnodor.Tests
             Tree(form).Focus();
             Click(form, "mainMenu_EditMenu_Paste_Click");
             Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 1));
+
+            Select(form, "Stick");
+            Click(form, "SyncButton_Click");
+            string drive = Path.Combine(home, "drives", "E:");
+            Assert.True(Ui.PumpUntil(() => File.Exists(Path.Combine(drive, "00", "song.wav")) && File.Exists(Path.Combine(drive, "zalnodor.dap", "music.dap")), 10000));
         }, RegisteredStick);
+
+        [Fact]
+        public Task TargetPanelRenamesTheTarget() => WithWindow((form, home) =>
+        {
+            Select(form, "Stick");
+            Field<SyncPanel>(form, "panelTargetInfo").textBoxTargetNameValue.Text = " Car ";
+            Click(form, "ButtonUpdateTargetInfo_Click");
+            Assert.NotNull(Node(Tree(form).Nodes, "Car"));
+            var db = Field<IMasterDatabase2>(form, "_dbMaster");
+            db.ReadDevices();
+            Assert.Contains(db.TargetDevices.Values, d => d.TargetName == "Car");
+        }, RegisteredStick, f => f.DialogResult = DialogResult.Yes);
 
         [Fact]
         public Task DeleteRemovesTheSelectedSongFromTheLibrary() => WithWindow((form, home) =>
