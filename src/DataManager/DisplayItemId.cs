@@ -27,6 +27,7 @@ namespace Zalnodor.DataManager
         CreatedDay,
         AlbumArt,
         LastSyncDate,
-        TrackLooupStatus
+        TrackLooupStatus,
+        SongName
     }
 }

@@ -81,6 +81,7 @@ namespace Zalnodor.DataManager
         private static List<DisplayItemInfo> CreateDefaultItems()
         {
             object[,] defaults = {
+                { DisplayItemId.SongName, "SONG_NAME", "Title", true },
                 { DisplayItemId.ArtistName, "ARTIST_NAME", "Artist", true },
                 { DisplayItemId.AlbumName, "ALBUM_NAME", "Album", true },
                 { DisplayItemId.Duration, "DURATION", "Time", true },

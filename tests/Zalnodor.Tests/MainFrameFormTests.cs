@@ -173,6 +173,8 @@ namespace Zalnodor.Tests
         public Task ImportedSongIsListedAndPlays() => WithWindow((form, home) =>
         {
             Import(form, home, "song");
+            Assert.True(Grid(form).Columns["SONG_NAME"].Visible);
+            Assert.Equal("song", Grid(form).Rows[0].Cells["SONG_NAME"].Value);
             Grid(form).Rows[0].Selected = true;
             Application.DoEvents();
 
@@ -201,6 +203,18 @@ namespace Zalnodor.Tests
             Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 1));
             Field<AppSearchPanel>(form, "searchPanel").SearchText.Text = "";
             Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 2));
+        });
+
+        [Fact]
+        public Task ColumnHeaderClickSortsTheListAndClickedAgainReversesIt() => WithWindow((form, home) =>
+        {
+            Import(form, home, "beta", "alpha");
+            var header = typeof(DataGridView).GetMethod("OnColumnHeaderMouseClick", BindingFlags.Instance | BindingFlags.NonPublic);
+            var click = new DataGridViewCellMouseEventArgs(Grid(form).Columns["SONG_NAME"].Index, -1, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+            header.Invoke(Grid(form), new object[] { click });
+            Assert.Equal("alpha", Grid(form).Rows[0].Cells["SONG_NAME"].Value);
+            header.Invoke(Grid(form), new object[] { click });
+            Assert.Equal("beta", Grid(form).Rows[0].Cells["SONG_NAME"].Value);
         });
 
         [Fact]
