@@ -186,6 +186,29 @@ namespace Zalnodor.Tests
         });
 
         [Fact]
+        public Task PlayMenuMovesBetweenSongsAndSetsTheVolume() => WithWindow((form, home) =>
+        {
+            Import(form, home, "alpha", "beta");
+            Grid(form).Focus();
+            Grid(form).Rows[0].Selected = true;
+            var player = Field<Zalnodor.Music.Player.MusicPlayer>(form, "_musicPlayer");
+            Func<string> playing = () => ((PlayerPanelInfo)form.GetType().GetProperty("PlayerPanelInfo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).FilePath ?? "";
+            Click(form, "mainMenu_PlayMenu_Play_Click");
+            Assert.Equal(Zalnodor.Music.Player.PlayState.Playing, player.PlayState);
+            Assert.EndsWith("alpha.wav", playing());
+            Click(form, "mainMenu_PlayMenu_Next_Click");
+            Assert.True(Ui.PumpUntil(() => playing().EndsWith("beta.wav")));
+            Click(form, "mainMenu_PlayMenu_Previou_Click");
+            Assert.True(Ui.PumpUntil(() => playing().EndsWith("alpha.wav")));
+
+            int volume = player.Volume;
+            Click(form, "mainMenu_PlayMenu_VolumeDown_Click");
+            Assert.Equal(volume - 5, player.Volume);
+            Click(form, "mainMenu_PlayMenu_VolumeMute_Click");
+            Assert.True(player.VolumeMute);
+        });
+
+        [Fact]
         public Task TreeSelectionFiltersTheSongList() => WithWindow((form, home) =>
         {
             Import(form, home, "song");
@@ -239,6 +262,54 @@ namespace Zalnodor.Tests
             string drive = Path.Combine(home, "drives", "E:");
             Assert.True(Ui.PumpUntil(() => File.Exists(Path.Combine(drive, "00", "song.wav")) && File.Exists(Path.Combine(drive, "zalnodor.dap", "music.dap")), 10000));
         }, RegisteredStick);
+
+        [Fact]
+        public Task RatingMenuRatesTheSelectedSong() => WithWindow((form, home) =>
+        {
+            Import(form, home, "song");
+            Grid(form).Focus();
+            Grid(form).Rows[0].Selected = true;
+            Field<ToolStripMenuItem>(form, "fileListContext_Favarite_3").PerformClick();
+            Assert.Equal(3L, Convert.ToInt64(Field<IMasterDatabase2>(form, "_dbMaster").GetTable("T_SONG_MASTER").Rows[0]["USER_RATING"]));
+        });
+
+        [Fact]
+        public Task PropertyDialogRetitlesTheSelectedSong() => WithWindow((form, home) =>
+        {
+            Import(form, home, "song");
+            Grid(form).Focus();
+            Grid(form).Rows[0].Selected = true;
+            Click(form, "mainMenu_EditMenu_Property_Click");
+            Assert.True(Ui.PumpUntil(() => "Renamed".Equals(Grid(form).Rows[0].Cells["SONG_NAME"].Value)));
+            Assert.Equal("Renamed", Field<IMasterDatabase2>(form, "_dbMaster").GetTable("T_SONG_MASTER").Rows[0]["SONG_NAME"]);
+        }, answer: f =>
+        {
+            if (f is PropertySettingForm)
+            {
+                Field<TextBox[]>(f, "_textBoxes")[0].Text = "Renamed";
+                Field<Button>(f, "buttonOk").PerformClick();
+            }
+            else { f.DialogResult = DialogResult.No; }
+        });
+
+        [Fact]
+        public Task TreeRenamesAndDeletesAPlaylist() => WithWindow((form, home) =>
+        {
+            Select(form, "Stick");
+            Click(form, "mainMenu_FileMenu_NewPlaylist_Click");
+            var node = Node(Tree(form).Nodes, "Stick\\" + Properties.Resources.String_NewPlaylistName);
+            Tree(form).SelectedNode = node;
+            Call(form, "LibraryTargetTreeView_AfterLabelEdit", Tree(form), new NodeLabelEditEventArgs(node, "Road"));
+            var db = Field<IMasterDatabase2>(form, "_dbMaster");
+            uint target = ((IxdavoLibraryTargetTreeNode)node).TargetID;
+            Assert.Equal("Stick\\Road", node.FullPath);
+            Assert.False(string.IsNullOrEmpty(db.GetPlaylistID(target, "Road")));
+
+            Tree(form).Focus();
+            Click(form, "mainMenu_EditMenu_Delete_Click");
+            Assert.Null(Node(Tree(form).Nodes, "Stick\\Road"));
+            Assert.True(string.IsNullOrEmpty(db.GetPlaylistID(target, "Road")));
+        }, RegisteredStick, f => f.DialogResult = DialogResult.Yes);
 
         [Fact]
         public Task TargetPanelRenamesTheTarget() => WithWindow((form, home) =>
