@@ -264,6 +264,17 @@ namespace Zalnodor.Tests
         }, RegisteredStick);
 
         [Fact]
+        public Task AnalysisRequestedFromTheSongListAnalysesTheSong() => WithWindow((form, home) =>
+        {
+            Import(form, home, "song");
+            Grid(form).Focus();
+            Grid(form).Rows[0].Selected = true;
+            Assert.NotEqual(2L, Convert.ToInt64(Grid(form).Rows[0].Cells["_ANA_F"].Value));
+            Click(form, "fileListContext_AnalyzeRequest_Click");
+            Assert.True(Ui.PumpUntil(() => Convert.ToInt64(Grid(form).Rows[0].Cells["_ANA_F"].Value) == 2L, 15000));
+        }, home => new UserSettingAccesser().SaveBackgroundAnalysisSetting(0));
+
+        [Fact]
         public Task RatingMenuRatesTheSelectedSong() => WithWindow((form, home) =>
         {
             Import(form, home, "song");
@@ -310,6 +321,49 @@ namespace Zalnodor.Tests
             Assert.Null(Node(Tree(form).Nodes, "Stick\\Road"));
             Assert.True(string.IsNullOrEmpty(db.GetPlaylistID(target, "Road")));
         }, RegisteredStick, f => f.DialogResult = DialogResult.Yes);
+
+        /// <summary>Chooses the file in the file dialog Mono's Windows Forms shows, as a user types its name and opens it.</summary>
+        static void OpenInFileDialog(Form dialog, string path)
+        {
+            var controls = new List<Control> { dialog };
+            for (int i = 0; i < controls.Count; i++) { foreach (Control c in controls[i].Controls) { controls.Add(c); } }
+            controls.Find(c => c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown && c.GetType() == typeof(ComboBox)).Text = path;
+            ((Button)controls.Find(c => c is Button && c.Text == "Open")).PerformClick();
+        }
+
+        [Fact]
+        public Task PlaylistImportedFromAnM3uFileOnTheTarget() => WithWindow((form, home) =>
+        {
+            Import(form, home, "alpha", "beta");
+            File.WriteAllLines(Path.Combine(home, "road.m3u"), new[] { "#EXTM3U", Path.Combine(home, "beta.wav") });
+            Select(form, "Stick");
+            Click(form, "mainMenu_FileMenu_ImportPlaylist_Click");
+            Assert.NotNull(Node(Tree(form).Nodes, "Stick\\road"));
+            Select(form, "Stick\\road");
+            Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 1 && "beta".Equals(Grid(form).Rows[0].Cells["SONG_NAME"].Value)));
+        }, RegisteredStick, f =>
+        {
+            if (f.GetType().Name == "DialogForm") { OpenInFileDialog(f, Path.Combine(Path.GetDirectoryName(Environment.GetEnvironmentVariable("ZALNODOR_DRIVES")), "road.m3u")); }
+            else { f.DialogResult = DialogResult.No; }
+        });
+
+        [Fact]
+        public Task SmartPlaylistOnTheTargetSelectsSongsByItsRule() => WithWindow((form, home) =>
+        {
+            Import(form, home, "alpha", "beta");
+            Select(form, "Stick");
+            Click(form, "mainMenu_FileMenu_AutoPlaylist_Click");
+            Select(form, "Stick\\Smart");
+            Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 2));
+        }, RegisteredStick, f =>
+        {
+            if (f is SmartPlaylistForm)
+            {
+                Field<TextBox>(f, "textBoxName").Text = "Smart";
+                Field<Button>(f, "buttonOk").PerformClick();
+            }
+            else { f.DialogResult = DialogResult.No; }
+        });
 
         [Fact]
         public Task TargetPanelRenamesTheTarget() => WithWindow((form, home) =>
