@@ -65,14 +65,14 @@ namespace Zalnodor
             this.SuspendLayout();
             label.Location = new Point(12, 12);
             label.Size = new Size(336, 48);
-            label.Text = "一部のプレイリストまたは曲は、転送先で正しく再生できない可能性があります。\n同期を続けますか？";
+            label.Text = "Some playlists or songs may not play correctly on the target.\nContinue the synchronization?";
             buttonYes.Location = new Point(186, 68);
             buttonYes.Size = new Size(75, 24);
-            buttonYes.Text = "はい";
+            buttonYes.Text = "Yes";
             buttonYes.DialogResult = DialogResult.Yes;
             buttonNo.Location = new Point(273, 68);
             buttonNo.Size = new Size(75, 24);
-            buttonNo.Text = "いいえ";
+            buttonNo.Text = "No";
             buttonNo.DialogResult = DialogResult.No;
             this.ClientSize = new Size(360, 104);
             this.Controls.Add(label);

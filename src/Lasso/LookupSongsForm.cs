@@ -26,7 +26,7 @@ namespace Zalnodor
 
         public LookupSongsForm(IMasterDatabase2 db, UserSettingAccesser userSettingAccesser, List<DataGridViewRow> rows, ForegroundFingerprintAnalyzer.FindSongDelegate findSong, IntPtr ownerHandle)
         {
-            this.Text = "楽曲の検索";
+            this.Text = "Look up songs";
             this.ClientSize = new System.Drawing.Size(560, 360);
             this.StartPosition = FormStartPosition.CenterParent;
             this.songGrid.Dock = DockStyle.Fill;
@@ -36,7 +36,7 @@ namespace Zalnodor
             this.songGrid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
             foreach (string name in new string[] { "SONG_NAME", "ARTIST_NAME", "ALBUM_NAME", "STATUS" })
             {
-                this.songGrid.Columns.Add(name, name == "STATUS" ? "検索結果" : rows.Count > 0 ? rows[0].Cells[name].OwningColumn.HeaderText : name);
+                this.songGrid.Columns.Add(name, name == "STATUS" ? "Result" : rows.Count > 0 ? rows[0].Cells[name].OwningColumn.HeaderText : name);
             }
             List<string> songIDs = new List<string>();
             foreach (DataGridViewRow row in rows)
@@ -46,12 +46,12 @@ namespace Zalnodor
                 {
                     continue;
                 }
-                int index = this.songGrid.Rows.Add(row.Cells["SONG_NAME"].Value, row.Cells["ARTIST_NAME"].Value, row.Cells["ALBUM_NAME"].Value, "検索中...");
+                int index = this.songGrid.Rows.Add(row.Cells["SONG_NAME"].Value, row.Cells["ARTIST_NAME"].Value, row.Cells["ALBUM_NAME"].Value, "Looking up...");
                 this.songRows.Add(songID, this.songGrid.Rows[index]);
                 songIDs.Add(songID);
             }
             this.statusLabel.Dock = DockStyle.Bottom;
-            this.closeButton.Text = "閉じる";
+            this.closeButton.Text = "Close";
             this.closeButton.Dock = DockStyle.Bottom;
             this.closeButton.Click += delegate { this.Close(); };
             this.Controls.Add(this.songGrid);
@@ -90,7 +90,7 @@ namespace Zalnodor
             if (subId == 1 && this.songRows.TryGetValue(songId, out row))
             {
                 this.updated = true;
-                row.Cells["STATUS"].Value = (amgId != null) ? "見つかりました" : "該当データなし";
+                row.Cells["STATUS"].Value = (amgId != null) ? "Found" : "No data";
             }
         }
 
@@ -99,7 +99,7 @@ namespace Zalnodor
             switch (result)
             {
                 case BackgroundFingerPrintAnalyzer.AnalysisResut.OK:
-                    this.statusLabel.Text = "検索が終わりました。";
+                    this.statusLabel.Text = "The lookup is finished.";
                     break;
                 case BackgroundFingerPrintAnalyzer.AnalysisResut.UnavailableNetwork:
                     this.statusLabel.Text = Properties.Resources.String_Message_NotAvailableNetwork;
@@ -113,9 +113,9 @@ namespace Zalnodor
             }
             foreach (DataGridViewRow row in this.songRows.Values)
             {
-                if ((string)row.Cells["STATUS"].Value == "検索中...")
+                if ((string)row.Cells["STATUS"].Value == "Looking up...")
                 {
-                    row.Cells["STATUS"].Value = "検索できません";
+                    row.Cells["STATUS"].Value = "Could not look up";
                 }
             }
         }
