@@ -42,17 +42,21 @@ namespace Zalnodor
             //一時バックアッププロセスの一時停止！！
             BackgroundAnalyzeSuspend();
             backgroundFP.Suspend();
+            // A sync that does not start resumes them as SyncRunWorkerCompleted does.
+            void resumeBackground() { if (this.backgroundFP.IsSuspended) this.backgroundFP.Resume(); else BackgroundAnalyzeResume(); }
             
             //対象となるデバイスの空き容量を確認
             bool syncContinue = this.TargetTotalSizeChecBoforeSynchronousProcessing(targetId);
             if (syncContinue.Equals(false)) 
             {
+                resumeBackground();
                 return;
             }
 
             //CrossFade設定を確認
             if (!ComfirmCrossfadeSettings(targetId))
             {
+                resumeBackground();
                 return;              
             }
 
@@ -69,6 +73,8 @@ namespace Zalnodor
             //対象リムーバブルドライブの確認
             if (this.CheckTargetFolder(e1Arg.TargetId).Equals(false))
             {
+                resumeBackground();
+                syncButton.Enabled = true;
                 return;
             }
 
