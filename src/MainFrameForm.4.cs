@@ -85,8 +85,8 @@ namespace Zalnodor
 				this.filelist.DataGridView.Columns[currentColumn.Name].Visible = false;
 			}
 			else
-			{	// Add the column to the specified dispIndex position in the list.
-				int insertPos = dispIndex;
+			{	// Add the column at the clicked column's place among the visible columns.
+				int insertPos = nowDispList.IndexOf(this.filelist.DataGridView.Columns[clickColumnIndex]);
 				if (dispIndex == 0)
 				{	// 0 position => 1 position
 					// There is known issue, when we colupmn 0 position is not based on DataGridView.Columns. 

@@ -241,6 +241,20 @@ namespace Zalnodor.Tests
         });
 
         [Fact]
+        public Task ColumnMenuShowsAHiddenColumnFromTheLastHeader() => WithWindow((form, home) =>
+        {
+            Import(form, home, "song");
+            form.Width = 2400;
+            Application.DoEvents();
+            DataGridView grid = Grid(form);
+            Rectangle header = grid.GetCellDisplayRectangle(grid.Columns["GENRE_NAME"].Index, -1, false);
+            form.GetType().GetField("_displayItemContextMenuClickPoint", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(form, grid.PointToScreen(new Point(header.X + 5, header.Y + 5)));
+            Field<ToolStripMenuItem>(form, "contextMenuDisplayItem_Publisher").PerformClick();
+            Assert.True(grid.Columns["PUBLISHER"].Visible);
+        });
+
+        [Fact]
         public Task NewPlaylistTakesPastedSongsAndSyncWritesThemToTheTarget() => WithWindow((form, home) =>
         {
             Import(form, home, "song");
