@@ -115,6 +115,7 @@ namespace Zalnodor
 										frm = new WaitModalForm();
 										frm.Text = this.ProductName;
 										frm.Label.Text = Properties.Resources.String_Message_Wait;
+										frm.ProgressBar.Maximum = nRowCount;
 										frm.PrepareMethod = delegate ()
 										{
 											return true;

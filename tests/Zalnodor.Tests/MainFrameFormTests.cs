@@ -405,6 +405,20 @@ namespace Zalnodor.Tests
         }, answer: f => f.DialogResult = IsMessageBox(f) ? DialogResult.Yes : DialogResult.No);
 
         [Fact]
+        public Task DeletingMoreThanAHundredSongsRunsBehindTheWaitForm() => WithWindow((form, home) =>
+        {
+            var files = new List<string>();
+            for (int i = 0; i < 101; i++) { files.Add(Wav(home, "song" + i)); }
+            Assert.Equal(101, (int)Call(form, "FileImportExecute", files.ToArray(), false));
+            Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 101, 10000));
+            Grid(form).Focus();
+            Grid(form).SelectAll();
+            Click(form, "mainMenu_EditMenu_Delete_Click");
+            Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 0, 10000));
+            Assert.Equal(0, Field<IMasterDatabase2>(form, "_dbMaster").GetTable("T_SONG_MASTER").Rows.Count);
+        }, answer: f => f.DialogResult = IsMessageBox(f) ? DialogResult.Yes : DialogResult.No);
+
+        [Fact]
         public Task OptionsAreSavedOnOk() => WithWindow((form, home) =>
         {
             Click(form, "mainMenu_ToolMenu_OptionSetting_Click");
