@@ -139,12 +139,15 @@ namespace Zalnodor.Tests
             try
             {
                 prepare?.Invoke(home);
+                // The drive stand-in looks for drive folders once a second; it sees this test's before the window
+                // opens, so no drive arrives while the window closes its library
+                if (Directory.Exists(Path.Combine(home, "drives"))) { Thread.Sleep(1100); }
                 var form = new MainFrameForm();
                 form.Show();
                 Assert.True(Ui.PumpUntil(() => Tree(form).Nodes.Count > 0, 10000));
                 job(form, home);
                 form.Close();
-                Ui.PumpUntil(() => form.IsDisposed, 5000);
+                Assert.True(Ui.PumpUntil(() => form.IsDisposed, 5000), "the window did not close");
                 // The program ends with its window; here the next test's window follows in the same process
                 Application.Idle -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), form, "Application_Idle");
                 Assert.True(errors.Count == 0, string.Join("\n", errors));
@@ -274,7 +277,9 @@ namespace Zalnodor.Tests
             Select(form, "Stick");
             Click(form, "SyncButton_Click");
             string drive = Path.Combine(home, "drives", "E:");
-            Assert.True(Ui.PumpUntil(() => File.Exists(Path.Combine(drive, "00", "song.wav")) && File.Exists(Path.Combine(drive, "zalnodor.dap", "music.dap")), 10000));
+            var syncing = form.GetType().GetProperty("IsSynchronousProcessing", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.True(Ui.PumpUntil(() => !(bool)syncing.GetValue(form), 10000));
+            Assert.True(File.Exists(Path.Combine(drive, "00", "song.wav")) && File.Exists(Path.Combine(drive, "zalnodor.dap", "music.dap")));
         }, RegisteredStick);
 
         [Fact]
