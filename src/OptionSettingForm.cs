@@ -227,6 +227,7 @@ namespace Zalnodor
             fileType.EnableWMV = checkBoxWMV.Checked;
             fileType.EnableAVI = checkBoxAVI.Checked;
             _setting.SaveFileSettingInfo(fileType);
+            _dbMaster.WriteWatchFolders(getWatchFolders());
 
             if (!_videoBrowseMode)
             {

@@ -212,6 +212,17 @@ namespace Zalnodor.Tests
         });
 
         [Fact]
+        public Task FilesDroppedOnTheTreeAreImported() => WithWindow((form, home) =>
+        {
+            string wav = Wav(home, "dropped");
+            var tree = Tree(form);
+            Point at = tree.PointToScreen(new Point(tree.Nodes[0].Bounds.X + 2, tree.Nodes[0].Bounds.Y + 2));
+            var data = new DataObject(DataFormats.FileDrop, new[] { wav });
+            Call(form, "LibraryTargetTreeView_DragDrop", tree, new DragEventArgs(data, 0, at.X, at.Y, DragDropEffects.Copy, DragDropEffects.Copy));
+            Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 1 && "dropped".Equals(Grid(form).Rows[0].Cells["SONG_NAME"].Value)));
+        });
+
+        [Fact]
         public Task TreeSelectionFiltersTheSongList() => WithWindow((form, home) =>
         {
             Import(form, home, "song");
@@ -424,19 +435,25 @@ namespace Zalnodor.Tests
         }, answer: f => f.DialogResult = IsMessageBox(f) ? DialogResult.Yes : DialogResult.No);
 
         [Fact]
-        public Task OptionsAreSavedOnOk() => WithWindow((form, home) =>
+        public Task OptionsAreSavedOnOkAndTheLibraryUpdatesFromTheWatchedFolder() => WithWindow((form, home) =>
         {
+            Directory.CreateDirectory(Path.Combine(home, "watched"));
+            Wav(Path.Combine(home, "watched"), "watched");
             Click(form, "mainMenu_ToolMenu_OptionSetting_Click");
-            Assert.Equal(FileMask.None, Field<UserSettingAccesser>(form, "_userSettingAccesser").LoadFileSettingFileMask() & FileMask.WAV);
-            Assert.Contains("<EnableWAV>false</EnableWAV>", File.ReadAllText(Directory.GetFiles(Path.Combine(home, "config"), "UserSetting.xml", SearchOption.AllDirectories)[0]));
+            Assert.Equal(FileMask.None, Field<UserSettingAccesser>(form, "_userSettingAccesser").LoadFileSettingFileMask() & FileMask.M4A);
+            Assert.Contains("<EnableM4A>false</EnableM4A>", File.ReadAllText(Directory.GetFiles(Path.Combine(home, "config"), "UserSetting.xml", SearchOption.AllDirectories)[0]));
+
+            Click(form, "mainMenu_ToolMenu_UpdateLibrary_Click");
+            Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 1 && "watched".Equals(Grid(form).Rows[0].Cells["SONG_NAME"].Value), 10000));
         }, answer: f =>
         {
             if (f is OptionSettingForm)
             {
-                Field<CheckBox>(f, "checkBoxWAV").Checked = false;
+                Field<CheckBox>(f, "checkBoxM4A").Checked = false;
+                Field<ListBox>(f, "listBoxWatchFolders").Items.Add(Path.Combine(Path.GetDirectoryName(Environment.GetEnvironmentVariable("ZALNODOR_DRIVES")), "watched"));
                 Field<Button>(f, "buttonOk").PerformClick();
             }
-            else { f.DialogResult = DialogResult.No; }
+            else if (!(f is MusicFileImportForm)) { f.DialogResult = DialogResult.No; }
         });
     }
 }

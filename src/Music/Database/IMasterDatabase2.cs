@@ -136,6 +136,8 @@ namespace Zalnodor.Music.Database
         string AddSong_NoEvent(uint targetID, ISongInfo info, FunctionDelegate<bool, ISongInfo, ISongInfo> confirmOverwrite);
         IDictionary<string, DateTime> GetFileDateTimeDictionary(ICollection<string> songIDs);
         IList<string> ReadWatchFolders();
+        /// <summary>監視フォルダをこの一覧に置き換えます。</summary>
+        void WriteWatchFolders(IList<string> folders);
 
         Dictionary<string, string> GetAllPlaylistNames(uint targetID, PlaylistContentsKind kind);
         string GetPlaylistID(uint targetID, string playlistName);

@@ -313,6 +313,21 @@ namespace Zalnodor.Music.Database
             }
         }
 
+        public void WriteWatchFolders(IList<string> folders)
+        {
+            lock (_lockObject)
+            {
+                using (IDbTransaction transaction = BeginTrans())
+                {
+                    exec("DELETE FROM T_WATCHFOLDER");
+                    foreach (string folder in folders)
+                        exec("INSERT INTO T_WATCHFOLDER (FOLDER_PATH) VALUES (@p0)", folder);
+                    transaction.Commit();
+                }
+                reload("T_WATCHFOLDER");
+            }
+        }
+
         #endregion
 
         //--------------------------------------------------------
