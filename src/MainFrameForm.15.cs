@@ -1272,6 +1272,9 @@ namespace Zalnodor
 				if (this.filelist.AnalysisProgressBar.Visible == false)
 				{
 					this.filelist.AnalysisProgressBar.Visible = true;
+					// A click on the shown bar pauses or resumes the analysis (attached once).
+					this.filelist.AnalysisProgressBar.MouseClick -= new MouseEventHandler(analysisProgressBar_MouseClick);
+					this.filelist.AnalysisProgressBar.MouseClick += new MouseEventHandler(analysisProgressBar_MouseClick);
 				}
 				// now is clamped to max, so 12 of 10 is shown as "10 / 10".
 				if (now > max)

@@ -305,6 +305,19 @@ namespace Zalnodor.Tests
         }, home => new UserSettingAccesser().SaveBackgroundAnalysisSetting(0));
 
         [Fact]
+        public Task ClickOnTheAnalysisProgressBarPausesAndResumesTheAnalysis() => WithWindow((form, home) =>
+        {
+            Call(form, "UpdateAnalysisProgressBar", 0, 2);
+            var bar = Field<AppFileListBrowsePanel>(form, "filelist").AnalysisProgressBar;
+            var click = typeof(Control).GetMethod("OnMouseClick", BindingFlags.Instance | BindingFlags.NonPublic);
+            object module = Field<object>(form, "_backgroundAnalyzeModule");
+            click.Invoke(bar, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+            Assert.True(Field<bool>(module, "_suspend"));
+            click.Invoke(bar, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+            Assert.False(Field<bool>(module, "_suspend"));
+        });
+
+        [Fact]
         public Task RatingMenuRatesTheSelectedSong() => WithWindow((form, home) =>
         {
             Import(form, home, "song");
