@@ -831,7 +831,10 @@ namespace Zalnodor
                 frm.Shown += delegate(Object sender, EventArgs args)
                 {
                     sync.SyncDelete();
+                    frm.Close();
                 };
+                frm.ShowDialog(this);
+                frm.Dispose();
             }
             else
             {

@@ -409,6 +409,50 @@ namespace Zalnodor.Tests
         });
 
         [Fact]
+        public Task DeletingACdTargetWithItsDataDeletesTheSyncedSongs() => WithWindow((form, home) =>
+        {
+            Import(form, home, "song");
+            var db = Field<IMasterDatabase2>(form, "_dbMaster");
+            db.AddNewPlaylist(1, "PL", PlaylistContentsKind.Song);
+            db.AddPlaylistSongs(1, "PL", 0, new[] { (string)Grid(form).Rows[0].Cells["SONG_ID"].Value }, null);
+            Select(form, "CD");
+            Click(form, "SyncButton_Click");
+            var syncing = form.GetType().GetProperty("IsSynchronousProcessing", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.True(Ui.PumpUntil(() => !(bool)syncing.GetValue(form), 10000));
+            string[] written = Directory.GetFiles(Path.Combine(home, "cd"), "song.wav", SearchOption.AllDirectories);
+            Assert.Single(written);
+
+            Tree(form).Focus();
+            Click(form, "mainMenu_EditMenu_Delete_Click");
+            Assert.Null(Node(Tree(form).Nodes, "CD"));
+            Assert.False(File.Exists(written[0]));
+        }, home =>
+        {
+            Directory.CreateDirectory(Path.Combine(home, "cd", "zalnodor.dap"));
+            string dbPath = (Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\DALVITRO_ZALNODOR_Corporation\\KMEVX2\\zalnodor.db").Replace('\\', '/');
+            Directory.CreateDirectory(Path.GetDirectoryName(dbPath));
+            DatabaseUpdater.CreateDatabase(dbPath);
+            IMasterDatabase2 db = DatabaseObjectBuilder.CreateMasterDBObject2();
+            db.OpenDatabase(dbPath);
+            ManagedPathContext ctx = ManagedPathContext.Create();
+            using (Bitmap icon = new Bitmap(16, 16))
+            {
+                string root = Path.Combine(home, "cd") + Path.DirectorySeparatorChar;
+                ITargetDevice dev = new StandardCDRDevice(1, "CD", 700, ctx.GetManagedPath(root), ctx.GetManagedPath(root + "zalnodor.dap" + Path.DirectorySeparatorChar),
+                    ctx.GetManagedPath(root), ctx.GetManagedPath(root), PictureContents.FromImage(icon), FileMask.All);
+                TargetExtendInfo ext = default(TargetExtendInfo);
+                ext.ModelName = "KME-VX2";
+                TargetExtendInfo.SetTargetExtendInfo(dev, ext);
+                db.AddDevice(dev);
+            }
+            db.CloseDatabase();
+        }, f =>
+        {
+            if (f is DeleteCdFolderForm) { f.DialogResult = DialogResult.Yes; }
+            else if (!(f is WaitModalForm)) { f.DialogResult = DialogResult.No; }
+        });
+
+        [Fact]
         public Task TargetPanelRenamesTheTarget() => WithWindow((form, home) =>
         {
             Select(form, "Stick");
