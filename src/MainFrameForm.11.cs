@@ -561,9 +561,9 @@ namespace Zalnodor
                                 RefreshTargetPlaylist(targetID, playlistName);
                             }
 
-                            // Uses the dialog name, which is the old name again if the rename was
-                            // rejected.
-                            PlaylistTypeInfo playlistInfo = GetTargetPlaylistType(targetID, dialog.PlaylistName);
+                            // Uses the playlist's current name: the new one, or the old one if the
+                            // rename was rejected.
+                            PlaylistTypeInfo playlistInfo = GetTargetPlaylistType(targetID, playlistName);
 
                             if (playlistInfo.PlaylistSubTypes == PlaylistSubTypes.WithLiveUpdate)
                             {
