@@ -189,7 +189,7 @@ namespace Zalnodor.Tests
         });
 
         [Fact]
-        public Task PlayMenuMovesBetweenSongsAndSetsTheVolume() => WithWindow((form, home) =>
+        public Task PlayMenuMovesBetweenSongsSkipsIntrosAndSetsTheVolume() => WithWindow((form, home) =>
         {
             Import(form, home, "alpha", "beta");
             Grid(form).Focus();
@@ -203,6 +203,8 @@ namespace Zalnodor.Tests
             Assert.True(Ui.PumpUntil(() => playing().EndsWith("beta.wav")));
             Click(form, "mainMenu_PlayMenu_Previou_Click");
             Assert.True(Ui.PumpUntil(() => playing().EndsWith("alpha.wav")));
+            Click(form, "mainMenu_PlayMenu_IntroSkipPlay_Click");
+            Assert.Equal(Zalnodor.Music.Player.PlayState.ZapPlaying, player.PlayState);
 
             int volume = player.Volume;
             Click(form, "mainMenu_PlayMenu_VolumeDown_Click");
