@@ -225,13 +225,15 @@ namespace Zalnodor.Tests
         });
 
         [Fact]
-        public Task TreeSelectionFiltersTheSongList() => WithWindow((form, home) =>
+        public Task TreeSelectionFiltersTheSongListAndDoubleClickPlaysIt() => WithWindow((form, home) =>
         {
             Import(form, home, "song");
             Select(form, "Library\\All videos");
             Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 0));
             Select(form, "Library\\All songs");
             Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 1));
+            Call(form, "libraryTargetTreeView_MouseDoubleClick", Tree(form), new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0));
+            Assert.Equal(Zalnodor.Music.Player.PlayState.Playing, Field<Zalnodor.Music.Player.MusicPlayer>(form, "_musicPlayer").PlayState);
         });
 
         [Fact]
