@@ -225,6 +225,19 @@ namespace Zalnodor.Tests
         });
 
         [Fact]
+        public Task ImageDroppedOnThePlayersAlbumArtBecomesThePlayingSongsArt() => WithWindow((form, home) =>
+        {
+            Import(form, home, "song");
+            Grid(form).Rows[0].Selected = true;
+            Click(form, "mainMenu_PlayMenu_Play_Click");
+            string png = Path.Combine(home, "art.png");
+            using (Bitmap art = new Bitmap(40, 40)) { art.Save(png, System.Drawing.Imaging.ImageFormat.Png); }
+            var data = new DataObject(DataFormats.FileDrop, new[] { png });
+            Call(form, "playerPanel_AlbumArt_DragDrop", form, new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+            Assert.True(Ui.PumpUntil(() => "" != Field<IMasterDatabase2>(form, "_dbMaster").GetTable("T_SONG_MASTER").Rows[0]["PICT_ID"] as string));
+        });
+
+        [Fact]
         public Task TreeSelectionFiltersTheSongListAndDoubleClickPlaysIt() => WithWindow((form, home) =>
         {
             Import(form, home, "song");
