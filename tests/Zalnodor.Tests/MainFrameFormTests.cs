@@ -238,6 +238,21 @@ namespace Zalnodor.Tests
         });
 
         [Fact]
+        public Task ClimaxMarkerMovedOnTheTimeBarIsStoredAndUndone() => WithWindow((form, home) =>
+        {
+            Import(form, home, "song");
+            Grid(form).Rows[0].Selected = true;
+            Click(form, "mainMenu_PlayMenu_Play_Click");
+            var db = Field<IMasterDatabase2>(form, "_dbMaster");
+            Func<System.Data.DataRow[]> userClimax = () => db.GetSongAttTable().Select("ATT_ID = 1001 AND ATT_SUB_ID = 1");
+            Call(form, "playerPanel_TimeBar_OnChangedClimaxTime", form, new ChangedClimaxTimeEventArgs(ClimaxTimeChangedAction.Start, 2));
+            Call(form, "playerPanel_TimeBar_OnChangedClimaxTime", form, new ChangedClimaxTimeEventArgs(ClimaxTimeChangedAction.End, 2));
+            Assert.Equal(2, Convert.ToInt32(Assert.Single(userClimax())["INT_VALUE3"]));
+            Click(form, "contextMenu_ClimaxTime_Undo_Click");
+            Assert.Empty(userClimax());
+        });
+
+        [Fact]
         public Task TreeSelectionFiltersTheSongListAndDoubleClickPlaysIt() => WithWindow((form, home) =>
         {
             Import(form, home, "song");
