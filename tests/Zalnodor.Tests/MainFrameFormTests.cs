@@ -173,6 +173,20 @@ namespace Zalnodor.Tests
         });
 
         [Fact]
+        public Task FirstStartScanOfTheMusicFolderImportsItsSongs() => WithWindow((form, home) =>
+        {
+            // What the first-start question posts when it is answered Yes
+            Zalnodor.Win32.Win32API.PostMessage(form.Handle, Zalnodor.Win32.Win32API.WM.WM_KMM_UPDATELIBRARY, 1, 0);
+            Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 1 && "scanned".Equals(Grid(form).Rows[0].Cells["SONG_NAME"].Value), 10000));
+        }, home =>
+        {
+            Directory.CreateDirectory(Path.Combine(home, "config"));
+            File.WriteAllText(Path.Combine(home, "config", "user-dirs.dirs"), "XDG_MUSIC_DIR=\"" + Path.Combine(home, "music") + "\"\n");
+            Directory.CreateDirectory(Path.Combine(home, "music"));
+            Wav(Path.Combine(home, "music"), "scanned");
+        }, f => { if (!(f is MusicFileImportForm)) { f.DialogResult = DialogResult.No; } });
+
+        [Fact]
         public Task ImportedSongIsListedAndPlays() => WithWindow((form, home) =>
         {
             Import(form, home, "song");
