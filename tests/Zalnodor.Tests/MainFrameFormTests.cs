@@ -499,16 +499,27 @@ namespace Zalnodor.Tests
         });
 
         [Fact]
-        public Task TargetPanelRenamesTheTarget() => WithWindow((form, home) =>
+        public Task TargetPanelRenamesTheTargetAndChangesItsIcon() => WithWindow((form, home) =>
         {
             Select(form, "Stick");
             Field<SyncPanel>(form, "panelTargetInfo").textBoxTargetNameValue.Text = " Car ";
+            Click(form, "ButtonChangeIcon_Click");
             Click(form, "ButtonUpdateTargetInfo_Click");
             Assert.NotNull(Node(Tree(form).Nodes, "Car"));
             var db = Field<IMasterDatabase2>(form, "_dbMaster");
             db.ReadDevices();
-            Assert.Contains(db.TargetDevices.Values, d => d.TargetName == "Car");
-        }, RegisteredStick, f => f.DialogResult = DialogResult.Yes);
+            ITargetDevice car = Assert.Single(db.TargetDevices.Values, d => d.TargetName == "Car");
+            using (Image icon = car.Icon.CreateBitmap()) { Assert.Equal(32, icon.Width); }
+        }, RegisteredStick, f =>
+        {
+            if (f is SelectIconForm)
+            {
+                // the 16-pixel icon the target was registered with comes first, then the 32-pixel stock icons
+                Field<ListBox>(f, "iconSelector").SelectedIndex = 1;
+                Field<Button>(f, "buttonOk").PerformClick();
+            }
+            else { f.DialogResult = DialogResult.Yes; }
+        });
 
         [Fact]
         public Task DeleteRemovesTheSelectedSongFromTheLibrary() => WithWindow((form, home) =>
