@@ -43,7 +43,17 @@ namespace Zalnodor
             BackgroundAnalyzeSuspend();
             backgroundFP.Suspend();
             // A sync that does not start resumes them as SyncRunWorkerCompleted does.
-            void resumeBackground() { if (this.backgroundFP.IsSuspended) this.backgroundFP.Resume(); else BackgroundAnalyzeResume(); }
+            SubDelegate resumeBackground = delegate
+            {
+                if (this.backgroundFP.IsSuspended)
+                {
+                    this.backgroundFP.Resume();
+                }
+                else
+                {
+                    BackgroundAnalyzeResume();
+                }
+            };
             
             //対象となるデバイスの空き容量を確認
             bool syncContinue = this.TargetTotalSizeChecBoforeSynchronousProcessing(targetId);
