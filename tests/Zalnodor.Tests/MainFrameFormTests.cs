@@ -187,9 +187,11 @@ namespace Zalnodor.Tests
         }, f => { if (!(f is MusicFileImportForm)) { f.DialogResult = DialogResult.No; } });
 
         [Fact]
-        public Task ImportedSongIsListedAndPlays() => WithWindow((form, home) =>
+        public Task FileMenuImportsTheChosenFileWhichIsListedAndPlays() => WithWindow((form, home) =>
         {
-            Import(form, home, "song");
+            Wav(home, "song");
+            Click(form, "mainMenu_FileMenu_FileImport_Click");
+            Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 1));
             Assert.True(Grid(form).Columns["SONG_NAME"].Visible);
             Assert.Equal("song", Grid(form).Rows[0].Cells["SONG_NAME"].Value);
             Grid(form).Rows[0].Selected = true;
@@ -200,6 +202,10 @@ namespace Zalnodor.Tests
             Assert.Equal(Zalnodor.Music.Player.PlayState.Playing, player.PlayState);
             Call(form, "PlaybackProcedure");
             Assert.Equal(Zalnodor.Music.Player.PlayState.Paused, player.PlayState);
+        }, answer: f =>
+        {
+            if (f.GetType().Name == "DialogForm") { OpenInFileDialog(f, Path.Combine(Path.GetDirectoryName(Environment.GetEnvironmentVariable("ZALNODOR_DRIVES")), "song.wav")); }
+            else if (!(f is MusicFileImportForm)) { f.DialogResult = DialogResult.No; }
         });
 
         [Fact]
