@@ -541,6 +541,20 @@ namespace Zalnodor.Tests
         }, answer: f => f.DialogResult = IsMessageBox(f) ? DialogResult.Yes : DialogResult.No);
 
         [Fact]
+        public Task CleanupRemovesSongsWhoseFilesAreGone() => WithWindow((form, home) =>
+        {
+            Import(form, home, "alpha", "beta");
+            File.Delete(Path.Combine(home, "alpha.wav"));
+            Click(form, "mainMenu_FileMenu_CleanupDatabase_Click");
+            Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 1 && "beta".Equals(Grid(form).Rows[0].Cells["SONG_NAME"].Value), 10000));
+            Assert.Equal(1, Field<IMasterDatabase2>(form, "_dbMaster").GetTable("T_SONG_MASTER").Rows.Count);
+        }, answer: f =>
+        {
+            if (IsMessageBox(f)) { f.DialogResult = DialogResult.Yes; }
+            else if (!(f is ProgressForm)) { f.DialogResult = DialogResult.No; }
+        });
+
+        [Fact]
         public Task DeletingMoreThanAHundredSongsRunsBehindTheWaitForm() => WithWindow((form, home) =>
         {
             var files = new List<string>();
