@@ -9,7 +9,7 @@ namespace Zalnodor
     /// </summary>
     internal static class CommonImageResource
     {
-        private static Bitmap Blank(int width, int height)
+        internal static Bitmap Blank(int width, int height)
         {
             return new Bitmap(width, height);
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using Zalnodor.Controls;
 
 namespace Zalnodor
@@ -20,7 +19,7 @@ namespace Zalnodor
             {
                 if (index != IxdavoLibraryTargetTreeViewNodeIconIndex.None)
                 {
-                    items.Add(new IxdavoImgaeListItem(index.ToString(), new Bitmap(16, 16)));
+                    items.Add(new IxdavoImgaeListItem(index.ToString(), CommonImageResource.Blank(16, 16)));
                 }
             }
             return items;
@@ -53,7 +52,7 @@ namespace Zalnodor
             List<IxdavoImgaeListItem> items = new List<IxdavoImgaeListItem>();
             foreach (string name in new string[] { "StateNotYet", "StateLookingUp", "StateFinished", "StateNoData", "StateNoFinished" })
             {
-                items.Add(new IxdavoImgaeListItem(name, new Bitmap(16, 16)));
+                items.Add(new IxdavoImgaeListItem(name, CommonImageResource.Blank(16, 16)));
             }
             return items;
         }

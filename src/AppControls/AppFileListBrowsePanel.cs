@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using Zalnodor.Controls;
 
@@ -71,13 +70,8 @@ namespace Zalnodor.AppControls
 			this.DataGridView.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
 			this.DataGridView.EnableHeadersVisualStyles = false;
 			this.DataGridView.AllowDrop = true;
-			this.DataGridView.SelectionActiveColorStart = Color.FromArgb(39, 0, 61);
-			this.DataGridView.SelectionActiveColorEnd = Color.FromArgb(146, 138, 253);
-			this.DataGridView.SelectionActiveGradMode = LinearGradientMode.Horizontal;
 			this.DataGridView.SelectionDeactiveColorStart = Color.FromArgb(192, 205, 228);
 			this.DataGridView.SelectionDeactiveColorEnd = Color.FromArgb(230, 235, 248);
-			this.DataGridView.SelectionDeactiveGradMode = LinearGradientMode.Horizontal;
-			this.DataGridView.ColumnGridColor = Color.FromArgb(58, 58, 58);
 			this.DataGridView.SortImageAscending = CommonImageResource.icon_sort_ascending;
 			this.DataGridView.SortImageDescending = CommonImageResource.icon_sort_descending;
 			this.DataGridView.StartImage = CommonImageResource.favorite;
@@ -85,7 +79,7 @@ namespace Zalnodor.AppControls
 			this.DataGridView.AnalyzeStateIconAnalyzed = CommonImageResource.kaiseki_finish;
 			this.DataGridView.AnalyzeStateIconSemiAnalyzed = CommonImageResource.kaiseki_finish;
 			this.DataGridView.AnalyzeStateIconFailure = CommonImageResource.kyoku_mis;
-			this.DataGridView.PlayStateIconDefault = new Bitmap(16, 16);
+			this.DataGridView.PlayStateIconDefault = CommonImageResource.Blank(16, 16);
 			this.DataGridView.PlayStateIconPlay = CommonImageResource.play_01;
 			this.DataGridView.PlayStateIconPause = CommonImageResource.pouse_01;
 			this.DataGridView.PlayStateIconCantPlay = CommonImageResource.no_hyphen;
@@ -170,8 +164,6 @@ namespace Zalnodor.AppControls
 		{
 			list.Enter += delegate(object sender, EventArgs e) { header.IsActive = true; };
 			list.Leave += delegate(object sender, EventArgs e) { header.IsActive = false; };
-			// 見出しのクリックで一覧にフォーカスを移す
-			header.Click += delegate(object sender, EventArgs e) { list.Focus(); };
 		}
 
 		public ContextMenuStrip ContextMenu_ArtistListBox

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using Zalnodor.Music.Types;
 
 namespace Zalnodor.Controls
 {
@@ -117,14 +118,14 @@ namespace Zalnodor.Controls
             Image image;
             try
             {
-                // ファイルをロックしないよう複製してから閉じる
-                using (FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read))
-                using (Image loaded = Image.FromStream(fs))
-                {
-                    image = new Bitmap(loaded);
-                }
+                // ファイルはメモリに読み込むのでロックしない
+                image = PictureContents.FromFile(file).CreateBitmap();
             }
             catch (Exception)
+            {
+                image = null;
+            }
+            if (image == null)
             {
                 MessageBox.Show(errorMsg, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;

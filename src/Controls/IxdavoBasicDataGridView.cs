@@ -139,9 +139,19 @@ namespace Zalnodor.Controls
             }
             else if (Rows[e.RowIndex].Selected)
             {
-                // 選択行はグラデーションを残すため背景を描かない
+                // 選択行はグラデーションを残すため背景を描かない。文字と画像のセルだけ中身も自前で描く
                 e.Handled = true;
-                e.Paint(e.CellBounds, DataGridViewPaintParts.All & ~(DataGridViewPaintParts.Background | DataGridViewPaintParts.SelectionBackground | DataGridViewPaintParts.ContentForeground | DataGridViewPaintParts.Focus));
+                bool own = e.FormattedValue is string || e.FormattedValue is Image;
+                DataGridViewPaintParts parts = DataGridViewPaintParts.All & ~(DataGridViewPaintParts.Background | DataGridViewPaintParts.SelectionBackground | DataGridViewPaintParts.Focus);
+                if (own)
+                {
+                    parts &= ~DataGridViewPaintParts.ContentForeground;
+                }
+                e.Paint(e.CellBounds, parts);
+                if (!own)
+                {
+                    return;
+                }
                 if (e.FormattedValue is Image)
                 {
                     Image image = (Image)e.FormattedValue;

@@ -50,24 +50,17 @@ namespace Zalnodor.Controls
     public class IxdavoListBoxDragEventArgs : EventArgs
     {
         private string _name;
-        private bool _isAllItem;
 
         /// <param name="itemName">ドラッグ項目名</param>
         /// <param name="isAllItem">先頭の「すべて」行のとき true</param>
         public IxdavoListBoxDragEventArgs(string itemName, bool isAllItem)
         {
             _name = itemName;
-            _isAllItem = isAllItem;
         }
 
         public string Name
         {
             get { return _name; }
-        }
-
-        public bool IsAllItem
-        {
-            get { return _isAllItem; }
         }
     }
 

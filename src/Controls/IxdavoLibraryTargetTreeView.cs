@@ -386,12 +386,12 @@ namespace Zalnodor.Controls
 
         public bool IsPlaylistNodeSelected
         {
-            get { return GetSelectedNodeType() == IxdavoLibraryTargetTreeViewNodeType.Playlist && GetSelectedNode() != null; }
+            get { return GetSelectedNodeType() == IxdavoLibraryTargetTreeViewNodeType.Playlist; }
         }
 
         public bool IsUnregistTargetNode
         {
-            get { return GetSelectedNodeType() == IxdavoLibraryTargetTreeViewNodeType.UnresistTarget && GetSelectedNode() != null; }
+            get { return GetSelectedNodeType() == IxdavoLibraryTargetTreeViewNodeType.UnresistTarget; }
         }
 
         #endregion

@@ -264,19 +264,17 @@ namespace Zalnodor.Controls
         }
 
         /// <summary>
-        /// Locationが変更されたときに実行されるメソッドです。
+        /// 描画領域・State:None領域・Animation用Imageを作り直します。
         /// </summary>
-        /// <param name="e"></param>
-        protected override void OnLocationChanged(EventArgs e)
+        private void UpdateDrawArea()
         {
             //描画領域を設定
             if (this.ButtonNormalImage != null)
             {
                 // The draw area, hit region and animation frame list are rebuilt when Location
                 // changes and when the control is created, not when Size or an image property
-                // changes. The image is drawn
-                // at its own size, offset by _drawMargin. For example, a 48x48 normal image gives
-                // the rectangle (1, 1, 48, 48).
+                // changes. The image is drawn at its own size, offset by _drawMargin. For example,
+                // a 48x48 normal image gives the rectangle (1, 1, 48, 48).
                 _drawButtonImageRect = new Rectangle(
                                                     _drawMargin,
                                                     _drawMargin,
@@ -294,6 +292,15 @@ namespace Zalnodor.Controls
 
             //Animation用Imageを生成
             this.SetAnimationIamageList();
+        }
+
+        /// <summary>
+        /// Locationが変更されたときに実行されるメソッドです。
+        /// </summary>
+        /// <param name="e"></param>
+        protected override void OnLocationChanged(EventArgs e)
+        {
+            this.UpdateDrawArea();
 
             // The base call comes last, so LocationChanged subscribers already see the new draw
             // area and region.
@@ -310,7 +317,7 @@ namespace Zalnodor.Controls
             this.InitializeProgressBarImage();
             // ApplyResources sets Location before the images, so the draw area and animation
             // frames are built again here, once the images are set.
-            this.OnLocationChanged(EventArgs.Empty);
+            this.UpdateDrawArea();
 
             base.OnCreateControl();
         }

@@ -694,8 +694,6 @@ namespace Zalnodor.Controls
 
         protected override void OnMouseWheel(MouseEventArgs e)
         {
-            int prevValue = this.NowVolumeValue;
-
             // Each notch moves 5 units, whatever the Delta size. A Delta of 0 counts as downward.
             if (e.Delta > 0)
             {
