@@ -69,6 +69,14 @@ namespace Zalnodor.Utility
         }
 
         /// <summary>
+        /// 日時をライブラリに保存する日時文字列 (UTC, "yyyy-MM-dd HH:mm:ss") にする
+        /// </summary>
+        public static string FormatKMEDateTime(DateTime t)
+        {
+            return t.ToUniversalTime().ToString(KME_DATETIME_FORMAT, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
         /// ライブラリに保存された日時文字列 (UTC) を読む
         /// </summary>
         public static DateTime ParseKMEDateTime(string dateTime)

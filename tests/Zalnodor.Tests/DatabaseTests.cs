@@ -81,6 +81,8 @@ namespace Zalnodor.Tests
                 new SongInfo { ARTIST_NAME = "B", SONG_NAME = "ignored", USER_RATING = 4 });
             _db.SetSongAtt(id, 1001, 0, new[] { 5, 1, 300, 2 }, null);
             DataRow row = _db.GetTable("T_SONG_MASTER").Rows.Find(id);
+            // 取込み日はライブラリの日時書式 (UTC) で書かれる
+            Assert.InRange(Zalnodor.Utility.StringFunctions.ParseKMEDateTime((string)row["CREATED"]), DateTime.UtcNow.AddMinutes(-5), DateTime.UtcNow.AddMinutes(1));
             Assert.Equal("B", row["ARTIST_NAME"]);
             Assert.Equal("One", row["SONG_NAME"]);
             Assert.Equal(4, (int)row["USER_RATING"]);

@@ -115,8 +115,10 @@ namespace Zalnodor.Music.Database
         PicData = 0x0400,
         /// <summary>取込み日 (CREATED)</summary>
         InputDate = 0x0800,
-        /// <summary>再取込み: タグ・アルバムアート・取込み日と、ファイルの情報 (0x1000: フォルダ・形式・サイズ・時間など)</summary>
-        ForReCreate = 0x1000 | 0x01FF | PicData | InputDate
+        /// <summary>ファイルの情報 (フォルダ・形式・サイズ・時間など)</summary>
+        FileInfo = 0x1000,
+        /// <summary>再取込み: タグ (評価を除く)・アルバムアート・取込み日と、ファイルの情報</summary>
+        ForReCreate = FileInfo | 0x00FF | PicData | InputDate
     }
 
     /// <summary>

@@ -26,9 +26,6 @@ namespace Zalnodor.Music.Database
             public DataTable Table { get; internal set; }
         }
 
-        /// <summary>曲 (それ以外は動画) として扱う形式</summary>
-        private static readonly string[] SongEncTypes = { "mp3", "m4a", "wma", "flac", "wav" };
-
         /// <summary>GetTable で読めるテーブルと、その読み出し元</summary>
         private static readonly Dictionary<string, string> TableSources = new Dictionary<string, string>
         {
@@ -417,7 +414,7 @@ namespace Zalnodor.Music.Database
                 if ((mask & UpdateSongsMask.COMPOSER_NAME) != 0) set("COMPOSER_NAME", values.COMPOSER_NAME);
                 if ((mask & UpdateSongsMask.USER_RATING) != 0) set("USER_RATING", values.USER_RATING);
                 if ((mask & (UpdateSongsMask.PICT_ID | UpdateSongsMask.PicData)) != 0) set("PICT_ID", storePicture(values.PICT_ID));
-                if ((mask & (UpdateSongsMask)0x1000) != 0)
+                if ((mask & UpdateSongsMask.FileInfo) != 0)
                 {
                     set("IMPORT_FOLDER", values.FILE_DIR == null ? null : values.FILE_DIR.ToString());
                     set("FILE_NAME", values.FILE_NAME);
@@ -434,10 +431,10 @@ namespace Zalnodor.Music.Database
                     {
                         string realPath = ManagedPathContext.Create().GetRealPath2(new ManagedFilePath(values.FILE_DIR.ToString() + values.FILE_NAME));
                         if (System.IO.File.Exists(realPath))
-                            set("FILE_CREATE_DATE", System.IO.File.GetLastWriteTimeUtc(realPath).ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", System.Globalization.CultureInfo.InvariantCulture));
+                            set("FILE_CREATE_DATE", StringFunctions.FormatKMEDateTime(System.IO.File.GetLastWriteTimeUtc(realPath)));
                     }
                 }
-                string now = nowString();
+                string now = TableUtilitiy.CurrentDateTimeStr();
                 if ((mask & UpdateSongsMask.InputDate) != 0) set("CREATED", now);
                 set("MODIFIED", now);
 
@@ -492,8 +489,8 @@ namespace Zalnodor.Music.Database
                 {
                     if (songIDs != null && !songIDs.Contains((string)row["SONG_ID"]))
                         continue;
-                    DateTime time;
-                    DateTime.TryParse((string)row["FILE_CREATE_DATE"], null, System.Globalization.DateTimeStyles.AdjustToUniversal, out time);
+                    string s = (string)row["FILE_CREATE_DATE"];
+                    DateTime time = string.IsNullOrEmpty(s) ? DateTime.MinValue : StringFunctions.ParseKMEDateTime(s);
                     // 取り込みは実際のパスで引く
                     dict[context.GetRealPath2(new ManagedFilePath((string)row["IMPORT_FOLDER"] + (string)row["FILE_NAME"]))] = time;
                 }
@@ -544,8 +541,8 @@ namespace Zalnodor.Music.Database
                         string playlistID = GetPlaylistID(targetID, playlistName) ?? string.Empty;
                         entries = query("SELECT SONG_ID, LISTSONG_ID FROM T_PLAYLISTSONG WHERE TARGET_ID=@p0 AND PLAYLIST_ID=@p1 ORDER BY SONG_ORDER",
                             targetID, playlistID);
-                        // スマートプレイリスト (属性 2002/1 のルール) は、自動更新するもの、まだ曲のないものをライブラリから選び直す
-                        PlaylistAttTableInfo rule = GetPlaylistTableInfo(targetID, playlistID, 2002, 1);
+                        // スマートプレイリスト (属性 SmartPlaylist のルール) は、自動更新するもの、まだ曲のないものをライブラリから選び直す
+                        PlaylistAttTableInfo rule = GetPlaylistTableInfo(targetID, playlistID, PlaylistAttTableColumnName.SmartPlaylist.ATT_ID, PlaylistAttTableColumnName.SmartPlaylist.ATT_SUB_ID);
                         if (rule != null && !string.IsNullOrEmpty(rule.STR_VALUE1))
                         {
                             SmartPlaylistProperty prop = SmartPlaylistFunction.FromString(rule.STR_VALUE1);
@@ -682,9 +679,12 @@ namespace Zalnodor.Music.Database
             table.LoadDataRow(values, true);
         }
 
+        /// <summary>
+        /// 曲の形式 (ENC_TYPE は拡張子、FLAC は "flac") でなければ動画
+        /// </summary>
         private static bool isVideo(DataRow row)
         {
-            return Array.IndexOf(SongEncTypes, ((string)row["ENC_TYPE"]).ToLowerInvariant()) < 0;
+            return !SongFinder.isSongFile("." + (string)row["ENC_TYPE"]);
         }
 
         /// <summary>
@@ -797,7 +797,7 @@ namespace Zalnodor.Music.Database
             {
                 assertNoPlaylist(targetID, playlistName);
                 string id = Guid.NewGuid().ToString("N");
-                string now = nowString();
+                string now = TableUtilitiy.CurrentDateTimeStr();
                 exec("INSERT INTO T_PLAYLIST (TARGET_ID, PLAYLIST_ID, PLAYLIST_NAME, CREATED, MODIFIED) VALUES (@p0, @p1, @p2, @p3, @p3)",
                     targetID, id, playlistName, now);
                 if (kind == PlaylistContentsKind.Video)
@@ -816,7 +816,7 @@ namespace Zalnodor.Music.Database
                 string fromID = assertPlaylist(fromTargetID, playlistName);
                 assertNoPlaylist(toTargetID, playlistName);
                 string id = Guid.NewGuid().ToString("N");
-                string now = nowString();
+                string now = TableUtilitiy.CurrentDateTimeStr();
                 exec("INSERT INTO T_PLAYLIST (TARGET_ID, PLAYLIST_ID, PLAYLIST_NAME, CREATED, MODIFIED) VALUES (@p0, @p1, @p2, @p3, @p3)",
                     toTargetID, id, playlistName, now);
                 exec("INSERT INTO T_PLAYLISTATT SELECT @p0, @p1, ATT_ID, ATT_SUB_ID, INT_VALUE1, INT_VALUE2, INT_VALUE3, INT_VALUE4, INT_VALUE5, " +
@@ -838,7 +838,7 @@ namespace Zalnodor.Music.Database
                 if (oldName == newName)
                     return;
                 assertNoPlaylist(targetID, newName);
-                exec("UPDATE T_PLAYLIST SET PLAYLIST_NAME=@p0, MODIFIED=@p1 WHERE TARGET_ID=@p2 AND PLAYLIST_ID=@p3", newName, nowString(), targetID, id);
+                exec("UPDATE T_PLAYLIST SET PLAYLIST_NAME=@p0, MODIFIED=@p1 WHERE TARGET_ID=@p2 AND PLAYLIST_ID=@p3", newName, TableUtilitiy.CurrentDateTimeStr(), targetID, id);
                 exec("UPDATE T_SLIDESHOW SET LIST_NAME=@p0 WHERE TARGET_ID=@p1 AND LIST_NAME=@p2", newName, targetID, oldName);
                 reload("T_PLAYLIST");
             }
@@ -852,7 +852,7 @@ namespace Zalnodor.Music.Database
             lock (_lockObject)
             {
                 string id = assertPlaylist(targetID, playlistName);
-                exec("UPDATE T_PLAYLIST SET SYNC_ACTION=3, MODIFIED=@p0 WHERE TARGET_ID=@p1 AND PLAYLIST_ID=@p2", nowString(), targetID, id);
+                exec("UPDATE T_PLAYLIST SET SYNC_ACTION=3, MODIFIED=@p0 WHERE TARGET_ID=@p1 AND PLAYLIST_ID=@p2", TableUtilitiy.CurrentDateTimeStr(), targetID, id);
                 reload("T_PLAYLIST");
             }
         }
@@ -993,7 +993,7 @@ namespace Zalnodor.Music.Database
 
         private void touchPlaylist(uint targetID, string playlistID)
         {
-            exec("UPDATE T_PLAYLIST SET MODIFIED=@p0 WHERE TARGET_ID=@p1 AND PLAYLIST_ID=@p2", nowString(), targetID, playlistID);
+            exec("UPDATE T_PLAYLIST SET MODIFIED=@p0 WHERE TARGET_ID=@p1 AND PLAYLIST_ID=@p2", TableUtilitiy.CurrentDateTimeStr(), targetID, playlistID);
             reload("T_PLAYLIST");
         }
 
@@ -1284,11 +1284,6 @@ namespace Zalnodor.Music.Database
         private static string strOf(object value)
         {
             return value is DBNull ? string.Empty : (string)value;
-        }
-
-        private static string nowString()
-        {
-            return DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
         }
 
         #endregion

@@ -88,17 +88,6 @@ namespace Zalnodor.Music.Database
     }
 
     /// <summary>
-    /// ターゲット登録時に作る標準スマートプレイリスト
-    /// </summary>
-    public enum DefaultSmartPlaylistTypes
-    {
-        LatestResisteredSongs,
-        LatestReleasedSongs,
-        FavariteSongs,
-        NotSynchronizedSongs
-    }
-
-    /// <summary>
     /// 条件 1 行
     /// </summary>
     public class SmartPlaylistRuleRecord

@@ -57,6 +57,14 @@ namespace Zalnodor.Music.File
         }
 
         /// <summary>
+        /// 動画のファイルか
+        /// </summary>
+        public static bool isVideoFile(string path)
+        {
+            return _videoExtensions.ContainsKey(Path.GetExtension(path));
+        }
+
+        /// <summary>
         /// 取り込める種類で、ファイルマスクで有効か
         /// </summary>
         private static bool isEnabled(string path)

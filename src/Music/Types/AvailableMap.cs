@@ -1,5 +1,4 @@
-using System;
-using System.IO;
+using Zalnodor.Music.File;
 
 namespace Zalnodor.Music.Types
 {
@@ -13,7 +12,7 @@ namespace Zalnodor.Music.Types
     }
 
     /// <summary>
-    /// 機種種別 (ModelType, 例 "11JJN") ごとの判定。拡張子で判定し、どの機種も同じ表を使う。
+    /// 機種種別 (ModelType, 例 "11JJN") ごとの判定。拡張子で判定し、どの機種も SongFinder の表を使う。
     /// </summary>
     public class AvailableMap
     {
@@ -28,17 +27,14 @@ namespace Zalnodor.Music.Types
 
         private class ExtensionChecker : IAvailableChecker
         {
-            private static readonly string[] SONGS = { ".mp3", ".wma", ".wav", ".m4a", ".flac", ".fla" };
-            private static readonly string[] MOVIES = { ".mp4", ".wmv", ".avi" };
-
             public bool CheckSong(string path)
             {
-                return Array.IndexOf(SONGS, Path.GetExtension(path).ToLower()) >= 0;
+                return SongFinder.isSongFile(path);
             }
 
             public bool CheckMovie(string path)
             {
-                return Array.IndexOf(MOVIES, Path.GetExtension(path).ToLower()) >= 0;
+                return SongFinder.isVideoFile(path);
             }
         }
     }

@@ -85,11 +85,7 @@ namespace Zalnodor
     {
         None,
         Static,
-        Dynamic,
-        FavariteSongs,
-        LatestReleasedSongs,
-        LatestResisteredSongs,
-        NotSynchronizedSongs
+        Dynamic
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Zalnodor.Common;
 using Zalnodor.Music.File;
 
 namespace Zalnodor.Music.Types
@@ -8,11 +9,6 @@ namespace Zalnodor.Music.Types
     /// </summary>
     public class StandardTargetDevice : ITargetDevice
     {
-        /// <summary>
-        /// ターゲットのシステムフォルダ名 (music.dap などを置く)
-        /// </summary>
-        public const string SystemFolderName = "zalnodor.dap";
-
         public StandardTargetDevice(uint targetID, string targetName, TargetKind kind, uint targetSize,
             IManagedFilePath targetFolder, IManagedFilePath systemFolder, IManagedFilePath songFolder, IManagedFilePath videoFolder,
             IPictureContents icon, FileMask fileMask)
@@ -38,7 +34,7 @@ namespace Zalnodor.Music.Types
         public static StandardTargetDevice CreateUSBDevice(string name, IManagedFilePath root, uint sizeMiB, IPictureContents icon, FileMask fileMask)
         {
             // root は区切り文字で終わる (ManagedFilePath のフォルダ)
-            IManagedFilePath system = new ManagedFilePath(root + SystemFolderName);
+            IManagedFilePath system = new ManagedFilePath(root + TargetDeviceSettingDefines.ManagementFolderName);
             return new StandardTargetDevice(root.VolumeSerial, name, TargetKind.USB, sizeMiB, root, system, root, root, icon, fileMask);
         }
 

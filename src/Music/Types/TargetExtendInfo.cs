@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using Zalnodor.Utility;
 
 namespace Zalnodor.Music.Types
 {
@@ -53,22 +54,22 @@ namespace Zalnodor.Music.Types
                 return info;
             }
             XmlElement root = doc.DocumentElement;
-            info.ModelType = getText(root, "ModelType");
-            info.ModelName = getText(root, "ModelName");
-            info.RegisterdProduct = getText(root, "RegisterdProduct");
-            info.VideoInfo = getText(root, "VideoInfo");
-            info.EnableAlbumArt = getText(root, "EnableAlbumArt") == bool.TrueString;
-            info.EnableNormalize = getText(root, "EnableNormalize") == bool.TrueString;
-            info.EnableSabiIntroScan = getText(root, "EnableSabiIntroScan") == bool.TrueString;
-            info.EnableUpdateTag = getText(root, "EnableUpdateTag") == bool.TrueString;
-            info.EnableM3UPlaylist = getText(root, "EnableM3UPlaylist") == bool.TrueString;
-            int.TryParse(getText(root, "TotalSongCount"), out info.TotalSongCount);
-            int.TryParse(getText(root, "TotalVideoCount"), out info.TotalVideoCount);
-            ulong.TryParse(getText(root, "TotalSongFileSize"), out info.TotalSongFileSize);
-            ulong.TryParse(getText(root, "TotalVideoFileSize"), out info.TotalVideoFileSize);
-            ulong.TryParse(getText(root, "AvailableAreaSize"), out info.AvailableAreaSize);
-            info.Sync_Version = getText(root, "Sync_Version");
-            int.TryParse(getText(root, "Sync_Stat"), out info.Sync_Stat);
+            info.ModelType = XmlUtility.GetNodeValueIndirect(root, "ModelType", null);
+            info.ModelName = XmlUtility.GetNodeValueIndirect(root, "ModelName", null);
+            info.RegisterdProduct = XmlUtility.GetNodeValueIndirect(root, "RegisterdProduct", null);
+            info.VideoInfo = XmlUtility.GetNodeValueIndirect(root, "VideoInfo", null);
+            info.EnableAlbumArt = XmlUtility.GetNodeValueIndirect(root, "EnableAlbumArt", null) == bool.TrueString;
+            info.EnableNormalize = XmlUtility.GetNodeValueIndirect(root, "EnableNormalize", null) == bool.TrueString;
+            info.EnableSabiIntroScan = XmlUtility.GetNodeValueIndirect(root, "EnableSabiIntroScan", null) == bool.TrueString;
+            info.EnableUpdateTag = XmlUtility.GetNodeValueIndirect(root, "EnableUpdateTag", null) == bool.TrueString;
+            info.EnableM3UPlaylist = XmlUtility.GetNodeValueIndirect(root, "EnableM3UPlaylist", null) == bool.TrueString;
+            info.TotalSongCount = XmlUtility.GetNodeValueIndirect(root, "TotalSongCount", 0);
+            info.TotalVideoCount = XmlUtility.GetNodeValueIndirect(root, "TotalVideoCount", 0);
+            ulong.TryParse(XmlUtility.GetNodeValueIndirect(root, "TotalSongFileSize", null), out info.TotalSongFileSize);
+            ulong.TryParse(XmlUtility.GetNodeValueIndirect(root, "TotalVideoFileSize", null), out info.TotalVideoFileSize);
+            ulong.TryParse(XmlUtility.GetNodeValueIndirect(root, "AvailableAreaSize", null), out info.AvailableAreaSize);
+            info.Sync_Version = XmlUtility.GetNodeValueIndirect(root, "Sync_Version", null);
+            info.Sync_Stat = XmlUtility.GetNodeValueIndirect(root, "Sync_Stat", 0);
             return info;
         }
 
@@ -97,13 +98,6 @@ namespace Zalnodor.Music.Types
             setText(root, "Sync_Version", info.Sync_Version);
             setText(root, "Sync_Stat", info.Sync_Stat.ToString());
             device.ExtendProperty = doc.OuterXml;
-        }
-
-        // 要素がなければ null (未設定の ModelName は null のまま)
-        private static string getText(XmlElement root, string name)
-        {
-            XmlNodeList list = root.GetElementsByTagName(name);
-            return list.Count > 0 ? list[0].InnerText : null;
         }
 
         private static void setText(XmlElement root, string name, string value)
