@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml.Serialization;
 using Zalnodor.Music.Types;
@@ -81,12 +82,12 @@ namespace Zalnodor.DataManager
         private static List<DisplayItemInfo> CreateDefaultItems()
         {
             object[,] defaults = {
-                { DisplayItemId.SongName, "SONG_NAME", "Title", true },
-                { DisplayItemId.ArtistName, "ARTIST_NAME", "Artist", true },
-                { DisplayItemId.AlbumName, "ALBUM_NAME", "Album", true },
+                { DisplayItemId.SongName, "SONG_NAME", Properties.Resources.String_FileListColumn_SongName, true },
+                { DisplayItemId.ArtistName, "ARTIST_NAME", Properties.Resources.String_FileListColumn_ArtistName, true },
+                { DisplayItemId.AlbumName, "ALBUM_NAME", Properties.Resources.String_FileListColumn_AlbumName, true },
                 { DisplayItemId.Duration, "DURATION", "Time", true },
                 { DisplayItemId.Rating, "USER_RATING", "Rating", true },
-                { DisplayItemId.GenreName, "GENRE_NAME", "Genre", true },
+                { DisplayItemId.GenreName, "GENRE_NAME", Properties.Resources.String_FileListColumn_GenreName, true },
                 { DisplayItemId.TrackNumber, "ALBUM_TRACK", "Track", true },
                 { DisplayItemId.Year, "YEAR", "Year", true },
                 { DisplayItemId.AnalyzeStatus, "ANALYZE_STATUS_IMAGE", "Analysis", true },
@@ -247,11 +248,16 @@ namespace Zalnodor.DataManager
         }
 
         /// <summary>
-        /// 楽曲検索の設定を読み込みます。
+        /// 楽曲検索の設定を読み込みます。言語が保存されていないときはUIの言語を返します。
         /// </summary>
         public LookupSongSettingInfo LoadLookupSongSettingInfo()
         {
-            return new LookupSongSettingInfo(_data.LookupMaskFlag, _data.LookupLanguage);
+            string language = _data.LookupLanguage;
+            if (string.IsNullOrEmpty(language))
+            {
+                language = CultureInfo.CurrentUICulture.Name;
+            }
+            return new LookupSongSettingInfo(_data.LookupMaskFlag, language);
         }
 
         /// <summary>

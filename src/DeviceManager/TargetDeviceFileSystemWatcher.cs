@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.IO;
+using System.Threading;
 
 namespace Zalnodor.DeviceManager
 {
@@ -16,6 +17,8 @@ namespace Zalnodor.DeviceManager
 
         private FileSystemWatcher _watcher;
         private AsyncOperation _asyncOp;
+        // 通知を送って、まだ UI スレッドで処理されていないとき 1。その間のイベントはまとめて1回の通知にします。
+        private int _posted;
 
         /// <summary>
         /// path 以下の監視を始めます。それまでの監視は止めます。path が null、空、存在しないフォルダのときは監視しません。
@@ -28,6 +31,7 @@ namespace Zalnodor.DeviceManager
                 return;
             }
             _asyncOp = AsyncOperationManager.CreateOperation(null);
+            _posted = 0;
             _watcher = new FileSystemWatcher(path);
             _watcher.IncludeSubdirectories = true;
             _watcher.Created += new FileSystemEventHandler(OnChanged);
@@ -58,8 +62,13 @@ namespace Zalnodor.DeviceManager
             {
                 return;
             }
+            if (Interlocked.Exchange(ref _posted, 1) != 0)
+            {
+                return;
+            }
             op.Post(delegate(object state)
             {
+                Interlocked.Exchange(ref _posted, 0);
                 FreeAreaChanedEventHandler handler = FreeAreaChanged;
                 if (handler != null && _asyncOp == op)
                 {

@@ -15,7 +15,6 @@ namespace Zalnodor.Lasso
         private readonly string sak;
         private readonly CultureInfo culture;
         public readonly string albumID;
-        public readonly string songID;
         public readonly string trackID;
         public int maxResponses = 1;
         public object requestControlObject;
@@ -33,7 +32,6 @@ namespace Zalnodor.Lasso
         public AlbumLookupTask(EventWaitHandle evRunning, string server, string sak, CultureInfo culture, string songID, string trackID)
             : this(evRunning, server, sak, culture, null)
         {
-            this.songID = songID;
             this.trackID = trackID;
         }
 

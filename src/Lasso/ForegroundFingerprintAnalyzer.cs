@@ -38,7 +38,7 @@ namespace Zalnodor.Lasso
         public ForegroundFingerprintAnalyzer(IMasterDatabase2 db, IEnumerable<string> songIDs, FindSongDelegate findSong, string lassoServer, string lassoSak)
         {
             this.db = db;
-            DataTable songs = _MasterDatabaseAccessor2.GetTable(db, "T_SONG_MASTER");
+            DataTable songs = _MasterDatabaseAccessor2.GetTable(db, SongItemsColumnNames.T_SONG_MASTER);
             this.tblSong = songs.Clone();
             foreach (string songID in songIDs)
             {

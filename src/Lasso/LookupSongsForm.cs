@@ -16,6 +16,12 @@ namespace Zalnodor
     /// </summary>
     public class LookupSongsForm : IxdavoForm
     {
+        // 曲ごとの結果欄の表示
+        private const string StatusLookingUp = "Looking up...";
+        private const string StatusFound = "Found";
+        private const string StatusNoData = "No data";
+        private const string StatusCouldNotLookUp = "Could not look up";
+
         private readonly ForegroundFingerprintAnalyzer analyzer;
         private readonly CultureInfo lookupCulture = CultureInfo.CurrentUICulture;
         private readonly DataGridView songGrid = new DataGridView();
@@ -46,7 +52,7 @@ namespace Zalnodor
                 {
                     continue;
                 }
-                int index = this.songGrid.Rows.Add(row.Cells["SONG_NAME"].Value, row.Cells["ARTIST_NAME"].Value, row.Cells["ALBUM_NAME"].Value, "Looking up...");
+                int index = this.songGrid.Rows.Add(row.Cells["SONG_NAME"].Value, row.Cells["ARTIST_NAME"].Value, row.Cells["ALBUM_NAME"].Value, StatusLookingUp);
                 this.songRows.Add(songID, this.songGrid.Rows[index]);
                 songIDs.Add(songID);
             }
@@ -90,7 +96,7 @@ namespace Zalnodor
             if (subId == 1 && this.songRows.TryGetValue(songId, out row))
             {
                 this.updated = true;
-                row.Cells["STATUS"].Value = (amgId != null) ? "Found" : "No data";
+                row.Cells["STATUS"].Value = (amgId != null) ? StatusFound : StatusNoData;
             }
         }
 
@@ -113,9 +119,9 @@ namespace Zalnodor
             }
             foreach (DataGridViewRow row in this.songRows.Values)
             {
-                if ((string)row.Cells["STATUS"].Value == "Looking up...")
+                if ((string)row.Cells["STATUS"].Value == StatusLookingUp)
                 {
-                    row.Cells["STATUS"].Value = "Could not look up";
+                    row.Cells["STATUS"].Value = StatusCouldNotLookUp;
                 }
             }
         }

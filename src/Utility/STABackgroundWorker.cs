@@ -19,14 +19,6 @@ namespace Zalnodor.Utility
         private volatile bool _cancellationPending;
 
         /// <summary>
-        /// 実行中か
-        /// </summary>
-        public bool IsBusy
-        {
-            get { return _operation != null; }
-        }
-
-        /// <summary>
         /// CancelAsync が呼ばれたか
         /// </summary>
         public bool CancellationPending

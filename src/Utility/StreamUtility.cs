@@ -12,12 +12,7 @@ namespace Zalnodor.Utility
         /// </summary>
         public static void Copy(Stream input, Stream output)
         {
-            byte[] buffer = new byte[4096];
-            int read;
-            while ((read = input.Read(buffer, 0, buffer.Length)) > 0)
-            {
-                output.Write(buffer, 0, read);
-            }
+            input.CopyTo(output);
         }
     }
 }
