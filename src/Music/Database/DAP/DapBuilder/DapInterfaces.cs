@@ -4,44 +4,44 @@ using System.IO;
 
 namespace Zalnodor.Music.Database.DAP.DapBuilder
 {
-	/// <summary>DAP に書き出す機能</summary>
+	/// <summary>Features written to the DAP</summary>
 	[Flags]
 	public enum DAPFeature
 	{
 		None = 0,
-		/// <summary>サビ位置</summary>
+		/// <summary>Chorus (sabi) position</summary>
 		Sabi = 0x01,
-		/// <summary>アルバム・プレイリストのスライドショー</summary>
+		/// <summary>Slide show of albums and playlists</summary>
 		SlidShow = 0x02,
-		/// <summary>曲のアルバムアート</summary>
+		/// <summary>Album art of tracks</summary>
 		Picture = 0x04,
-		/// <summary>音量情報</summary>
+		/// <summary>Volume information</summary>
 		Volume = 0x08,
-		/// <summary>クロスフェードプレイリスト</summary>
+		/// <summary>Crossfade playlists</summary>
 		CrossfadePlaylist = 0x10,
 	}
 
-	/// <summary>拡張プレイリストの種類 (ヘッダー先頭の WORD)</summary>
+	/// <summary>Kind of extensible playlist (the WORD at the start of the header)</summary>
 	public enum DapExtensiblePlaylistType : ushort
 	{
-		/// <summary>13 分類の曲調別プレイリスト</summary>
+		/// <summary>Playlist by mood, 13 classes</summary>
 		DALVITRO13 = 1,
-		/// <summary>4 分類の曲調別プレイリスト</summary>
+		/// <summary>Playlist by mood, 4 classes</summary>
 		DALVITRO4 = 2,
-		/// <summary>4 分類から 13 分類への対応</summary>
+		/// <summary>Mapping from the 4 classes to the 13 classes</summary>
 		DALVITRO4To13 = 3,
-		/// <summary>動画プレイリスト</summary>
+		/// <summary>Video playlist</summary>
 		Video = 4,
-		/// <summary>スライドショー</summary>
+		/// <summary>Slide show</summary>
 		SlideShow = 5,
 	}
 
-	/// <summary>曲の識別子 (辞書のキー)</summary>
+	/// <summary>Identifier of a track (dictionary key)</summary>
 	public interface ITrackID
 	{
 	}
 
-	/// <summary>値をそのまま識別子にする <see cref="ITrackID"/> 実装</summary>
+	/// <summary><see cref="ITrackID"/> implementation that uses a value as the identifier</summary>
 	public class TrackIDImpl<T> : ITrackID
 	{
 		private readonly T _id;
@@ -63,7 +63,7 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 		}
 	}
 
-	/// <summary>DAP に書き出す曲</summary>
+	/// <summary>A track written to the DAP</summary>
 	public interface IDapTrack
 	{
 		ITrackID TrackID { get; }
@@ -72,14 +72,14 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 		string ArtistName { get; }
 		string AlbumName { get; }
 		int AlbumTrack { get; }
-		/// <summary>ターゲット上のフォルダ ("/" 区切り、"/" で始まり "/" で終わる)</summary>
+		/// <summary>Folder on the target ("/"-separated, starting and ending with "/")</summary>
 		string FolderName { get; }
 		string FileName { get; }
 		string ShortFolderName { get; }
 		string ShortFileName { get; }
 	}
 
-	/// <summary>画像ファイル (パスはシステムフォルダからの相対)</summary>
+	/// <summary>Picture file (path relative to the system folder)</summary>
 	public interface IDapPictInfo
 	{
 		string PictFileName { get; }
@@ -88,47 +88,47 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 		int PictFileSize { get; }
 	}
 
-	/// <summary>サビ位置と長さ</summary>
+	/// <summary>Chorus (sabi) position and length</summary>
 	public interface IDapSabiInfo
 	{
 		uint SabiPosition { get; }
 		uint SabiTime { get; }
 	}
 
-	/// <summary>曲調</summary>
+	/// <summary>Mood</summary>
 	public interface IDapImpressInfo
 	{
 		uint ImpressX { get; }
 		uint ImpressY { get; }
 	}
 
-	/// <summary>曲の音量</summary>
+	/// <summary>Volume of a track</summary>
 	public interface IDapVolumeInfo
 	{
 		ushort VolumeAverage { get; }
 		ushort VolumePeak { get; }
 	}
 
-	/// <summary>アルバムのスライドショー (アルバムの最初の曲が持つ)</summary>
+	/// <summary>Slide show of an album (held by the album's first track)</summary>
 	public interface IDapTrackSlideShow
 	{
 		IList<IDapPictInfo> AlbumSlideShow { get; }
 	}
 
-	/// <summary>DAP に書き出すプレイリスト</summary>
+	/// <summary>A playlist written to the DAP</summary>
 	public interface IDapPlaylist
 	{
 		string Name { get; }
 		IList<ITrackID> Tracks { get; }
 	}
 
-	/// <summary>プレイリストのスライドショー</summary>
+	/// <summary>Slide show of a playlist</summary>
 	public interface IDapPlaylistSlideShow
 	{
 		IList<IDapPictInfo> SlideShow { get; }
 	}
 
-	/// <summary>拡張プレイリストの 1 レコード</summary>
+	/// <summary>One record of an extensible playlist</summary>
 	public interface IDapExtensiblePlaylistTrack
 	{
 		uint RecordSize { get; }

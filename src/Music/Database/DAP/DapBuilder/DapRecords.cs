@@ -3,25 +3,25 @@ using System.Runtime.InteropServices;
 
 namespace Zalnodor.Music.Database.DAP.DapBuilder
 {
-	/// <summary>DB_HEADER.DataTypeFlag1 のビット</summary>
+	/// <summary>Bits of DB_HEADER.DataTypeFlag1</summary>
 	[Flags]
 	public enum DATATYPEFLAG1 : byte
 	{
-		/// <summary>8.3 形式のフォルダ名・ファイル名を持つ</summary>
+		/// <summary>Has 8.3 folder and file names</summary>
 		HasShortFileName = 0x01,
-		/// <summary>ImpressX/Y は 13 分類 / 4 分類の曲調</summary>
+		/// <summary>ImpressX/Y are the 13-class / 4-class moods</summary>
 		AnalyzeMode_Victor = 0x02,
 	}
 
-	/// <summary>文字列表の中の 1 文字列 (8 バイト)</summary>
+	/// <summary>One string in a string table (8 bytes)</summary>
 	[StructLayout(LayoutKind.Sequential, Pack = 1)]
 	public struct DAPSTR
 	{
-		/// <summary>終端を含むバイト数</summary>
+		/// <summary>Byte count including the terminator</summary>
 		public WinDef.WORD Size;
-		/// <summary>1 文字のバイト数 (UTF-16 は 2)</summary>
+		/// <summary>Bytes per character (2 for UTF-16)</summary>
 		public WinDef.WORD CharSize;
-		/// <summary>文字列表の先頭からのオフセット</summary>
+		/// <summary>Offset from the start of the string table</summary>
 		public WinDef.DWORD Offset;
 
 		public DAPSTR(ushort size, ushort charSize, uint offset)
@@ -32,7 +32,7 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 		}
 	}
 
-	/// <summary>ファイル先頭のヘッダー (64 バイト)</summary>
+	/// <summary>Header at the start of the file (64 bytes)</summary>
 	[StructLayout(LayoutKind.Sequential, Pack = 1)]
 	public struct DB_HEADER
 	{
@@ -64,7 +64,7 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 		public WinDef.BYTE[] Reserved;
 	}
 
-	/// <summary>各セクションへのファイル先頭からのオフセット (128 バイト)</summary>
+	/// <summary>Offsets of each section from the start of the file (128 bytes)</summary>
 	[StructLayout(LayoutKind.Sequential, Pack = 1)]
 	public struct DB_TOC
 	{
@@ -103,7 +103,7 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 		public WinDef.BYTE[] Reserved;
 	}
 
-	/// <summary>曲 1 件 (64 バイト)</summary>
+	/// <summary>One track (64 bytes)</summary>
 	[StructLayout(LayoutKind.Sequential, Pack = 1)]
 	public struct TRACK_INFO
 	{
@@ -123,26 +123,26 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 		public WinDef.WORD VolumePeak;
 	}
 
-	/// <summary>曲 1 件の追加情報 (4 バイト)</summary>
+	/// <summary>Additional information of one track (4 bytes)</summary>
 	[StructLayout(LayoutKind.Sequential, Pack = 1)]
 	public struct TRACK_INFO2
 	{
 		public WinDef.DWORD ChorusPlayTime;
 	}
 
-	/// <summary>ジャンル・アーティスト・アルバム・プレイリスト 1 件 (16 バイト)</summary>
+	/// <summary>One genre, artist, album or playlist (16 bytes)</summary>
 	[StructLayout(LayoutKind.Sequential, Pack = 1)]
 	public struct NAME_INFO
 	{
 		public DAPSTR Name;
-		/// <summary>スライドショー拡張プレイリストの番号 (0 = なし)</summary>
+		/// <summary>Number of the slide-show extensible playlist (0 = none)</summary>
 		public WinDef.WORD SlideShow;
 		public WinDef.WORD TrackCount;
-		/// <summary>曲番号表の中のバイトオフセット</summary>
+		/// <summary>Byte offset in the track number table</summary>
 		public WinDef.DWORD TrackOffset;
 	}
 
-	/// <summary>アルバムアート・スライドショー画像 1 件 (20 バイト)</summary>
+	/// <summary>One album art or slide-show picture (20 bytes)</summary>
 	[StructLayout(LayoutKind.Sequential, Pack = 1)]
 	public struct ALBUMART_INFO
 	{
@@ -153,7 +153,7 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 		public WinDef.DWORD FileSize;
 	}
 
-	/// <summary>アルバムの音量 (4 バイト)</summary>
+	/// <summary>Volume of an album (4 bytes)</summary>
 	[StructLayout(LayoutKind.Sequential, Pack = 1)]
 	public struct ALBUM_VOLUME
 	{
@@ -161,14 +161,14 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 		public WinDef.WORD VolumePeak;
 	}
 
-	/// <summary>クロスフェードプレイリスト 1 件 (書き出されることはなく、大きさだけ使う)</summary>
+	/// <summary>One crossfade playlist (never written; only its size is used)</summary>
 	[StructLayout(LayoutKind.Sequential, Pack = 1)]
 	public struct PLAYLIST_INFO2
 	{
 		public DAPSTR CrossfadePath;
 	}
 
-	/// <summary>階層ブラウズの 1 件 (8 バイト)</summary>
+	/// <summary>One entry of the hierarchical browse (8 bytes)</summary>
 	[StructLayout(LayoutKind.Sequential, Pack = 1)]
 	public struct CATEGORY_INDEX_SORT_TABLE
 	{
@@ -178,7 +178,7 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 		public WinDef.WORD Reserved;
 	}
 
-	/// <summary>階層ブラウズ表の目次 (116 バイト)</summary>
+	/// <summary>Table of contents of the hierarchical browse tables (116 bytes)</summary>
 	[StructLayout(LayoutKind.Sequential, Pack = 1)]
 	public struct EXTEND_BROWS_TOC
 	{

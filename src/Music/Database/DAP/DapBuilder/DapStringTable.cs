@@ -6,7 +6,7 @@ using System.Text;
 namespace Zalnodor.Music.Database.DAP.DapBuilder
 {
 	/// <summary>
-	/// DAP の文字列表。各文字列は終端文字付きで詰めて並び、インデックス 0 はオフセット 0 の空文字列です。
+	/// A DAP string table. The strings are packed one after another with their terminators; index 0 is the empty string at offset 0.
 	/// </summary>
 	public class DapStringTable
 	{
@@ -17,11 +17,11 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 		private readonly MemoryStream _data = new MemoryStream();
 
 		/// <summary>
-		/// 文字列を並べた順に表を作る
+		/// Builds the table in the order of the strings
 		/// </summary>
-		/// <param name="keys">登録した文字列</param>
-		/// <param name="texts">書き出す文字列 (keys と同じ順)</param>
-		/// <param name="enc">文字コード</param>
+		/// <param name="keys">The registered strings</param>
+		/// <param name="texts">The strings to write (in the same order as keys)</param>
+		/// <param name="enc">Encoding</param>
 		internal DapStringTable(IList<string> keys, IList<string> texts, Encoding enc)
 		{
 			ushort charSize = (ushort)enc.GetByteCount("\0");
@@ -37,14 +37,14 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 			}
 		}
 
-		/// <summary>文字列の数</summary>
+		/// <summary>Number of strings</summary>
 		public int Count { get { return _items.Count; } }
 
-		/// <summary>表のバイト数</summary>
+		/// <summary>Size of the table in bytes</summary>
 		public uint Size { get { return (uint)_data.Length; } }
 
 		/// <summary>
-		/// 文字列のインデックス。登録されていない文字列は 0 (空文字列) になります。
+		/// Index of a string. A string that is not registered gives 0 (the empty string).
 		/// </summary>
 		public WinDef.WORD GetIndex(string str)
 		{
@@ -66,13 +66,13 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 			get { return _items[(ushort)GetIndex(str)]; }
 		}
 
-		/// <summary>表に書き出した文字列 (切り詰め後) を返す</summary>
+		/// <summary>Returns the string as written to the table (after truncation)</summary>
 		public string GetString(DAPSTR str)
 		{
 			return _texts[_dictOffset[(uint)str.Offset]];
 		}
 
-		/// <summary>表をストリームに書き出す</summary>
+		/// <summary>Writes the table to a stream</summary>
 		public void WriteToStream(Stream stream)
 		{
 			_data.WriteTo(stream);
@@ -80,15 +80,15 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 	}
 
 	/// <summary>
-	/// <see cref="DapStringTable"/> を作る。名前の表はインデックスが文字列の並び順になるよう整列し、
-	/// パスの表は登録順のままにします。
+	/// <see cref="DapStringTable"/> builder. A name table is sorted so that the indexes follow the order of the strings;
+	/// a path table keeps the order of registration.
 	/// </summary>
 	public class DapStringTableBuilder
 	{
 		private readonly bool _isPathTable;
 		private readonly List<string> _keys = new List<string>();
 		private readonly Dictionary<string, object> _dictKeys = new Dictionary<string, object>(StringComparer.Ordinal);
-		/// <summary>空文字列の代わりに書き出す文字列</summary>
+		/// <summary>String written in place of the empty string</summary>
 		protected string _emptyText = string.Empty;
 
 		public DapStringTableBuilder(bool isPathTable)
@@ -98,9 +98,9 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 		}
 
 		/// <summary>
-		/// 文字列を登録する
+		/// Registers a string
 		/// </summary>
-		/// <returns>初めて登録された文字列なら true</returns>
+		/// <returns>true if the string is registered for the first time</returns>
 		public bool Add(string str)
 		{
 			if (str == null) str = string.Empty;
@@ -119,16 +119,16 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 		}
 
 		/// <summary>
-		/// 表を作る
+		/// Builds the table
 		/// </summary>
-		/// <param name="enc">文字コード</param>
-		/// <param name="maxChars">1 文字列の最大文字数 (超える分は切り捨て)</param>
+		/// <param name="enc">Encoding</param>
+		/// <param name="maxChars">Maximum characters per string (the rest is cut off)</param>
 		public DapStringTable Commit(Encoding enc, int maxChars)
 		{
 			List<string> keys = new List<string>(_keys);
 			if (!_isPathTable)
 			{
-				// 空文字列 (先頭) 以外を、大文字小文字を区別しない順に並べる
+				// sort all but the empty string (first) case-insensitively
 				keys.RemoveAt(0);
 				keys.Sort(delegate(string a, string b)
 				{
@@ -148,7 +148,7 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 	}
 
 	/// <summary>
-	/// ジャンル・アーティスト・アルバム名の表を作る。名前のない曲 (空文字列) は不明の名前で書き出します。
+	/// Builds a table of genre, artist or album names. A track without a name (empty string) is written with the unknown name.
 	/// </summary>
 	public class DapStringTableBuilderForCategoryName : DapStringTableBuilder
 	{

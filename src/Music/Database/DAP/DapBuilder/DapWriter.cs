@@ -5,19 +5,19 @@ using System.Runtime.InteropServices;
 namespace Zalnodor.Music.Database.DAP.DapBuilder
 {
 	/// <summary>
-	/// 曲とプレイリストから DAP データベースファイル (music.dap, video.dap) を書き出す。
+	/// Writes a DAP database file (music.dap, video.dap) from tracks and playlists.
 	/// </summary>
 	public static class DapWriter
 	{
 		/// <summary>
-		/// DAP データベースを書き出す
+		/// Writes a DAP database
 		/// </summary>
-		/// <param name="stream">出力先</param>
-		/// <param name="feature">書き出す機能</param>
-		/// <param name="tracks">曲</param>
-		/// <param name="playlists">プレイリスト (null 可)</param>
-		/// <param name="exPlaylists">拡張プレイリスト (null 可)</param>
-		/// <param name="unknownName">名前のない分類の表示名</param>
+		/// <param name="stream">Output stream</param>
+		/// <param name="feature">Features to write</param>
+		/// <param name="tracks">Tracks</param>
+		/// <param name="playlists">Playlists (may be null)</param>
+		/// <param name="exPlaylists">Extensible playlists (may be null)</param>
+		/// <param name="unknownName">Display names for categories without a name</param>
 		public static void Write(Stream stream, DAPFeature feature, IEnumerable<IDapTrack> tracks, IEnumerable<IDapPlaylist> playlists, IEnumerable<DapExtensiblePlaylist> exPlaylists, DapBuilder.UnknownNameObject unknownName)
 		{
 			DapBuilder builder = new DapBuilder();
@@ -27,7 +27,7 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 				(playlists == null) ? new List<IDapPlaylist>() : new List<IDapPlaylist>(playlists),
 				(exPlaylists == null) ? null : new List<DapExtensiblePlaylist>(exPlaylists));
 
-			// BuildTOCInfo と同じ順に書き出す
+			// write in the same order as BuildTOCInfo
 			writeRecord(stream, builder.db_header);
 			writeRecord(stream, builder.db_toc);
 			writeRecords(stream, builder.trackInfo);
@@ -67,7 +67,7 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 			writeRecords(stream, builder.brwsExInfo[2][1]);
 			writeRecords(stream, builder.brwsExInfo[3][1]);
 
-			// 拡張プレイリスト: 全ヘッダーの後に各データ。位置はファイル先頭からのオフセット
+			// extensible playlists: all headers, then each one's data. Positions are offsets from the start of the file
 			long dataPosition = (uint)builder.extendBrowsToc.ExtensiblePlaylist_Pointer
 				+ DapExtensiblePlaylist.HeaderSize * builder.ExPlaylists.Count;
 			foreach (DapExtensiblePlaylist exPlaylist in builder.ExPlaylists)

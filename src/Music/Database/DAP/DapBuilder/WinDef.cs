@@ -3,11 +3,11 @@ using System.Runtime.InteropServices;
 namespace Zalnodor.Music.Database.DAP.DapBuilder
 {
 	/// <summary>
-	/// DAP ファイルの書式で使う Windows 流の整数型 (リトルエンディアン、詰め物なし)
+	/// Windows-style integer types used in the DAP file format (little-endian, no padding)
 	/// </summary>
 	public static class WinDef
 	{
-		/// <summary>1 バイト符号なし整数</summary>
+		/// <summary>1-byte unsigned integer</summary>
 		[StructLayout(LayoutKind.Sequential, Pack = 1)]
 		public struct BYTE
 		{
@@ -17,7 +17,7 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 			public static implicit operator BYTE(byte v) { return new BYTE(v); }
 		}
 
-		/// <summary>2 バイト符号なし整数</summary>
+		/// <summary>2-byte unsigned integer</summary>
 		[StructLayout(LayoutKind.Sequential, Pack = 1)]
 		public struct WORD
 		{
@@ -28,7 +28,7 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 			public static explicit operator WORD(int v) { return new WORD((ushort)v); }
 		}
 
-		/// <summary>4 バイト符号なし整数</summary>
+		/// <summary>4-byte unsigned integer</summary>
 		[StructLayout(LayoutKind.Sequential, Pack = 1)]
 		public struct DWORD
 		{

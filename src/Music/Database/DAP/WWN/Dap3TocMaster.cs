@@ -5,9 +5,9 @@ using System.Text;
 namespace Zalnodor.Music.Database.DAP.WWN
 {
     /// <summary>
-    /// dap3 ファイル (TOC マスタ、dbupdateresponse.dap3) の 1 ディスク分。
-    /// ファイルはリトルエンディアン: "DAP3"、バージョン(int)、シリアル番号、件数(int)、そして各ディスク。
-    /// 文字列は長さ (バイト数、7bit 可変長) 付きの UTF-16LE。
+    /// One disc of a dap3 file (TOC master, dbupdateresponse.dap3).
+    /// The file is little-endian: "DAP3", version (int), serial number, count (int), then each disc.
+    /// Strings are UTF-16LE prefixed with their length (in bytes, 7-bit variable length).
     /// </summary>
     public class Dap3TocMaster
     {
@@ -20,21 +20,21 @@ namespace Zalnodor.Music.Database.DAP.WWN
         public string Title;
         public string ArtistName;
         public readonly List<Track> Tracks = new List<Track>();
-        /// <summary>アルバムアート (PNG)。無ければ長さ 0</summary>
+        /// <summary>Album art (PNG). Length 0 if none</summary>
         public byte[] AlbumArt = new byte[0];
 
         public class Track
         {
             public string TrackID;
             public string Title;
-            /// <summary>演奏時間 (応答の time そのまま)</summary>
+            /// <summary>Playing time (the response's time as is)</summary>
             public int Time;
-            /// <summary>ジャンル (WWNMetaDesc の d_id)</summary>
+            /// <summary>Genre (d_id of WWNMetaDesc)</summary>
             public string GenreID;
         }
 
         /// <summary>
-        /// dap3 ファイルの全ディスクを読みます。形式が違えば InvalidDataException。
+        /// Reads all discs of a dap3 file. InvalidDataException if the format differs.
         /// </summary>
         public static IList<Dap3TocMaster> Read(string path)
         {
@@ -45,7 +45,7 @@ namespace Zalnodor.Music.Database.DAP.WWN
                 {
                     throw new InvalidDataException(path);
                 }
-                r.ReadString(); // シリアル番号
+                r.ReadString(); // serial number
                 for (int n = r.ReadInt32(); 0 < n; n--)
                 {
                     Dap3TocMaster m = new Dap3TocMaster();
@@ -71,7 +71,7 @@ namespace Zalnodor.Music.Database.DAP.WWN
         }
 
         /// <summary>
-        /// シリアル番号とディスクを dap3 ファイルに書きます (上書き)。
+        /// Writes the serial number and the discs to a dap3 file (overwriting it).
         /// </summary>
         public static void Write(string path, string serialNumber, IList<Dap3TocMaster> masters)
         {

@@ -10,13 +10,13 @@ using Zalnodor.Utility;
 namespace Zalnodor.Music.Database.DAP.WWN
 {
     /// <summary>
-    /// フラッシュアップデートの応答ファイル (dbupdateresponse.dap3) を作成します。
-    /// アルバムの内容は情報テーブル (T_INFONATION) の 1004/1 (KEY = AlbumID、STR_VALUE1 = アルバムの dmrResponse) から取ります。
+    /// Creates the flash update response file (dbupdateresponse.dap3).
+    /// The album contents are taken from the information table (T_INFONATION) rows 1004/1 (KEY = AlbumID, STR_VALUE1 = the album's dmrResponse).
     /// </summary>
     public static class WWNDataBuilder
     {
         /// <summary>
-        /// 書き込む 1 ディスク: TOC、アルバムID、ディスク番号、アルバムアート (null 可)
+        /// One disc to write: TOC, album ID, disc number, album art (may be null)
         /// </summary>
         public class CDTocEntry
         {
@@ -35,10 +35,10 @@ namespace Zalnodor.Music.Database.DAP.WWN
         }
 
         /// <summary>
-        /// 選ばれたディスクと、デバイスの TOC マスタのうち選ばれなかった TOC のディスクを書き込みます。
-        /// callback にはアルバム名が渡され、false を返すと書き込まずに OperationCanceledException。
+        /// Writes the chosen discs, and the discs of the device's TOC masters whose TOC was not chosen.
+        /// callback is given the album name; if it returns false, nothing is written and OperationCanceledException is thrown.
         /// </summary>
-        /// <returns>情報テーブルに内容の無かったアルバムのID</returns>
+        /// <returns>IDs of the albums that had no contents in the information table</returns>
         public static IList<string> Write(string dap3Path, IDictionary<string, CDTocEntry> tocs, DataTable info,
             string serialNumber, FunctionDelegate<bool, string> callback, IList<Dap3TocMaster> masters)
         {
@@ -91,7 +91,7 @@ namespace Zalnodor.Music.Database.DAP.WWN
                 discs.Add(m);
             }
 
-            // デバイスが既に持つディスクは、今回選ばれた TOC でなければそのまま残す
+            // keep the discs the device already has unless their TOC was chosen this time
             foreach (Dap3TocMaster m in masters)
             {
                 if (!tocs.ContainsKey(m.Toc))
@@ -106,7 +106,7 @@ namespace Zalnodor.Music.Database.DAP.WWN
         }
 
         /// <summary>
-        /// 情報テーブルから取得済み (INT_VALUE1 = 2) のアルバムの album 要素を探します。無ければ null。
+        /// Finds the album element of an already fetched album (INT_VALUE1 = 2) in the information table. null if none.
         /// </summary>
         private static XmlNode FindAlbum(DataTable info, string albumId)
         {
