@@ -41,7 +41,7 @@ namespace Zalnodor.Music.Database.DAP.WWN
             List<Dap3TocMaster> list = new List<Dap3TocMaster>();
             using (BinaryReader r = new BinaryReader(System.IO.File.OpenRead(path), Encoding.Unicode))
             {
-                if (Encoding.ASCII.GetString(r.ReadBytes(4)) != "DAP3" || r.ReadInt32() != Version)
+                if (Encoding.ASCII.GetString(r.ReadBytes(Magic.Length)) != Encoding.ASCII.GetString(Magic) || r.ReadInt32() != Version)
                 {
                     throw new InvalidDataException(path);
                 }

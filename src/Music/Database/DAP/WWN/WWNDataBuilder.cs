@@ -110,7 +110,9 @@ namespace Zalnodor.Music.Database.DAP.WWN
         /// </summary>
         private static XmlNode FindAlbum(DataTable info, string albumId)
         {
-            string filter = string.Format("ATT_ID=1004 and ATT_SUB_ID=1 and KEY='{0}'", (albumId ?? string.Empty).Replace("'", "''"));
+            string filter = string.Format("ATT_ID={0} and ATT_SUB_ID={1} and KEY='{2}'",
+                (int)MusicDatabaseTags.AttributeType.EX_INFO_TYPE, (int)MusicDatabaseTags.ExInfoAttributeSubType.ALBUM,
+                (albumId ?? string.Empty).Replace("'", "''"));
             foreach (DataRow row in info.Select(filter))
             {
                 if (Convert.ToInt32(row["INT_VALUE1"]) == 2)
