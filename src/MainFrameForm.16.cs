@@ -456,7 +456,10 @@ namespace Zalnodor
         //==================
         internal static class LassoConst
         {
-            public static readonly string Server = Environment.GetEnvironmentVariable("ZALNODOR_LASSO_SERVER") ?? "http://dmr.allmusic.com";
+            public static string Server
+            {
+                get { return Environment.GetEnvironmentVariable("ZALNODOR_LASSO_SERVER") ?? "http://dmr.allmusic.com"; }
+            }
             public static readonly string SAK;
 
             /// <summary>

@@ -6,10 +6,10 @@ using Microsoft.Win32;
 using Zalnodor.Win32.Constants;
 using Zalnodor.Win32;
 using static Zalnodor.Win32.Win32API;
-using Zalnodor.DeviceManager;
 using Zalnodor.Utility;
 
 using Zalnodor.Common;
+using Zalnodor.DeviceManager;
 using Zalnodor.Music;
 using Zalnodor.Music.Database;
 using static Zalnodor.Music.Analyze.SoundNavigator;

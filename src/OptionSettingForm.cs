@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Zalnodor.Controls;
 using Zalnodor.DataManager;
+using Zalnodor.Lasso;
 using Zalnodor.Music.Database;
 
 namespace Zalnodor
@@ -34,10 +35,19 @@ namespace Zalnodor
         }
 
         /// <summary>
-        /// 楽曲検索で置き換える項目 (LookupSongSettingInfo.MaskFlag のビット順)
+        /// 楽曲検索で置き換える項目
         /// </summary>
         private static readonly string[] _lookupReplaceItems = new string[] {
             "Title", "Artist", "Album", "Genre", "Track", "Year", "Publisher", "Composer" };
+
+        /// <summary>
+        /// _lookupReplaceItems の各項目の LookupSongSettingInfo.MaskFlag のビット
+        /// </summary>
+        private static readonly uint[] _lookupReplaceBits = new uint[] {
+            LassoPropertyReplaceSettingsChecker.SongName, LassoPropertyReplaceSettingsChecker.ArtistName,
+            LassoPropertyReplaceSettingsChecker.AlbumName, LassoPropertyReplaceSettingsChecker.GenreName,
+            LassoPropertyReplaceSettingsChecker.AlbumTrack, LassoPropertyReplaceSettingsChecker.Year,
+            LassoPropertyReplaceSettingsChecker.Publisher, LassoPropertyReplaceSettingsChecker.ComposerName };
 
         private readonly IMasterDatabase2 _dbMaster;
         private readonly UserSettingAccesser _setting;
@@ -141,7 +151,7 @@ namespace Zalnodor
             LookupSongSettingInfo lookup = _setting.LoadLookupSongSettingInfo();
             for (int i = 0; i < _lookupReplaceItems.Length; i++)
             {
-                listLookupReplace.Items.Add(_lookupReplaceItems[i], (lookup.MaskFlag & (1u << i)) != 0);
+                listLookupReplace.Items.Add(_lookupReplaceItems[i], (lookup.MaskFlag & _lookupReplaceBits[i]) != 0);
             }
             textBoxLookupLanguage.Text = lookup.Language;
 
@@ -238,7 +248,7 @@ namespace Zalnodor
                 {
                     if (listLookupReplace.GetItemChecked(i))
                     {
-                        mask |= 1u << i;
+                        mask |= _lookupReplaceBits[i];
                     }
                 }
                 _setting.SaveLookupSongSettingInfo(new LookupSongSettingInfo(mask, textBoxLookupLanguage.Text.Trim()));
@@ -290,14 +300,14 @@ namespace Zalnodor
             newLabel(this.tabPageGeneral, "Same file on the target", 12, 16);
             this.comboBoxSameName = new ComboBox();
             this.comboBoxSameName.DropDownStyle = ComboBoxStyle.DropDownList;
-            this.comboBoxSameName.Items.AddRange(new object[] { "Always overwrite", "Overwrite if newer", "Do not overwrite", "Ask" });
+            this.comboBoxSameName.Items.AddRange(new object[] { "Ask", "Always overwrite", "Overwrite if newer", "Do not overwrite" });
             this.comboBoxSameName.Location = new Point(180, 12);
             this.comboBoxSameName.Width = 200;
             this.tabPageGeneral.Controls.Add(this.comboBoxSameName);
             newLabel(this.tabPageGeneral, "File that cannot be transferred", 12, 48);
             this.comboBoxNotTransfer = new ComboBox();
             this.comboBoxNotTransfer.DropDownStyle = ComboBoxStyle.DropDownList;
-            this.comboBoxNotTransfer.Items.AddRange(new object[] { "Continue", "Ask" });
+            this.comboBoxNotTransfer.Items.AddRange(new object[] { "Ask", "Continue" });
             this.comboBoxNotTransfer.Location = new Point(180, 44);
             this.comboBoxNotTransfer.Width = 200;
             this.tabPageGeneral.Controls.Add(this.comboBoxNotTransfer);

@@ -69,10 +69,6 @@ namespace Zalnodor
             {
                 textBoxName.Text = Properties.Resources.String_NewPlaylistName;
             }
-            else
-            {
-                textBoxName.ReadOnly = true;
-            }
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.Globalization;
 using System.Threading;
 using System.Windows.Forms;
@@ -41,36 +40,19 @@ namespace Zalnodor
         /// </summary>
         public DialogResult Run(TocRequest tocs)
         {
-            // サーバーは LassoConst と同じ設定 (環境変数 ZALNODOR_LASSO_SERVER) を、問い合わせのたびに読む
-            string server = Environment.GetEnvironmentVariable("ZALNODOR_LASSO_SERVER") ?? "http://dmr.allmusic.com";
+            string server = MainFrameForm.LassoConst.Server;
             foundTocs.Clear();
             OccuredException = null;
 
             ManualResetEvent evRunning = new ManualResetEvent(true);
-            using (Form form = new Form())
+            using (ProgressForm form = new ProgressForm())
             {
-                Label label = new Label();
-                ProgressBar bar = new ProgressBar();
-                Button cancelButton = new Button();
-                label.Location = new Point(12, 12);
-                label.Size = new Size(296, 20);
-                label.Text = Properties.Resources.String_Message_Wait;
-                bar.Location = new Point(12, 36);
-                bar.Size = new Size(296, 18);
-                bar.Maximum = Math.Max(1, tocs.RequestToc.Count);
-                cancelButton.Location = new Point(233, 62);
-                cancelButton.Size = new Size(75, 24);
-                cancelButton.Text = "Cancel";
-                cancelButton.DialogResult = DialogResult.Cancel;
-                form.ClientSize = new Size(320, 96);
-                form.Controls.AddRange(new Control[] { label, bar, cancelButton });
-                form.CancelButton = cancelButton;
+                ProgressBar bar = form.fileImportProgressBar;
                 form.Text = Application.ProductName;
-                form.FormBorderStyle = FormBorderStyle.FixedDialog;
-                form.MaximizeBox = false;
-                form.MinimizeBox = false;
-                form.ShowInTaskbar = false;
-                form.StartPosition = FormStartPosition.CenterParent;
+                form.filePathLabel.Text = Properties.Resources.String_Message_Wait;
+                bar.Maximum = Math.Max(1, tocs.RequestToc.Count);
+                form.cancelButton.DialogResult = DialogResult.Cancel;
+                form.CancelButton = form.cancelButton;
 
                 bool closed = false;
                 form.FormClosed += delegate { closed = true; };

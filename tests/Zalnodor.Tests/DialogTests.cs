@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
+using Zalnodor.Common;
 using Zalnodor.Controls;
 using Zalnodor.DataManager;
 using Zalnodor.Music.Database;
@@ -166,7 +167,8 @@ namespace Zalnodor.Tests
                         Field<CheckBox>(f, "checkBoxBackgroundAnalysis").Checked = false;
                         Field<CheckedListBox>(f, "listDisplayItems").SetItemChecked(0, false);
                         Field<CheckedListBox>(f, "listLookupReplace").SetItemChecked(1, false);
-                        Field<ComboBox>(f, "comboBoxSameName").SelectedIndex = 2;
+                        Field<ComboBox>(f, "comboBoxSameName").SelectedItem = "Always overwrite";
+                        Field<ComboBox>(f, "comboBoxNotTransfer").SelectedItem = "Continue";
                         Field<ListBox>(f, "listBoxWatchFolders").Items.Add("/music");
                         f.GetType().GetMethod("buttonUpdateLibrary_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { f, EventArgs.Empty });
                     }));
@@ -179,7 +181,9 @@ namespace Zalnodor.Tests
                     Assert.Equal(0, loaded.LoadBackgroundAnalysisSetting());
                     Assert.False(loaded.Items[0].visible);
                     Assert.Equal(0xFDu, loaded.LoadLookupSongSettingInfo().MaskFlag);
-                    Assert.Equal(2, loaded.SameNameSetting);
+                    // 同期 (MainFrameForm.2.cs) は保存した番号を列挙値として読む
+                    Assert.Equal((int)TrnasSettingSameName.AlwaysOverwrite, loaded.SameNameSetting);
+                    Assert.Equal((int)TrnasSettingNotTrnas.Continue, loaded.NotTransferSetting);
                 }
                 finally
                 {
