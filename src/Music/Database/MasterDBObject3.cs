@@ -489,8 +489,9 @@ namespace Zalnodor.Music.Database
                 {
                     if (songIDs != null && !songIDs.Contains((string)row["SONG_ID"]))
                         continue;
-                    string s = (string)row["FILE_CREATE_DATE"];
-                    DateTime time = string.IsNullOrEmpty(s) ? DateTime.MinValue : StringFunctions.ParseKMEDateTime(s);
+                    DateTime time;
+                    DateTime.TryParse((string)row["FILE_CREATE_DATE"], System.Globalization.CultureInfo.InvariantCulture,
+                        System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AdjustToUniversal, out time);
                     // 取り込みは実際のパスで引く
                     dict[context.GetRealPath2(new ManagedFilePath((string)row["IMPORT_FOLDER"] + (string)row["FILE_NAME"]))] = time;
                 }
