@@ -1,10 +1,12 @@
 // Stand-in for the outside song analysis engine that SongAnalyze calls (the mood category and climax
 // ("sabi") analysis). No served package does this work. This plain stand-in decodes the file's PCM
-// (WAV read directly, FLAC through libFLAC by way of SounDecoder.NativeFlacDecoder) and measures it:
-// the loudest stretch is the climax, and the category comes from the overall loudness and a tempo
-// estimate. Files it cannot decode (other formats, broken files) give a failure result.
+// (WAV read directly, FLAC through libFLAC by way of SounDecoder.NativeFlacDecoder, MP3 through the
+// NLayer package) and measures it: the loudest stretch is the climax, and the category comes from the
+// overall loudness and a tempo estimate. Files it cannot decode (other formats, broken files) give a
+// failure result.
 using System;
 using System.IO;
+using NLayer;
 using SounDecoder;
 using Zalnodor.Utility;
 
@@ -39,6 +41,15 @@ namespace SoundAnalyzeEngine
                             return false;
                         }
                         envelope = ReadEnvelope(decoder.Read, decoder.Length, format.Channels, format.SampleRate, format.BitsPerSample / 8, false, progress);
+                    }
+                }
+                else if ((magic[0] == 'I' && magic[1] == 'D' && magic[2] == '3') || (magic[0] == 0xFF && (magic[1] & 0xE0) == 0xE0))
+                {
+                    stream.Position = 0;
+                    using (MpegFile decoder = new MpegFile(stream))
+                    {
+                        // ReadSamples(byte[]) gives 32-bit float samples; Length counts their bytes.
+                        envelope = ReadEnvelope(decoder.ReadSamples, decoder.Length / (decoder.Channels * 4), decoder.Channels, decoder.SampleRate, 4, true, progress);
                     }
                 }
                 else

@@ -27,6 +27,31 @@ namespace Zalnodor.Tests
         }
     }
 
+    public class SoundAnalyzerTests
+    {
+        [Fact]
+        public void DecodesMp3()
+        {
+            // 無音の MP3 (MPEG-1 Layer III 128kbps 44.1kHz ステレオ、417 バイトのフレーム 200 個 = 約 5 秒)
+            string path = Path.Combine(Path.GetTempPath(), "zalnodor_ana_" + Guid.NewGuid().ToString("N") + ".mp3");
+            byte[] frame = new byte[417];
+            frame[0] = 0xFF; frame[1] = 0xFB; frame[2] = 0x90;
+            using (var stream = File.Create(path))
+                for (int i = 0; i < 200; i++)
+                    stream.Write(frame, 0, frame.Length);
+            try
+            {
+                int category, climax;
+                Assert.True(SoundAnalyzeEngine.SoundAnalyzer.Analyze(path, null, out category, out climax));
+                Assert.Equal(1, category);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+
     public class BackgroundAnalyzeTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "zalnodor_ana_" + Guid.NewGuid().ToString("N"));
