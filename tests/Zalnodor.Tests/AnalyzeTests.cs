@@ -76,7 +76,7 @@ namespace Zalnodor.Tests
         }
 
         /// <summary>8 秒の 8kHz モノラル WAV の曲を、解析せずに取り込んだ状態 (1001/0 = 0,0,0,0) で登録します。null なら読めないファイル。</summary>
-        private string AddSong(string name, Func<double, double> wave)
+        private string AddSong(string name, Func<double, double> wave, string fileDir = null)
         {
             string path = Path.Combine(_dir, name + ".wav");
             using (var w = new BinaryWriter(File.Create(path)))
@@ -92,7 +92,7 @@ namespace Zalnodor.Tests
                 else
                     w.Write("not a wave file");
             }
-            var info = new SongInfo { SONG_NAME = name, FILE_DIR = ManagedPathContext.Create().GetManagedPath(_dir + Path.DirectorySeparatorChar),
+            var info = new SongInfo { SONG_NAME = name, FILE_DIR = fileDir != null ? new ManagedFilePath(fileDir) : ManagedPathContext.Create().GetManagedPath(_dir + Path.DirectorySeparatorChar),
                 FILE_NAME = name + ".wav", FILE_EXT = "wav", ENC_TYPE = "wav", DURATION = 8 };
             string id = _db.AddSong_NoEvent(0, info, (o, n) => true);
             _db.SetSongAtt(id, 1001, 0, new[] { 0, 0, 0, 0 }, null);
@@ -153,6 +153,22 @@ namespace Zalnodor.Tests
             // 読めないファイルは失敗 (1001/0 の行なし: AnalzeStatus.Failure) になり、次の解析対象にならない
             Assert.True(Song(broken).IsNull("_ANA_F"));
             Assert.Equal(2, (int)Song(broken)["_SOM_STAT"]);
+        }
+
+        [Fact]
+        public void SongOnUnmountedVolumeStaysWaiting()
+        {
+            // ボリューム DEADBEEF はマウントされていない: 失敗にせず、解析待ちのまま次の ResetProgress まで飛ばす
+            string gone = AddSong("gone", Quiet, "DEADBEEF/nowhere/"), a = AddSong("a", Quiet);
+            var module = Watch(new BackgroundAnalyze(_owner, _db), "bg");
+            module.Start(true);
+            Pump(() => _log.Contains("bg completed"));
+            module.Stop();
+
+            Assert.Contains("bg Canceled gone.wav", _log);
+            Assert.Contains("bg Successed a.wav", _log);
+            Assert.Equal(2, _log.FindAll(s => s.StartsWith("bg start")).Count);
+            Assert.Equal(0, (int)Song(gone)["_ANA_F"]);
         }
 
         [Fact]

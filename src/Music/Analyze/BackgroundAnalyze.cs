@@ -44,6 +44,8 @@ namespace Zalnodor.Music.Analyze
         private bool _stop;
         /// <summary>次の曲を探す必要がある</summary>
         private bool _hasWork;
+        /// <summary>ボリュームがマウントされていないため、次の ResetProgress まで飛ばす曲</summary>
+        private readonly HashSet<string> _skipped = new HashSet<string>();
         private int _progressNow;
         private int _progressMax;
 
@@ -126,6 +128,7 @@ namespace Zalnodor.Music.Analyze
             int count = SelectSongAtt(NotYetFilter).Length;
             lock (_sync)
             {
+                _skipped.Clear();
                 _progressNow = 0;
                 _progressMax = count;
                 _hasWork = true;
@@ -165,7 +168,17 @@ namespace Zalnodor.Music.Analyze
         {
             isReAnalyze = false;
             DataRow[] rows = SelectSongAtt(NotYetFilter);
-            return rows.Length == 0 ? null : (string)rows[0]["SONG_ID"];
+            lock (_sync)
+            {
+                foreach (DataRow row in rows)
+                {
+                    if (!_skipped.Contains((string)row["SONG_ID"]))
+                    {
+                        return (string)row["SONG_ID"];
+                    }
+                }
+            }
+            return null;
         }
 
         /// <summary>
@@ -300,6 +313,12 @@ namespace Zalnodor.Music.Analyze
                 {
                     result = BackAnalyisResult.Canceled;
                 }
+                // A song whose volume is not mounted (no real path) stays waiting, skipped until ResetProgress.
+                if (string.IsNullOrEmpty(path))
+                {
+                    result = BackAnalyisResult.Canceled;
+                    _skipped.Add(songId);
+                }
             }
 
             try
@@ -319,7 +338,7 @@ namespace Zalnodor.Music.Analyze
                 result = BackAnalyisResult.FatalError;
             }
 
-            if (result != BackAnalyisResult.Canceled)
+            if (result != BackAnalyisResult.Canceled || string.IsNullOrEmpty(path))
             {
                 AddProgressValue(1);
             }
