@@ -1,8 +1,8 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
-using System.Text;
 using Zalnodor.Music.Types;
+using Zalnodor.Utility;
 
 namespace Zalnodor.Music.File
 {
@@ -173,11 +173,11 @@ namespace Zalnodor.Music.File
                                 int size = Marshal.SizeOf(typeof(LibFlacBridge.FLAC__StreamMetadata_VorbisComment_Entry));
                                 for (int i = 0; i < data.num_comments; i++)
                                 {
-                                    LibFlacBridge.FLAC__StreamMetadata_VorbisComment_Entry entry = (LibFlacBridge.FLAC__StreamMetadata_VorbisComment_Entry)
-                                        Marshal.PtrToStructure(new IntPtr(data.comments.ToInt64() + i * size), typeof(LibFlacBridge.FLAC__StreamMetadata_VorbisComment_Entry));
-                                    byte[] bytes = new byte[entry.length];
-                                    Marshal.Copy(entry.entry, bytes, 0, bytes.Length);
-                                    setVorbisComment(info, Encoding.UTF8.GetString(bytes));
+                                    LibFlacBridge.FLAC__StreamMetadata_VorbisComment_Entry entry = CastUtility.Get<LibFlacBridge.FLAC__StreamMetadata_VorbisComment_Entry>(data.comments, i * size);
+                                    using (M_UTF8 comment = new M_UTF8(entry.entry, entry.length, false))
+                                    {
+                                        setVorbisComment(info, comment.STR);
+                                    }
                                 }
                                 break;
                         }
