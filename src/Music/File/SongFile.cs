@@ -37,7 +37,7 @@ namespace Zalnodor.Music.File
             get { return Ext == "flac" || Ext == "fla"; }
         }
 
-        private TagLib.File openTagFile()
+        internal TagLib.File openTagFile()
         {
             // .fla は TagLib が拡張子から種類を決められない
             return TagLib.File.Create(_path, IsFlac ? "taglib/flac" : "taglib/" + Ext, TagLib.ReadStyle.Average);

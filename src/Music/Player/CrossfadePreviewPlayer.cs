@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Windows.Forms;
 using AxWMPLib;
+using Zalnodor.Music.File;
 using Zalnodor.Utility;
 
 namespace Zalnodor.Music.Player
@@ -39,7 +40,6 @@ namespace Zalnodor.Music.Player
         private double _fadeOutDuration;
         private int _overlapTime;
         private int _volume;
-        private bool _repeat;
         private bool _fadeInStarted;
 
         public CrossfadePreviewPlayer()
@@ -104,8 +104,8 @@ namespace Zalnodor.Music.Player
         {
             try
             {
-                using (TagLib.File fadeOut = TagLib.File.Create(fadeOutFile))
-                using (TagLib.File.Create(fadeInFile))
+                using (TagLib.File fadeOut = new SongFile(fadeOutFile).openTagFile())
+                using (new SongFile(fadeInFile).openTagFile())
                 {
                     _fadeOutDuration = fadeOut.Properties.Duration.TotalSeconds;
                 }
@@ -128,14 +128,13 @@ namespace Zalnodor.Music.Player
         /// <summary>
         /// プレビューを先頭から再生する
         /// </summary>
-        /// <param name="repeat">終わりまで再生したら先頭から繰り返す</param>
+        /// <param name="repeat">使わない (終わりまで再生すると止まる)</param>
         public void Play(bool repeat)
         {
             if (!IsReady)
             {
                 return;
             }
-            _repeat = repeat;
             stopPlayers();
 
             _fadeOutPlayer.URL = _fadeOutFile;
@@ -177,14 +176,7 @@ namespace Zalnodor.Music.Player
             double now = _watch.Elapsed.TotalSeconds;
             if (now >= MARGIN_TIME * 2 + _overlapTime)
             {
-                if (_repeat)
-                {
-                    Play(true);
-                }
-                else
-                {
-                    stopPreview(CrossfadePreviewStopType.MediaEnded);
-                }
+                stopPreview(CrossfadePreviewStopType.MediaEnded);
                 return;
             }
             if (!_fadeInStarted && now >= MARGIN_TIME)
