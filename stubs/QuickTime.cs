@@ -8,7 +8,7 @@ using System.Windows.Forms;
 
 namespace QTOControlLib
 {
-    public enum BorderStylesEnum { bsNone = 0, bsPlain = 1, bs3D = 2 }
+    public enum BorderStylesEnum { bsNone = 0 }
     public enum QTFullScreenSizingModeEnum { qtFullScreenMovieFitsMonitorMaintainAspectRatio = 3 }
     public enum QTSizingModeEnum { qtMovieFitsControlMaintainAspectRatio = 3 }
 }
@@ -143,7 +143,7 @@ namespace AxQTOControlLib
                     }
                     catch (Exception)
                     {
-                        // 開けないファイルは Movie が null
+                        // A file that cannot be opened leaves Movie null.
                     }
                 }
             }

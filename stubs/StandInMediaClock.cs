@@ -22,8 +22,6 @@ namespace StandIn
             }
         }
 
-        public bool Running { get { return _watch.IsRunning; } }
-
         public bool AtEnd { get { return Position >= Duration; } }
 
         /// Seconds, clamped to 0..Duration.

@@ -35,7 +35,6 @@ namespace WMPLib
 
     public interface IWMPMedia
     {
-        double duration { get; }
     }
 }
 
@@ -100,13 +99,10 @@ namespace AxWMPLib
         public IWMPControls Ctlcontrols { get { return this; } }
         public IWMPSettings settings { get { return this; } }
         public IWMPMedia currentMedia { get { return _clock == null ? null : this; } }
-        public WMPPlayState playState { get { return _state; } }
 
         public int volume { get; set; }
         public bool mute { get; set; }
         public bool autoStart { get; set; }
-
-        public double duration { get { return _clock.Duration; } }
 
         public double currentPosition
         {

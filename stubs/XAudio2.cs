@@ -1,6 +1,6 @@
 // Stand-in for XAudio2 (the IXAudio2 COM engine created through XAudio2Importer, and its source
 // voice). No sound: a source voice consumes the PCM buffers submitted to it at the real sample rate
-// (a clock), so SamplesPlayed and BuffersQueued move as on a device; volume is kept.
+// (a clock), so SamplesPlayed and BuffersQueued move as on a device; the volume is ignored.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -17,10 +17,9 @@ namespace Zalnodor.Music.Player.XAudio2
         void Start();
         void Stop();
         void SetVolume(float volume);
-        float GetVolume();
         void SubmitSourceBuffer(byte[] audioData, int audioBytes);
         void FlushSourceBuffers();
-        /// 再生済みサンプル数と未再生バッファ数
+        /// Samples played and buffers not yet played.
         void GetState(out ulong samplesPlayed, out int buffersQueued);
         void DestroyVoice();
     }
@@ -38,7 +37,6 @@ namespace Zalnodor.Music.Player.XAudio2
             readonly Stopwatch _watch = new Stopwatch();
             readonly Queue<ulong> _bufferEnds = new Queue<ulong>();
             ulong _played, _queuedEnd;
-            float _volume = 1f;
 
             public SourceVoice(int rate, int blockAlign) { _rate = rate; _blockAlign = blockAlign; }
 
@@ -53,14 +51,13 @@ namespace Zalnodor.Music.Player.XAudio2
 
             public void Start() { _watch.Start(); }
             public void Stop() { lock (this) { _played = played(); _watch.Reset(); } }
-            public void SetVolume(float volume) { _volume = volume; }
-            public float GetVolume() { return _volume; }
+            public void SetVolume(float volume) { }
 
             public void SubmitSourceBuffer(byte[] audioData, int audioBytes)
             {
                 lock (this)
                 {
-                    // 全て再生済みの状態からの追加はそこから時計を進める
+                    // A buffer added after all were played starts the clock from there.
                     if (played() >= _queuedEnd && _watch.IsRunning) { _played = _queuedEnd; _watch.Restart(); }
                     _queuedEnd += (ulong)(audioBytes / _blockAlign);
                     _bufferEnds.Enqueue(_queuedEnd);

@@ -42,11 +42,6 @@ namespace Yeti.MMedia
             m_Format = new WaveLib.WaveFormat(info.GetInt32("Format.Rate"), info.GetInt16("Format.Bits"), info.GetInt16("Format.Channels"));
         }
 
-        public WaveLib.WaveFormat Format
-        {
-            get { return m_Format; }
-        }
-
         public virtual void GetObjectData(SerializationInfo info, StreamingContext context)
         {
             info.AddValue("Format.Rate", m_Format.nSamplesPerSec);
