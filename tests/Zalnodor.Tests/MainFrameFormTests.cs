@@ -20,12 +20,12 @@ namespace Zalnodor.Tests
     [Collection("WinForms")]
     public class MainFrameFormTests
     {
-        static T Field<T>(object o, string name)
+        internal static T Field<T>(object o, string name)
         {
             return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
         }
 
-        static object Call(object o, string name, params object[] args)
+        internal static object Call(object o, string name, params object[] args)
         {
             foreach (MethodInfo m in o.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic))
             {
@@ -35,16 +35,16 @@ namespace Zalnodor.Tests
         }
 
         /// <summary>Runs a menu or button handler of the window as its control would.</summary>
-        static void Click(MainFrameForm form, string handler)
+        internal static void Click(MainFrameForm form, string handler)
         {
             Call(form, handler, form, EventArgs.Empty);
         }
 
-        static DataGridView Grid(MainFrameForm form) => Field<AppFileListBrowsePanel>(form, "filelist").DataGridView;
+        internal static DataGridView Grid(MainFrameForm form) => Field<AppFileListBrowsePanel>(form, "filelist").DataGridView;
 
-        static IxdavoLibraryTargetTreeView Tree(MainFrameForm form) => Field<IxdavoLibraryTargetTreeView>(form, "libraryTargetTreeView");
+        internal static IxdavoLibraryTargetTreeView Tree(MainFrameForm form) => Field<IxdavoLibraryTargetTreeView>(form, "libraryTargetTreeView");
 
-        static TreeNode Node(TreeNodeCollection nodes, string path)
+        internal static TreeNode Node(TreeNodeCollection nodes, string path)
         {
             foreach (TreeNode n in nodes)
             {
@@ -55,14 +55,14 @@ namespace Zalnodor.Tests
             return null;
         }
 
-        static void Select(MainFrameForm form, string path)
+        internal static void Select(MainFrameForm form, string path)
         {
             Tree(form).SelectedNode = Node(Tree(form).Nodes, path);
             Application.DoEvents();
         }
 
         /// <summary>Three seconds of silent 16-bit mono WAV.</summary>
-        static string Wav(string home, string name)
+        internal static string Wav(string home, string name)
         {
             string wav = Path.Combine(home, name + ".wav");
             int data = 8000 * 2 * 3;
@@ -75,7 +75,7 @@ namespace Zalnodor.Tests
             return wav;
         }
 
-        static void Import(MainFrameForm form, string home, params string[] names)
+        internal static void Import(MainFrameForm form, string home, params string[] names)
         {
             foreach (string name in names)
             {
@@ -87,7 +87,7 @@ namespace Zalnodor.Tests
         /// <summary>
         /// The library of a previous run that registered the drive E: as the target "Stick".
         /// </summary>
-        static void RegisteredStick(string home)
+        internal static void RegisteredStick(string home)
         {
             Directory.CreateDirectory(Path.Combine(home, "drives", "E:", "zalnodor.dap"));
             string dbPath = (Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\DALVITRO_ZALNODOR_Corporation\\KMEVX2\\zalnodor.db").Replace('\\', '/');
@@ -112,7 +112,7 @@ namespace Zalnodor.Tests
         /// Each dialog the window opens goes to <paramref name="answer"/>; by default it is answered No.
         /// An exception that reaches the message loop fails the test.
         /// </summary>
-        static Task WithWindow(Action<MainFrameForm, string> job, Action<string> prepare = null, Action<Form> answer = null) => Ui.Run(() =>
+        internal static Task WithWindow(Action<MainFrameForm, string> job, Action<string> prepare = null, Action<Form> answer = null) => Ui.Run(() =>
         {
             string home = Path.Combine(Path.GetTempPath(), "zal-home-" + Guid.NewGuid().ToString("N"));
             var variables = new Dictionary<string, string> { { "XDG_DATA_HOME", "data" }, { "XDG_CONFIG_HOME", "config" }, { "ZALNODOR_DRIVES", "drives" } };
@@ -161,7 +161,7 @@ namespace Zalnodor.Tests
             }
         });
 
-        static bool IsMessageBox(Form f) => f.GetType().Name == "MessageBoxForm";
+        internal static bool IsMessageBox(Form f) => f.GetType().Name == "MessageBoxForm";
 
         [Fact]
         public Task WindowOpensOnANewEmptyLibraryAndClosingSavesTheSettings() => WithWindow((form, home) =>
@@ -418,7 +418,7 @@ namespace Zalnodor.Tests
         }, RegisteredStick, f => f.DialogResult = DialogResult.Yes);
 
         /// <summary>Chooses the file in the file dialog Mono's Windows Forms shows, as a user types its name and opens it.</summary>
-        static void OpenInFileDialog(Form dialog, string path)
+        internal static void OpenInFileDialog(Form dialog, string path)
         {
             var controls = new List<Control> { dialog };
             for (int i = 0; i < controls.Count; i++) { foreach (Control c in controls[i].Controls) { controls.Add(c); } }
