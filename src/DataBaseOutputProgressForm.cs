@@ -76,6 +76,7 @@ namespace Zalnodor
 				{
 					_rootDir += "\\";
 				}
+				_rootDir = Zalnodor.Win32.Win32API.GetFullPathName( _rootDir );
 
 				if( System.IO.Directory.Exists( _rootDir ) == false )
 				{
@@ -568,6 +569,9 @@ namespace Zalnodor
 		private void BackWarker_RunWorkerCompleted( object sender, RunWorkerCompletedEventArgs e )
 		{
 			string message = string.Empty;
+			// This must be set before DialogResult (Mono raises the closing as soon as it is set)
+			// and before Close, or OnFormClosing refuses the close.
+			_allowFormClose = true;
 
 			// DoWork never sets e.Cancel, so a cancel request normally arrives as
 			// DataBaseOutputResult.Canceled below.
@@ -607,8 +611,6 @@ namespace Zalnodor
 				MessageBox.Show( message, this.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Information );
 			}
 
-			// This must be set before Close, or OnFormClosing refuses the close.
-			_allowFormClose = true;
 			this.Close();
 		}
 

@@ -110,12 +110,12 @@ namespace Zalnodor {
 				FlashUpdateTargetUserData userData = new FlashUpdateTargetUserData(false);
 				string path = _managedPathContext.GetRealPath(device.TargetFolder);
 				string driveLetter = null;
-				// path[0] is the drive letter of the real path; only when a TOC request exists is
-				// the two-character "X:" stored, otherwise driveLetter stays null.
-				if ((! string.IsNullOrEmpty(path)) && (ReadTocRequest(path[0]) != null)) {
+				// The root name of the real path's drive starts with its letter; only when a TOC request
+				// exists is the two-character "X:" stored, otherwise driveLetter stays null.
+				if ((! string.IsNullOrEmpty(path)) && (ReadTocRequest(Win32API.GetDriveInfo(path).RootDirectory.Name[0]) != null)) {
 					userData.bUpdateMedia = true;
 					icon = CommonImageResource.FlashUpdateDevice;
-					driveLetter = path.Substring(0, 2);
+					driveLetter = Win32API.GetDriveInfo(path).RootDirectory.Name.Substring(0, 2);
 				}
 				else {
 					icon = device.Icon.CreateBitmap();
@@ -332,7 +332,7 @@ namespace Zalnodor {
 	 				IManagedFilePath managedPath = _managedPathContext.GetManagedPathForRemovableTarget(strDriveLetter);
 					if (_dbMaster.TargetDevices.ContainsKey(managedPath.VolumeSerial).Equals(false)) {
 						// 未登録のリムーバブルはView に登録
-						DriveInfo info = new DriveInfo(strDriveLetter);
+						DriveInfo info = Win32API.GetDriveInfo(strDriveLetter);
 						AddUnresisteredDeviceToLibraryTargetTreeView(_managedPathContext, strDriveLetter, info.VolumeLabel);
 					}
 

@@ -323,7 +323,7 @@ namespace Zalnodor {
         /// </summary>
         private static string MakeUpdateRequestFilePath(char chDrive)
         {
-            return string.Format(@"{0}:\zalnodor.dap\dbupdaterequest.xml", chDrive);
+            return Win32API.GetFullPathName(string.Format(@"{0}:\zalnodor.dap\dbupdaterequest.xml", chDrive));
         }
 
         private static bool ExistsTocRequest(char chDrive)
@@ -363,7 +363,7 @@ namespace Zalnodor {
         {
             bool execTargetRegist = true;
 
-            System.IO.DriveInfo driveInfo = new System.IO.DriveInfo(sDriveLetter);
+            System.IO.DriveInfo driveInfo = Win32API.GetDriveInfo(sDriveLetter);
             // For a drive that is not ready, the framework's default DriveNotFoundException text
             // is shown. Paths are then refreshed and the drive's unregistered node is removed.
             if (!driveInfo.IsReady)
@@ -423,7 +423,7 @@ namespace Zalnodor {
                                 Image tblTargetIcon = targetSettingInfo.targetIcon;
 
                                 // TOCリクエストがあったら、ターゲット情報にフラッシュアップデートアイコンを設定する
-                                if (ReadTocRequest(realPath[0]) != null)
+                                if (ReadTocRequest(sDriveLetter[0]) != null)
                                 {
                                     var node = this.libraryTargetTreeView.GetTargetNode(device.TargetID);
                                     if (node.IsFlashUpdateNode)

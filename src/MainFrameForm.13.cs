@@ -469,8 +469,8 @@ namespace Zalnodor
                 // A GUID in the name keeps the probe from colliding with an existing file. Any
                 // exception, not only write protection, counts as not writable and is shown to the
                 // user.
-                string tmpFile = string.Format("{0}:\\zalnodor_writetest_{1}.tmp",
-                    chDrive, Guid.NewGuid().ToString());
+                string tmpFile = Win32API.GetFullPathName(string.Format("{0}:\\zalnodor_writetest_{1}.tmp",
+                    chDrive, Guid.NewGuid().ToString()));
 
                 // tmpファイル作成
                 System.IO.File.WriteAllBytes(tmpFile, new byte[] { });

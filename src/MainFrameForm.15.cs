@@ -165,7 +165,7 @@ namespace Zalnodor
 		{
 			// Flow: look up TOCs online, let the user confirm albums, write once under a progress
 			// dialog, drop the albums that failed, then write again and list the failures.
-			var driveInfo = new DriveInfo(chDrive.ToString());
+			var driveInfo = Zalnodor.Win32.Win32API.GetDriveInfo(chDrive.ToString());
 
 			// This is checked again after every modal step, because the form may have closed or
 			// been disabled, or the drive removed, while the dialog was open.
@@ -479,7 +479,7 @@ namespace Zalnodor
 								//-- ドライブE:\zalnodor.dap\dbupdateresponse.dap3に書き込む
 								//-------------------------------------------------------------------------------
 								failAlbums = WWNDataBuilder.Write(
-									string.Format(@"{0}:\zalnodor.dap\dbupdateresponse.dap3", chDrive),
+									Zalnodor.Win32.Win32API.GetFullPathName(string.Format(@"{0}:\zalnodor.dap\dbupdateresponse.dap3", chDrive)),
 									dictTocAlbum,
 									this._dbMaster.GetInfoTable(),
 									tocs.SerialNumber,
@@ -544,7 +544,7 @@ namespace Zalnodor
 						//-- データベースの書き込み
 						//-------------------------------------------------------------------------------
 						WWNDataBuilder.Write(
-							string.Format(@"{0}:\zalnodor.dap\dbupdateresponse.dap3", chDrive),
+							Zalnodor.Win32.Win32API.GetFullPathName(string.Format(@"{0}:\zalnodor.dap\dbupdateresponse.dap3", chDrive)),
 							dictTocAlbum,
 							this._dbMaster.GetInfoTable(),
 							tocs.SerialNumber,

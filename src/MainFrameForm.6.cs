@@ -818,7 +818,7 @@ namespace Zalnodor
 			if (dev is IUSBDevice) {
 
 				if (!string.IsNullOrEmpty(farFullPath)) {
-					DriveInfo driveInfo = new DriveInfo(farFullPath);
+					DriveInfo driveInfo = Win32API.GetDriveInfo(farFullPath);
 					if (driveInfo.IsReady) {
 						long freeSpace = driveInfo.AvailableFreeSpace;
 						// MB単位に
@@ -967,7 +967,7 @@ namespace Zalnodor
 				}
 
 				// Iconを更新・作成しておいておく・・・・・・
-				deviceSetup.Icon.CreateBitmap().Save(strIconPath, ImageFormat.Png);
+				deviceSetup.Icon.CreateBitmap().Save(Win32API.GetFullPathName(strIconPath), ImageFormat.Png);
 				IFormatter formatter = new ConfigSettingsFormatter();
 				using ( Stream strm = System.IO.File.Create(strConfigPath) ) {
 					formatter.Serialize(strm, deviceSetup);

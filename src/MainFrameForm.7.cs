@@ -320,7 +320,7 @@ namespace Zalnodor
                 {
                     // DriveInfo takes the drive root from the path. A removable drive with no
                     // media reports IsReady false, and then 0 is returned.
-                    DriveInfo driveInfo = new DriveInfo(realPath);
+                    DriveInfo driveInfo = Zalnodor.Win32.Win32API.GetDriveInfo(realPath);
                     if (driveInfo != null && driveInfo.IsReady)
                     {
                         availableFreeSpace = (ulong)driveInfo.AvailableFreeSpace;

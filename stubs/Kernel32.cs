@@ -1,5 +1,6 @@
 // Stand-in for kernel32.dll's drive and volume calls (the logical drives, GetDriveType,
-// GetVolumeInformation, GetShortPathName), for the removable drives (USB memory, SD card) themselves,
+// GetVolumeInformation, GetShortPathName, GetFullPathName) and the DriveInfo of a drive letter or path,
+// for the removable drives (USB memory, SD card) themselves,
 // and for the WM_DEVICECHANGE that Windows sends to top-level windows when a drive comes or goes.
 // Mono has no drive letters. A removable drive here is a folder named like a drive, "E:", inside the
 // folder named by the environment variable ZALNODOR_DRIVES (see README, "Removable drives").
@@ -53,9 +54,58 @@ namespace Zalnodor.Win32
             List<DriveInfo> drives = new List<DriveInfo>(DriveInfo.GetDrives());
             foreach (string folder in DriveFolders())
             {
-                drives.Add((DriveInfo)DriveInfoCtor.Invoke(new object[] { folder, "vfat" }));
+                drives.Add(FolderDrive(folder));
             }
             return drives.ToArray();
+        }
+
+        /// <summary>
+        /// The drive of a letter ("E", "E:", "E:\") or of a path: the drive folder's (not ready when the folder
+        /// is absent), else what DriveInfo gives (Mono: the mount point holding the path).
+        /// </summary>
+        internal static DriveInfo GetDriveInfo(string driveName)
+        {
+            string folder = LetterFolder((driveName.Length == 1) ? driveName + ":" : driveName);
+            if (folder == null && Path.IsPathRooted(driveName))
+            {
+                string path = Path.GetFullPath(driveName);
+                foreach (string present in DriveFolders())
+                {
+                    if (path == present || path.StartsWith(present + "/", StringComparison.Ordinal)) folder = present;
+                }
+            }
+            return (folder != null) ? FolderDrive(folder) : new DriveInfo(driveName);
+        }
+
+        /// <summary>
+        /// A letter-rooted path "E:\..." is the same path in the drive folder "E:"; "\" is a separator
+        /// (as MONO_IOMAP=all takes it, for the calls it does not reach, GDI+ among them).
+        /// </summary>
+        internal static string GetFullPathName(string fileName)
+        {
+            string folder = LetterFolder(fileName);
+            if (folder != null)
+            {
+                fileName = folder + "/" + fileName.Substring(2);
+            }
+            return Path.GetFullPath(fileName.Replace('\\', '/'));
+        }
+
+        /// <summary>The drive folder, present or not, of a name starting with a letter and ':'; else null.</summary>
+        private static string LetterFolder(string name)
+        {
+            string dir = Environment.GetEnvironmentVariable(DrivesVariable);
+            if (string.IsNullOrEmpty(dir) || name.Length < 2 || name[1] != ':' || !char.IsLetter(name[0])
+                || (name.Length > 2 && name[2] != '\\' && name[2] != '/'))
+            {
+                return null;
+            }
+            return Path.Combine(Path.GetFullPath(dir), char.ToUpperInvariant(name[0]) + ":");
+        }
+
+        private static DriveInfo FolderDrive(string folder)
+        {
+            return (DriveInfo)DriveInfoCtor.Invoke(new object[] { folder, "vfat" });
         }
 
         /// <summary>A drive folder is removable (2); other drives as DriveInfo reports (same values).</summary>

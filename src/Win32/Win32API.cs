@@ -199,6 +199,22 @@ namespace Zalnodor.Win32
             return Kernel32.GetDrives();
         }
 
+        /// <summary>
+        /// ドライブ文字("E"、"E:"、"E:\")またはパスのドライブ(Windows では new DriveInfo と同じ)
+        /// </summary>
+        public static DriveInfo GetDriveInfo(string driveName)
+        {
+            return Kernel32.GetDriveInfo(driveName);
+        }
+
+        /// <summary>
+        /// フルパス("E:\..." はドライブ E: 上のパス)
+        /// </summary>
+        public static string GetFullPathName(string fileName)
+        {
+            return Kernel32.GetFullPathName(fileName);
+        }
+
         public static int GetDriveType(string rootPathName)
         {
             return Kernel32.GetDriveType(rootPathName);
