@@ -320,7 +320,7 @@ namespace Zalnodor
             if (String.IsNullOrEmpty(node.DriveLetter) && _dbMaster.TargetDevices.TryGetValue(node.TargetID, out devInfo))
             {
                 string path = _managedPathContext.GetRealPath(devInfo.TargetFolder);
-                drive = path.Substring(0, 2);
+                drive = Win32API.GetDriveInfo(path).RootDirectory.Name.Substring(0, 2);
             }
 
             // With no TOC request on the drive, the method returns true without showing the

@@ -94,6 +94,28 @@ namespace Zalnodor.Tests
         });
 
         [Fact]
+        public Task RegisteredDriveArrivingWithAnUpdateRequestOffersTheUpdate()
+        {
+            bool offered = false;
+            return WithWindow((form, home) =>
+            {
+                File.WriteAllText(Path.Combine(home, "E:", "zalnodor.dap", "dbupdaterequest.xml"), Request);
+                Directory.Move(Path.Combine(home, "E:"), Drive(home, "E:"));
+                Assert.True(Ui.PumpUntil(() => ((IxdavoLibraryTargetTreeNode)Node(Tree(form).Nodes, "Stick")).IsFlashUpdateNode));
+                Select(form, "Stick");
+                Assert.True(offered);
+            }, home =>
+            {
+                RegisteredStick(home);
+                Directory.Move(Drive(home, "E:"), Path.Combine(home, "E:"));
+            }, f =>
+            {
+                offered |= f is ConfirmFlushUpdateForm;
+                f.DialogResult = DialogResult.No;
+            });
+        }
+
+        [Fact]
         public async Task FlashUpdateWritesTheResponseOnTheDrive()
         {
             string catalogue = Path.GetTempFileName();
