@@ -320,7 +320,7 @@ namespace Zalnodor
             if (String.IsNullOrEmpty(node.DriveLetter) && _dbMaster.TargetDevices.TryGetValue(node.TargetID, out devInfo))
             {
                 string path = _managedPathContext.GetRealPath(devInfo.TargetFolder);
-                drive = path.Substring(0, 2);
+                drive = Win32API.GetDriveInfo(path).RootDirectory.Name.Substring(0, 2);
             }
 
             // With no TOC request on the drive, the method returns true without showing the
@@ -469,8 +469,8 @@ namespace Zalnodor
                 // A GUID in the name keeps the probe from colliding with an existing file. Any
                 // exception, not only write protection, counts as not writable and is shown to the
                 // user.
-                string tmpFile = string.Format("{0}:\\zalnodor_writetest_{1}.tmp",
-                    chDrive, Guid.NewGuid().ToString());
+                string tmpFile = Win32API.GetFullPathName(string.Format("{0}:\\zalnodor_writetest_{1}.tmp",
+                    chDrive, Guid.NewGuid().ToString()));
 
                 // tmpファイル作成
                 System.IO.File.WriteAllBytes(tmpFile, new byte[] { });
