@@ -470,8 +470,6 @@ namespace Zalnodor
 						Coroutine.New(delegate(Action funcRelease){
 							try
 							{
-								// The database must be closed before the write. It is loaded again
-								// when the form reloads after the update.
 								_dbMaster.Close();	// WindowsAssociatedReader 開放 (→フラッシュアップ後 FormLoad で再読み込みされる)
 
 								//-------------------------------------------------------------------------------

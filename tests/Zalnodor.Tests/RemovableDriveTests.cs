@@ -135,6 +135,9 @@ namespace Zalnodor.Tests
                         var written = Dap3TocMaster.Read(Path.Combine(Drive(home, "E:"), "zalnodor.dap", "dbupdateresponse.dap3"));
                         Assert.Equal("A1", Assert.Single(written).AlbumID);
                         Assert.Equal(new[] { "One", "Two" }, new[] { written[0].Tracks[0].Title, written[0].Tracks[1].Title });
+                        // The window goes on with its library: a drive that arrives after the update is read against it
+                        Directory.CreateDirectory(Drive(home, "F:"));
+                        Assert.True(Ui.PumpUntil(() => Tree(form).IsExistUnregistTarget("F:")));
                     }, home =>
                     {
                         Directory.CreateDirectory(Path.Combine(Drive(home, "E:"), "zalnodor.dap"));

@@ -79,11 +79,11 @@ namespace Zalnodor.Music.Database
         }
 
         /// <summary>
-        /// DB ファイルを手放します (CloseDatabase と同じ)。
+        /// フラッシュアップデートの前に呼ばれます。ライブラリはそのあとも同じ画面が使うので、開いたままにします
+        /// (CloseDatabase で閉じると、次に使うときに失敗します)。
         /// </summary>
         public void Close()
         {
-            CloseDatabase();
         }
 
         public void Vacuum()
