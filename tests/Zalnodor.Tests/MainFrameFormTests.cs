@@ -61,11 +61,11 @@ namespace Zalnodor.Tests
             Application.DoEvents();
         }
 
-        /// <summary>Three seconds of silent 16-bit mono WAV.</summary>
-        internal static string Wav(string home, string name)
+        /// <summary>Three (or the given) seconds of silent 16-bit mono WAV.</summary>
+        internal static string Wav(string home, string name, int seconds = 3)
         {
             string wav = Path.Combine(home, name + ".wav");
-            int data = 8000 * 2 * 3;
+            int data = 8000 * 2 * seconds;
             using (var w = new BinaryWriter(File.Create(wav)))
             {
                 w.Write("RIFF".ToCharArray()); w.Write(36 + data); w.Write("WAVEfmt ".ToCharArray());

@@ -1042,6 +1042,8 @@ namespace Zalnodor.Music.Database
                     TargetKind kind = (TargetKind)(int)row["TARGET_KIND"];
                     StandardTargetDevice device = kind == TargetKind.CDR
                         ? new StandardCDRDevice(id, name, size, target, system, song, video, icon, mask)
+                        : kind == TargetKind.USB
+                        ? new StandardUSBDevice(id, name, size, target, system, song, video, icon, mask)
                         : new StandardTargetDevice(id, name, kind, size, target, system, song, video, icon, mask);
                     device.TargetPlayer = (string)row["TARGET_PLAYER"];
                     device.ExtendProperty = (string)row["EXTEND_PROPERTY"];

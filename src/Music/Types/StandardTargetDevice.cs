@@ -35,7 +35,7 @@ namespace Zalnodor.Music.Types
         {
             // root は区切り文字で終わる (ManagedFilePath のフォルダ)
             IManagedFilePath system = new ManagedFilePath(root + TargetDeviceSettingDefines.ManagementFolderName);
-            return new StandardTargetDevice(root.VolumeSerial, name, TargetKind.USB, sizeMiB, root, system, root, root, icon, fileMask);
+            return new StandardUSBDevice(root.VolumeSerial, name, sizeMiB, root, system, root, root, icon, fileMask);
         }
 
         public uint TargetID { get; private set; }
@@ -51,6 +51,18 @@ namespace Zalnodor.Music.Types
         public string ExtendProperty { get; set; }
         /// <summary>書き出すファイルの種類</summary>
         public FileMask FileMask { get; private set; }
+    }
+
+    /// <summary>
+    /// USB メモリ、SD カードのターゲット
+    /// </summary>
+    public class StandardUSBDevice : StandardTargetDevice, IUSBDevice
+    {
+        public StandardUSBDevice(uint targetID, string targetName, uint targetSize,
+            IManagedFilePath targetFolder, IManagedFilePath systemFolder, IManagedFilePath songFolder, IManagedFilePath videoFolder,
+            IPictureContents icon, FileMask fileMask)
+            : base(targetID, targetName, TargetKind.USB, targetSize, targetFolder, systemFolder, songFolder, videoFolder, icon, fileMask)
+        { }
     }
 
     /// <summary>
