@@ -1367,7 +1367,7 @@ namespace Zalnodor.Music.Database
                             Bitmap bmpSld = new Bitmap(
                                 _SlidShadow_Left.Width + size.Width + _SlidShadow_Right.Width,
                                 size.Height + _SlidShadow_Bottom.Height,
-                                PixelFormat.Format16bppRgb565);
+                                PixelFormat.Format24bppRgb);
                             disposer.Add(bmpSld);
                             using (Graphics g = Graphics.FromImage(bmpSld))
                             {
@@ -1383,7 +1383,11 @@ namespace Zalnodor.Music.Database
                                 g.DrawImage(_SlidShadow_Right, rcRight);
                                 g.DrawImage(_SlidShadow_Bottom, rcBottom);
                             }
-                            bmpSld.Save(dst.FullName, ImageFormat.Bmp);
+                            // Mono's GDI+ cannot draw on a 16-bit bitmap, so the frame is drawn in 24 bits and
+                            // the file is written in RGB565 (Mono's GDI+ writes it in 24 bits).
+                            Bitmap bmp565 = bmpSld.Clone(new Rectangle(Point.Empty, bmpSld.Size), PixelFormat.Format16bppRgb565);
+                            disposer.Add(bmp565);
+                            bmp565.Save(dst.FullName, ImageFormat.Bmp);
                         }
                         else
                         {
