@@ -154,6 +154,8 @@ namespace Zalnodor.Music.Database
         void ReplacePlaylistSong(uint targetID, string playlistName, IList<string> songIDs);
         void DeletePlaylistSong(uint targetID, string playlistName, IList<int> listSongIDs);
         IList<IPictureContents> ReadPictureList(uint targetID, string name);
+        /// <summary>スライドショーの画像をこの一覧 (この順) に置き換えます。</summary>
+        void WritePictureList(uint targetID, string name, IList<IPictureContents> pictures);
 
         ITargetDictionary TargetDevices { get; }
         ITargetDictionary ReadDevices();

@@ -960,6 +960,20 @@ namespace Zalnodor.Music.Database
             }
         }
 
+        /// <summary>
+        /// スライドショーの画像を pictures (この順) に置き換えます (ターゲット 0 ならアルバム名、それ以外はプレイリスト名で)。
+        /// </summary>
+        public void WritePictureList(uint targetID, string name, IList<IPictureContents> pictures)
+        {
+            lock (_lockObject)
+            {
+                exec("DELETE FROM T_SLIDESHOW WHERE TARGET_ID=@p0 AND LIST_NAME=@p1", targetID, name);
+                int order = 0;
+                foreach (IPictureContents picture in pictures)
+                    exec("INSERT INTO T_SLIDESHOW (TARGET_ID, LIST_NAME, PICT_ORDER, PICT_ID) VALUES (@p0, @p1, @p2, @p3)", targetID, name, ++order, storePicture(picture));
+            }
+        }
+
         private static readonly string[] playlistKeyColumns = { "TARGET_ID", "PLAYLIST_ID", "ATT_ID", "ATT_SUB_ID" };
 
         private PlaylistContentsKind kindOf(uint targetID, string playlistID)
