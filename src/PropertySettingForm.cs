@@ -215,7 +215,11 @@ namespace Zalnodor
             values.YEAR = _textBoxes[5].Text;
             values.PUBLISHER = _textBoxes[6].Text;
             values.COMPOSER_NAME = _textBoxes[7].Text;
-            values.USER_RATING = (int)numericRating.Value;
+            // Under Mono, Value does not follow typed text reliably (typed "04" leaves it at 0), so the
+            // text is read and kept within the box's range, as Value does once it validates the text.
+            decimal rating;
+            values.USER_RATING = decimal.TryParse(numericRating.Text, out rating)
+                ? (int)Math.Max(numericRating.Minimum, Math.Min(numericRating.Maximum, rating)) : (int)numericRating.Value;
             values.PICT_ID = pictureBoxAlbumArt.Image != null ? PictureContents.FromImage(pictureBoxAlbumArt.Image) : null;
 
             UpdateSongsMask mask = UpdateSongsMask.None;
