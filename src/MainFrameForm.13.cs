@@ -76,7 +76,7 @@ namespace Zalnodor
             }
             else if (dropDataObject.GetDataPresent(DragDropDataFormats.LibraryTargetDragNode))
             {
-                IxdavoLibraryTargetTreeNode dragNode = (IxdavoLibraryTargetTreeNode)dropDataObject.GetData(DragDropDataFormats.LibraryTargetDragNode);
+                IxdavoLibraryTargetTreeNode dragNode = dropDataObject.GetData(DragDropDataFormats.LibraryTargetDragNode) as IxdavoLibraryTargetTreeNode;
                 // TargetId is read before the node type is checked because the playlist-copy
                 // branch needs the source target.
                 UInt32 fromTargetID = (UInt32)dropDataObject.GetData(DragDropDataFormats.TargetId);

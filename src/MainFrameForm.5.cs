@@ -691,7 +691,9 @@ namespace Zalnodor
 				string playlistID =this._dbMaster.GetPlaylistID(treeNode.TargetID, treeNode.Text);
 				dataObject.SetData(Music.Types.DragDropDataFormats.TargetId, treeNode.TargetID);
 				dataObject.SetData(Music.Types.DragDropDataFormats.TargetPlaylist, playlistID);
-				dataObject.SetData(Music.Types.DragDropDataFormats.LibraryTargetDragNode, null);
+				// An empty string, read back as no node, marks the data as a playlist's: Mono's
+				// clipboard drops a null entry together with the entries set before it.
+				dataObject.SetData(Music.Types.DragDropDataFormats.LibraryTargetDragNode, string.Empty);
 				dataObject.SetData(Music.Types.DragDropDataFormats.IsVideo, isVideo);
 				// With false, the clipboard data is not kept after the application exits.
 				System.Windows.Forms.Clipboard.SetDataObject(dataObject, false);
@@ -934,7 +936,7 @@ namespace Zalnodor
 					// 無い場合はnull
 					System.Windows.Forms.IDataObject clipboardData = System.Windows.Forms.Clipboard.GetDataObject();
 
-					if(!clipboardData.GetDataPresent(Music.Types.DragDropDataFormats.TargetId))
+					if(clipboardData == null || !clipboardData.GetDataPresent(Music.Types.DragDropDataFormats.TargetId))
 					{
 						return false;
 					}

@@ -69,6 +69,7 @@ namespace Zalnodor
         private Button buttonAddFolder;
         private Button buttonRemoveFolder;
         private Button buttonUpdateLibrary;
+        private CheckBox checkBoxStartupFolderWatching;
         private CheckBox checkBoxMP3;
         private CheckBox checkBoxWMA;
         private CheckBox checkBoxWAV;
@@ -137,6 +138,7 @@ namespace Zalnodor
             {
                 listBoxWatchFolders.Items.Add(folder);
             }
+            checkBoxStartupFolderWatching.Checked = Properties.Settings.Default.EnableStartupFolderWatching;
 
             UserSettingEnableFileType fileType = _setting.LoadFileSettingInfo();
             checkBoxMP3.Checked = fileType.EnableMP3;
@@ -238,6 +240,8 @@ namespace Zalnodor
             fileType.EnableAVI = checkBoxAVI.Checked;
             _setting.SaveFileSettingInfo(fileType);
             _dbMaster.WriteWatchFolders(getWatchFolders());
+            Properties.Settings.Default.EnableStartupFolderWatching = checkBoxStartupFolderWatching.Checked;
+            Properties.Settings.Default.Save();
 
             if (!_videoBrowseMode)
             {
@@ -337,6 +341,7 @@ namespace Zalnodor
             this.checkBoxMP4 = newCheckBox(this.tabPageLibrary, "MP4", 12, 204);
             this.checkBoxWMV = newCheckBox(this.tabPageLibrary, "WMV", 76, 204);
             this.checkBoxAVI = newCheckBox(this.tabPageLibrary, "AVI", 140, 204);
+            this.checkBoxStartupFolderWatching = newCheckBox(this.tabPageLibrary, "Scan the watched folders at start", 12, 228);
 
             // 楽曲検索
             newLabel(this.tabPageLookup, "Replace with looked-up information", 12, 8);

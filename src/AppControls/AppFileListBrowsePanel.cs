@@ -83,6 +83,10 @@ namespace Zalnodor.AppControls
 			this.DataGridView.PlayStateIconPlay = CommonImageResource.play_01;
 			this.DataGridView.PlayStateIconPause = CommonImageResource.pouse_01;
 			this.DataGridView.PlayStateIconCantPlay = CommonImageResource.no_hyphen;
+			this.DataGridView.PlayStateIconNotFound = CommonImageResource.Blank(16, 16);
+			this.DataGridView.PlayStateIconLookupWait = CommonImageResource.Blank(16, 16);
+			this.DataGridView.PlayStateIconGeneratingFingerprint = CommonImageResource.Blank(16, 16);
+			this.DataGridView.PlayStateIconLookup = CommonImageResource.Blank(16, 16);
 			this.DataGridHeader = CreateHeader("DataGridHeader", "DataGridLabel", out this.DataGridLabel);
 
 			Panel status = new Panel();

@@ -224,6 +224,7 @@ namespace Zalnodor.DataManager
             if (_data.EnableWMA) mask |= FileMask.WMA;
             if (_data.EnableWAV) mask |= FileMask.WAV;
             if (_data.EnableM4A) mask |= FileMask.M4A;
+            if (_data.EnableFLAC) mask |= FileMask.FLAC;
             if (_data.EnableMP4) mask |= FileMask.MP4;
             if (_data.EnableWMV) mask |= FileMask.WMV;
             if (_data.EnableAVI) mask |= FileMask.AVI;

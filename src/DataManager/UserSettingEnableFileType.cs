@@ -46,12 +46,12 @@ namespace Zalnodor.DataManager
         /// <param name="mask">対象とするファイルのマスクビット設定</param>
         public UserSettingEnableFileType(FileMask mask)
         {
-            // A type is enabled when any bit of its FileMask value is set in mask. FLAC is never
-            // read from the mask and stays false.
+            // A type is enabled when any bit of its FileMask value is set in mask.
             _enableMP3 = _test(mask, FileMask.MP3);
             _enableWMA = _test(mask, FileMask.WMA);
             _enableWAV = _test(mask, FileMask.WAV);
             _enableM4A = _test(mask, FileMask.M4A);
+            _enableFLAC = _test(mask, FileMask.FLAC);
             // MP4 goes through its property, which writes _EnableMP4. WMV and AVI have no backing
             // field of their own.
             EnableMP4 = _test(mask, FileMask.MP4);

@@ -208,7 +208,7 @@ namespace Zalnodor.Tests
                 info = form.TargetSettingInfo;
                 Assert.Equal("My car", info.targetName);
                 Assert.NotNull(info.targetIcon);
-                Assert.Equal(FileMask.All & ~FileMask.AVI, info.mediaFormatMask);
+                Assert.Equal(FileMask.All & ~FileMask.AVI & ~FileMask.FLAC, info.mediaFormatMask);
                 // 起動時の DeleteUnavailableTarget が残す機種
                 Assert.Contains(ModelBrowseForm.GetSOLBETORModels(ModelBrowseForm.DeviceType.USB | ModelBrowseForm.DeviceType.CD),
                     m => m.ModelName == info.modelName && m.ModelType == info.modelType);

@@ -85,19 +85,21 @@ namespace Zalnodor.Tests
         }
 
         /// <summary>
-        /// The library of a previous run that registered the drive E: as the target "Stick".
+        /// The library of a previous run that registered the drive E: as the target "Stick" (or the given drive).
         /// </summary>
-        internal static void RegisteredStick(string home)
+        internal static void RegisteredStick(string home) => RegisteredStick(home, "Stick", "E:");
+
+        internal static void RegisteredStick(string home, string name, string drive)
         {
-            Directory.CreateDirectory(Path.Combine(home, "drives", "E:", "zalnodor.dap"));
+            Directory.CreateDirectory(Path.Combine(home, "drives", drive, "zalnodor.dap"));
             string dbPath = (Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\DALVITRO_ZALNODOR_Corporation\\KMEVX2\\zalnodor.db").Replace('\\', '/');
             Directory.CreateDirectory(Path.GetDirectoryName(dbPath));
-            DatabaseUpdater.CreateDatabase(dbPath);
+            if (!File.Exists(dbPath)) { DatabaseUpdater.CreateDatabase(dbPath); }
             IMasterDatabase2 db = DatabaseObjectBuilder.CreateMasterDBObject2();
             db.OpenDatabase(dbPath);
             using (Bitmap icon = new Bitmap(16, 16))
             {
-                ITargetDevice dev = StandardTargetDevice.CreateUSBDevice("Stick", ManagedPathContext.Create().GetManagedPathForRemovableTarget("E:"), 64, PictureContents.FromImage(icon), FileMask.All);
+                ITargetDevice dev = StandardTargetDevice.CreateUSBDevice(name, ManagedPathContext.Create().GetManagedPathForRemovableTarget(drive), 64, PictureContents.FromImage(icon), FileMask.All);
                 TargetExtendInfo ext = default(TargetExtendInfo);
                 ext.ModelType = "11JJN";
                 ext.ModelName = "Model 11JJN";

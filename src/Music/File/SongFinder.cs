@@ -7,7 +7,7 @@ namespace Zalnodor.Music.File
 {
     /// <summary>
     /// 取り込める曲と動画のファイルを探します。
-    /// 対象はファイルマスクで有効な種類のファイルです(FLAC はマスクのビットがないので常に対象)。
+    /// 対象はファイルマスクで有効な種類のファイルです。
     /// </summary>
     public static class SongFinder
     {
@@ -22,8 +22,8 @@ namespace Zalnodor.Music.File
             { ".wma", FileMask.WMA },
             { ".wav", FileMask.WAV },
             { ".m4a", FileMask.M4A },
-            { ".flac", FileMask.None },
-            { ".fla", FileMask.None },
+            { ".flac", FileMask.FLAC },
+            { ".fla", FileMask.FLAC },
         };
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace Zalnodor.Music.File
             {
                 return false;
             }
-            return bit == FileMask.None || (_fileMask & bit) != 0;
+            return (_fileMask & bit) != 0;
         }
 
         /// <summary>

@@ -16,6 +16,7 @@ namespace Zalnodor.Music.Types
         MP4 = 0x10,
         WMV = 0x20,
         AVI = 0x40,
-        All = MP3 | WMA | WAV | M4A | MP4 | WMV | AVI
+        FLAC = 0x80,
+        All = MP3 | WMA | WAV | M4A | MP4 | WMV | AVI | FLAC
     }
 }
