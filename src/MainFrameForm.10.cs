@@ -42,8 +42,7 @@ namespace Zalnodor {
 			{
 				MusicCategoryList cl = new MusicCategoryList(Properties.Resources.String_Keyword_Urban, "2814e8da-0cd1-4187-a24b-43c71f545a20", IxdavoLibraryTargetTreeViewNodeIconIndex.CategoryUrban);
 				cl.Add(Properties.Resources.String_SN_Drift, "4023ABF8-B49B-4759-A4AA-2D422709F26F", IxdavoLibraryTargetTreeViewNodeIconIndex.SN_Drift);
-				// The Urban subcategory reuses its parent category's GUID.
-				cl.Add(Properties.Resources.String_SN_Urban, "2814e8da-0cd1-4187-a24b-43c71f545a20", IxdavoLibraryTargetTreeViewNodeIconIndex.SN_Urban);
+				cl.Add(Properties.Resources.String_SN_Urban, "7721E2AF-BD6A-4948-B403-7A0E7A06EDA9", IxdavoLibraryTargetTreeViewNodeIconIndex.SN_Urban);
 				cl.Add(Properties.Resources.String_SN_Sync, "1148BD46-C32D-4157-9931-D68D471E859C", IxdavoLibraryTargetTreeViewNodeIconIndex.SN_Sync);
 				libraryTargetTreeView.AddMusicCategoryNode(cl);
 			}

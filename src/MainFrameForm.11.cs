@@ -53,11 +53,13 @@ namespace Zalnodor
                 case IxdavoLibraryTargetTreeViewNodeType.MusicCategory:
                 case IxdavoLibraryTargetTreeViewNodeType.DetailMusicCategory:
                     IxdavoLibraryTargetTreeViewNodeTag tag = selectNode.Tag as IxdavoLibraryTargetTreeViewNodeTag;
-                    if (_songSelectParams.PlaylistName != selectNode.Text || filelist.DataGridView.DisplayMode != DISPLAY_MODE.LIBRARY_PLAYLIST)
+                    // The node's category ID is handed on as the name: the library view lists the
+                    // songs of that category.
+                    if (_songSelectParams.PlaylistName != (string)tag.UserData || filelist.DataGridView.DisplayMode != DISPLAY_MODE.LIBRARY_PLAYLIST)
                     {
                         filelist.DataGridView.DisplayMode = DISPLAY_MODE.LIBRARY_PLAYLIST;
                         _songSelectParams.TargetDevice = 0;
-                        _songSelectParams.PlaylistName = selectNode.Text;
+                        _songSelectParams.PlaylistName = (string)tag.UserData;
                     }
                     UpdateTargetFreeSpace(false);
                     break;

@@ -506,6 +506,8 @@ namespace Zalnodor.Music.Database
 
         /// <summary>
         /// 曲の一覧。playlistName が "" ならターゲットの全曲 ("\t" なら全動画)、それ以外はプレイリストの曲を順に。
+        /// ライブラリ (ターゲット 0) では、それ以外はカテゴリノードの ID で、そのカテゴリに解析された曲
+        /// (動画のカテゴリはジャンル: ジャンルがその名前の動画)。
         /// artistNames, albumNames (null 可) で絞り込みます。
         /// </summary>
         public DataView CreateCustomFilteredView(uint targetID, string playlistName, string[] artistNames, string[] albumNames)
@@ -523,6 +525,15 @@ namespace Zalnodor.Music.Database
                     foreach (DataRow row in master.Rows)
                     {
                         if (isVideo(row) == video)
+                            addViewRow(table, row, 0);
+                    }
+                }
+                else if (targetID == 0)
+                {
+                    foreach (DataRow row in master.Rows)
+                    {
+                        if (isVideo(row) ? string.Equals((string)row["GENRE_NAME"], playlistName, StringComparison.OrdinalIgnoreCase)
+                            : intOf(row["_ANA_F"]) == 2 && Analyze.SoundNavigator.IsInNode((Analyze.SoundNavigator.CategoryID)intOf(row["_SOM_X"]), playlistName))
                             addViewRow(table, row, 0);
                     }
                 }
