@@ -553,12 +553,13 @@ namespace Zalnodor.Music.Database
                         string playlistID = GetPlaylistID(targetID, playlistName) ?? string.Empty;
                         entries = query("SELECT SONG_ID, LISTSONG_ID FROM T_PLAYLISTSONG WHERE TARGET_ID=@p0 AND PLAYLIST_ID=@p1 ORDER BY SONG_ORDER",
                             targetID, playlistID);
-                        // スマートプレイリスト (属性 SmartPlaylist のルール) は、自動更新するもの、まだ曲のないものをライブラリから選び直す
+                        // スマートプレイリスト (属性 SmartPlaylist のルール) は、更新フラグ (INT_VALUE1) が 1 のもの (自動更新するもの、
+                        // 自動更新しないものは作成・編集のときに 1 回)、まだ曲のないものをライブラリから選び直す
                         PlaylistAttTableInfo rule = GetPlaylistTableInfo(targetID, playlistID, PlaylistAttTableColumnName.SmartPlaylist.ATT_ID, PlaylistAttTableColumnName.SmartPlaylist.ATT_SUB_ID);
                         if (rule != null && !string.IsNullOrEmpty(rule.STR_VALUE1))
                         {
                             SmartPlaylistProperty prop = SmartPlaylistFunction.FromString(rule.STR_VALUE1);
-                            if (prop.AutoUpdate || entries.Rows.Count == 0)
+                            if (rule.INT_VALUE1 == 1 || entries.Rows.Count == 0)
                             {
                                 List<DataRow> songs = new List<DataRow>();
                                 foreach (DataRow row in master.Rows)
