@@ -863,7 +863,8 @@ namespace Zalnodor
 		
 		/// <summary>
 		/// Only rows the grid shows are summed. A DataView source is re-selected with its own
-		/// RowFilter and Sort. Values are unboxed as int before widening, and DBNull counts as 0.
+		/// RowFilter and Sort, a DataTable source (the snapshot) with its DefaultView's RowFilter, the
+		/// filter the grid shows. Values are unboxed as int before widening, and DBNull counts as 0.
 		/// </summary>
 		private void GetFileListSongTotalSizeAndTotalTime(ref ulong totalSize, ref ulong totalTime) {
 			//　楽曲ファイルサイズの合計を求める
@@ -877,7 +878,7 @@ namespace Zalnodor
 				DataTable dataTable = this.filelist.DataGridView.DataSource as DataTable;
 				DataRow[] songList = null;
 				if (dataTable != null) {
-					songList = dataTable.Select();
+					songList = dataTable.Select(dataTable.DefaultView.RowFilter);
 				} else if (dataView != null) {
 					songList = dataView.Table.Select(dataView.RowFilter, dataView.Sort);
 				}
