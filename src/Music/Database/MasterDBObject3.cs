@@ -506,8 +506,8 @@ namespace Zalnodor.Music.Database
 
         /// <summary>
         /// 曲の一覧。playlistName が "" ならターゲットの全曲 ("\t" なら全動画)、それ以外はプレイリストの曲を順に。
-        /// ライブラリ (ターゲット 0) では、それ以外はカテゴリノードの ID で、そのカテゴリに解析された曲
-        /// (動画のカテゴリはジャンル: ジャンルがその名前の動画)。
+        /// ライブラリ (ターゲット 0) でその名前のプレイリストがなければ、カテゴリノードの ID として、そのカテゴリに
+        /// 解析された曲 (動画のカテゴリはジャンル: ジャンルがその名前の動画)。
         /// artistNames, albumNames (null 可) で絞り込みます。
         /// </summary>
         public DataView CreateCustomFilteredView(uint targetID, string playlistName, string[] artistNames, string[] albumNames)
@@ -528,7 +528,7 @@ namespace Zalnodor.Music.Database
                             addViewRow(table, row, 0);
                     }
                 }
-                else if (targetID == 0)
+                else if (targetID == 0 && GetPlaylistID(targetID, playlistName) == null)
                 {
                     foreach (DataRow row in master.Rows)
                     {
