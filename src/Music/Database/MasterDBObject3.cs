@@ -506,6 +506,8 @@ namespace Zalnodor.Music.Database
 
         /// <summary>
         /// 曲の一覧。playlistName が "" ならターゲットの全曲 ("\t" なら全動画)、それ以外はプレイリストの曲を順に。
+        /// ライブラリ (ターゲット 0) でその名前のプレイリストがなければ、カテゴリノードの ID として、そのカテゴリに
+        /// 解析された曲 (動画のカテゴリはジャンル: ジャンルがその名前の動画)。
         /// artistNames, albumNames (null 可) で絞り込みます。
         /// </summary>
         public DataView CreateCustomFilteredView(uint targetID, string playlistName, string[] artistNames, string[] albumNames)
@@ -526,6 +528,15 @@ namespace Zalnodor.Music.Database
                             addViewRow(table, row, 0);
                     }
                 }
+                else if (targetID == 0 && GetPlaylistID(targetID, playlistName) == null)
+                {
+                    foreach (DataRow row in master.Rows)
+                    {
+                        if (isVideo(row) ? string.Equals((string)row["GENRE_NAME"], playlistName, StringComparison.OrdinalIgnoreCase)
+                            : intOf(row["_ANA_F"]) == 2 && Analyze.SoundNavigator.IsInNode((Analyze.SoundNavigator.CategoryID)intOf(row["_SOM_X"]), playlistName))
+                            addViewRow(table, row, 0);
+                    }
+                }
                 else
                 {
                     DataTable entries;
@@ -542,12 +553,13 @@ namespace Zalnodor.Music.Database
                         string playlistID = GetPlaylistID(targetID, playlistName) ?? string.Empty;
                         entries = query("SELECT SONG_ID, LISTSONG_ID FROM T_PLAYLISTSONG WHERE TARGET_ID=@p0 AND PLAYLIST_ID=@p1 ORDER BY SONG_ORDER",
                             targetID, playlistID);
-                        // スマートプレイリスト (属性 SmartPlaylist のルール) は、自動更新するもの、まだ曲のないものをライブラリから選び直す
+                        // スマートプレイリスト (属性 SmartPlaylist のルール) は、更新フラグ (INT_VALUE1) が 1 のもの (自動更新するもの、
+                        // 自動更新しないものは作成・編集のときに 1 回)、まだ曲のないものをライブラリから選び直す
                         PlaylistAttTableInfo rule = GetPlaylistTableInfo(targetID, playlistID, PlaylistAttTableColumnName.SmartPlaylist.ATT_ID, PlaylistAttTableColumnName.SmartPlaylist.ATT_SUB_ID);
                         if (rule != null && !string.IsNullOrEmpty(rule.STR_VALUE1))
                         {
                             SmartPlaylistProperty prop = SmartPlaylistFunction.FromString(rule.STR_VALUE1);
-                            if (prop.AutoUpdate || entries.Rows.Count == 0)
+                            if (rule.INT_VALUE1 == 1 || entries.Rows.Count == 0)
                             {
                                 List<DataRow> songs = new List<DataRow>();
                                 foreach (DataRow row in master.Rows)
