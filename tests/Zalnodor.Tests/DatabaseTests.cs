@@ -162,6 +162,18 @@ namespace Zalnodor.Tests
         }
 
         [Fact]
+        public void SmartPlaylistRuleOfAnAnalysedCategorySelectsTheSongsAnalysedIntoIt()
+        {
+            string calm = AddSong("Calm", "A", "X", "mp3"), amber = AddSong("Amber", "A", "X", "mp3");
+            _db.SetSongAtt(calm, 1001, 0, new[] { 4, 0, 0, 2 }, null);
+            _db.SetSongAtt(amber, 1001, 0, new[] { 5, 0, 0, 2 }, null);
+            var prop = new SmartPlaylistProperty { UseRules = true };
+            prop.Rules.Add(new SmartPlaylistRuleRecord { Target = SmartPlaylistTarget.AnalyzedResult, Value = "Calm" });
+            var rows = _db.GetTable("T_SONG_MASTER").Rows.Cast<DataRow>();
+            Assert.Equal(new[] { calm }, SmartPlaylistFunction.SelectSongs(prop, rows).Select(r => (string)r["SONG_ID"]));
+        }
+
+        [Fact]
         public void SmartPlaylistsWithAnUnknownAlgorithmAreDeletedAndReported()
         {
             ITargetDevice dev = StandardTargetDevice.CreateUSBDevice("Stick", new ManagedFilePath("1234ABCD\\"), 100, null, FileMask.MP3);

@@ -209,12 +209,12 @@ namespace Zalnodor.Music.Database
             string value = rule.Value ?? string.Empty;
             if (rule.Target == SmartPlaylistTarget.AnalyzedResult)
             {
-                // 解析済み (_ANA_F = 2) の曲のカテゴリが値の一覧にあるか
+                // 解析済み (_ANA_F = 2) の曲のカテゴリ (SoundNavigator.CategoryID、Silent = 1) の名前が値の一覧にあるか
                 if (row.IsNull("_ANA_F") || (int)row["_ANA_F"] != 2 || row.IsNull("_SOM_X"))
                 {
                     return rule.Operator == SmartPlaylistOperatorType.NotEqual;
                 }
-                string category = ((SmartPlaylistSelectableValue)(int)row["_SOM_X"]).ToString();
+                string category = ((Analyze.SoundNavigator.CategoryID)(int)row["_SOM_X"]).ToString();
                 bool contained = Array.IndexOf(value.Split(','), category) >= 0;
                 return rule.Operator == SmartPlaylistOperatorType.NotEqual ? !contained : contained;
             }
