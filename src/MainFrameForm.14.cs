@@ -681,320 +681,11 @@ namespace Zalnodor
             // The incoming list is copied before the background task runs, so later changes by the
             // caller do not affect this batch.
             IList<BackgroundFingerPrintAnalyzer.TableUpdateData> list = new List<BackgroundFingerPrintAnalyzer.TableUpdateData>(List);
-            List<string> songIdList = new List<string>();
-            List<string> artistList = new List<string>();
-            List<string> albumList = new List<string>();
-
             // ライブラリ更新処理
             TaskMethodHandler backgroundMethod =
             delegate
             {
-                MasterDBObject3 db3 = this._dbMaster as MasterDBObject3;
-
-                FunctionDelegate<IDbTransaction> begin = delegate
-                {
-                    // Large batches (at least C_DELETE_PROGRESS_ITEM_MIN_COUNT items) use
-                    // BeginTrans2 when the database is a MasterDBObject3; otherwise the plain
-                    // transaction is used.
-                    if (db3 != null && C_DELETE_PROGRESS_ITEM_MIN_COUNT <= list.Count)
-                    {
-                        return db3.BeginTrans2();
-                    }
-                    else
-                    {
-                        return this._dbMaster.BeginTrans();
-                    }
-                };
-
-                using (IDbTransaction trans = begin())
-                {
-                    List<string> releaseIdList = new List<string>();
-                    Dictionary<string, XmlDocument> releaseIdDictionary = new Dictionary<string, XmlDocument>();
-                    Dictionary<string, XmlDocument> performerIdDictionary = new Dictionary<string, XmlDocument>();
-                    Dictionary<string, List<string>> trackIdDictionary = new Dictionary<string, List<string>>();
-
-                    // ライブラリ変更
-                    foreach (BackgroundFingerPrintAnalyzer.TableUpdateData data in list)
-                    {
-                        // ライブラリの更新
-                        switch (data.TableType)
-                        {
-                            // SongAttTable 更新
-                            case BackgroundFingerPrintAnalyzer.TableUpdateData.TableTypeEnum.SongAttTable:
-                                this._dbMaster.SetSongAtt(data.Key, data.AttID, data.SubID, data.IntValues, data.StrValues);
-                                if (!songIdList.Contains(data.Key))
-                                {
-                                    songIdList.Add(data.Key);
-                                }
-
-                                // The artist and album names are collected without duplicates and
-                                // skip empty strings; lookups use target 0.
-                                ISongInfo songInfo = this._dbMaster.FindSongByID(0, data.Key);
-                                if (songInfo != null)
-                                {
-                                    // アーティスト、アルバム更新
-                                    if (songInfo.ARTIST_NAME != string.Empty && !artistList.Contains(songInfo.ARTIST_NAME))
-                                    {
-                                        artistList.Add(songInfo.ARTIST_NAME);
-                                    }
-                                    if (songInfo.ALBUM_NAME != string.Empty && !albumList.Contains(songInfo.ALBUM_NAME))
-                                    {
-                                        albumList.Add(songInfo.ALBUM_NAME);
-                                    }
-                                }
-
-                                // IntValues[0] == 2 marks a row whose StrValues[0] carries a file
-                                // (track) ID; several songs can share one ID, so each ID maps to a
-                                // list of song keys that are all updated together later.
-                                if (data.IntValues[0] == 2)
-                                {
-                                    // ファイルID 更新
-                                    string fileId = data.StrValues[0];
-                                    List<string> songIdAry = null;
-                                    if (trackIdDictionary.ContainsKey(fileId))
-                                    {
-                                        songIdAry = trackIdDictionary[fileId];
-                                    }
-                                    else
-                                    {
-                                        songIdAry = new List<string>();
-                                        trackIdDictionary.Add(fileId, songIdAry);
-                                    }
-                                    songIdAry.Add(data.Key);
-                                }
-
-                                // IntValues[1] == 2 marks a row whose release ID is in
-                                // StrValues[3]; only the ID is collected here, and the release XML
-                                // is resolved after all rows are applied so InfoTable rows from
-                                // the same batch are visible.
-                                if (data.IntValues[1] == 2)
-                                {
-                                    // リリース ID 更新
-                                    string releaseId = data.StrValues[3];
-                                    if (!releaseIdList.Contains(releaseId))
-                                    {
-                                        releaseIdList.Add(releaseId);
-                                    }
-                                }
-                                break;
-                            // T_INFONATION のリリース情報を更新
-                            case BackgroundFingerPrintAnalyzer.TableUpdateData.TableTypeEnum.InfoTable:
-                                this._dbMaster.SetInfoTableValue(data.AttID, data.SubID, data.Key, data.IntValues, data.StrValues);
-                                // Attribute 1004 holds cached XML: sub ID 1 is a release document,
-                                // sub ID 2 a performer document. Only the first document per key
-                                // is kept; later duplicates in the batch are ignored.
-                                if (data.AttID == 1004)
-                                {
-                                    Dictionary<string, XmlDocument> disc = null;
-                                    switch (data.SubID)
-                                    {
-                                        case 1:
-                                            disc = releaseIdDictionary;
-                                            break;
-                                        case 2:
-                                            disc = performerIdDictionary;
-                                            break;
-                                    }
-
-                                    if (disc != null && !disc.ContainsKey(data.Key))
-                                    {
-                                        XmlDocument doc = new XmlDocument();
-                                        doc.LoadXml(data.StrValues[0]);
-                                        disc.Add(data.Key, doc);
-                                    }
-                                }
-                                break;
-                        }
-                    }
-
-                    LassoPropertyReplaceSettingsChecker setupChecker = new LassoPropertyReplaceSettingsChecker();
-
-                    // リリース更新
-                    foreach (string key in releaseIdList)
-                    {
-                        XmlDocument doc = null;
-                        if (releaseIdDictionary.ContainsKey(key))
-                        {
-                            doc = (XmlDocument)releaseIdDictionary[key];
-                        }
-                        else
-                        {
-                            // Release XML not delivered in this batch falls back to the stored
-                            // InfoTable row with the same attribute, sub ID and key; if none
-                            // exists, that release is skipped.
-                            string filter = string.Format("{0}={1} and {2}={3} and {4}='{5}'"
-                                , InfoItemsColumnNames.ATT_ID, 1004
-                                , InfoItemsColumnNames.ATT_SUB_ID, 1
-                                , InfoItemsColumnNames.KEY, key);
-                            DataRow[] rows = this._dbMaster.GetInfoTable().Select(filter);
-                            if (0 < rows.Length)
-                            {
-                                string xml = (string)rows[0][InfoItemsColumnNames.STR_VALUE1];
-                                doc = new XmlDocument();
-                                doc.LoadXml(xml);
-                                releaseIdDictionary.Add(key, doc);
-                            }
-                        }
-
-                        if (doc != null)
-                        {
-                            string album = string.Empty;
-                            string published = string.Empty;
-                            string publisher = string.Empty;
-
-                            // The release data is read from the first child of the document
-                            // element; all album, date and label values come from that one node.
-                            XmlNode album_node = doc.DocumentElement.FirstChild;
-                            album = XMLUtil.GetNodeValueIndirect(album_node, "title");//アルバム名 
-                            // Only releases whose media is non-empty and not DVD or VHS are
-                            // considered, so the year and label come from an audio release.
-                            string date = XMLUtil.GetNodeValueIndirect(album_node, "releases/release[\r\n                                releaseMedia != '' and\r\n                                releaseMedia != 'DVD' and\r\n                                releaseMedia != 'VHS']/date");
-                            if (!string.IsNullOrEmpty(date))
-                            {
-                                // Only the leading space-separated token is kept and must parse as
-                                // an integer, e.g. "1998 05" gives "1998"; a date that does not
-                                // start with a number leaves the year empty and it is not written.
-                                string[] dates = date.Split(' ');
-                                int year;
-                                if (dates.Length > 0 && Int32.TryParse(dates[0], out year))
-                                    published = year.ToString();//リリース
-                            }
-
-                            publisher = XMLUtil.GetNodeValueIndirect(album_node, "releases/release[\r\n                                releaseMedia != '' and\r\n                                releaseMedia != 'DVD' and\r\n                                releaseMedia != 'VHS']/releaseLabel");//発売元   
-
-                            foreach (XmlNode tn in album_node.SelectNodes("discs/disc"))
-                            {
-                                XmlNodeList tracks = tn.SelectNodes("tracks/track");
-                                // Track numbers are 1-based positions within their disc, so the
-                                // counter resets for every disc and a second disc starts again at
-                                // 1.
-                                for (int track_counter = 0; track_counter < tracks.Count; track_counter++)
-                                {
-                                    XmlNode track_node = tracks[track_counter];
-                                    string track_id = XMLUtil.GetNodeValueIndirect(track_node, "trackID");
-                                    // Only tracks whose ID was reported for a song in this batch
-                                    // are written; other tracks of the same release are ignored.
-                                    if (trackIdDictionary.ContainsKey(track_id))
-                                    {
-                                        int track = track_counter + 1;
-                                        string song = XMLUtil.GetNodeValueIndirect(track_node, "title");//曲名
-                                        // Index 0 is the performer and index 1 the composer; the
-                                        // later ARTIST_NAME and COMPOSER_NAME updates rely on this
-                                        // order.
-                                        string[] performer = new string[] { XMLUtil.GetNodeValueIndirect(track_node, "performers/shortPerformer/ID")
-                                                                           ,XMLUtil.GetNodeValueIndirect(track_node, "composers/shortComposer/ID")};//演奏者、作曲者の ID
-                                        string[] artistName = new string[performer.Length];
-                                        string genre = XMLUtil.GetNodeValueIndirect(track_node, "genreDesc");//ジャンル
-
-                                        for (int performer_counter = 0; performer_counter < performer.Length; performer_counter++)
-                                        {
-                                            string key2 = performer[performer_counter];
-                                            XmlDocument doc2 = null;
-                                            if (performerIdDictionary.ContainsKey(key2))
-                                            {
-                                                doc2 = (XmlDocument)performerIdDictionary[key2];
-                                            }
-                                            else
-                                            {
-                                                // Same fallback as for releases, using sub ID 2 for
-                                                // performer documents; a missing document yields an
-                                                // empty name, which then blocks that field's update.
-                                                string filter2 = string.Format("{0}={1} and {2}={3} and {4}='{5}'"
-                                                    , InfoItemsColumnNames.ATT_ID, 1004
-                                                    , InfoItemsColumnNames.ATT_SUB_ID, 2
-                                                    , InfoItemsColumnNames.KEY, key2);
-                                                DataRow[] rows2 = this._dbMaster.GetInfoTable().Select(filter2);
-                                                if (0 < rows2.Length)
-                                                {
-                                                    string xml2 = (string)rows2[0][InfoItemsColumnNames.STR_VALUE1];
-                                                    doc2 = new XmlDocument();
-                                                    doc2.LoadXml(xml2);
-                                                    performerIdDictionary.Add(key2, doc2);
-                                                }
-                                            }
-
-                                            if (doc2 != null)
-                                            {
-                                                artistName[performer_counter] = XMLUtil.GetNodeValueIndirect(doc2, "/dmrResponse/performer/performerName");
-                                            }
-                                            else
-                                            {
-                                                artistName[performer_counter] = string.Empty;
-                                            }
-                                        }
-
-                                        // Each field is added to the mask only when the user
-                                        // setting allows replacement and the looked-up value is
-                                        // non-empty, so empty service data never overwrites
-                                        // existing library values.
-                                        UpdateSongsMask mask = UpdateSongsMask.None;
-                                        ISongInfo updateValues = new SongInfo();
-                                        // テーブル更新
-                                        if (setupChecker.IsReplaceSongName && !string.IsNullOrEmpty(song))
-                                        {
-                                            updateValues.SONG_NAME = song;
-                                            mask |= UpdateSongsMask.SONG_NAME;
-                                        }
-
-                                        if (setupChecker.IsReplaceArtistName && !string.IsNullOrEmpty(artistName[0]))
-                                        {
-                                            updateValues.ARTIST_NAME = artistName[0];
-                                            mask |= UpdateSongsMask.ARTIST_NAME;
-                                        }
-
-                                        if (setupChecker.IsReplaceAlbumName && !string.IsNullOrEmpty(album))
-                                        {
-                                            updateValues.ALBUM_NAME = album;
-                                            mask |= UpdateSongsMask.ALBUM_NAME;
-                                        }
-
-                                        if (setupChecker.IsReplaceGenreName && !string.IsNullOrEmpty(genre))
-                                        {
-                                            updateValues.GENRE_NAME = genre;
-                                            mask |= UpdateSongsMask.GENRE_NAME;
-                                        }
-
-                                        if (setupChecker.IsReplaceAlbumTrack && track != 0)
-                                        {
-                                            updateValues.ALBUM_TRACK = track;
-                                            mask |= UpdateSongsMask.ALBUM_TRACK;
-                                        }
-
-                                        if (setupChecker.IsReplaceYear && !string.IsNullOrEmpty(published))
-                                        {
-                                            updateValues.YEAR = published;
-                                            mask |= UpdateSongsMask.YEAR;
-                                        }
-
-                                        if (setupChecker.IsReplacePublisher && !string.IsNullOrEmpty(publisher))
-                                        {
-                                            updateValues.PUBLISHER = publisher;
-                                            mask |= UpdateSongsMask.PUBLISHER;
-                                        }
-
-                                        if (setupChecker.IsReplaceComposerName && !string.IsNullOrEmpty(artistName[1]))
-                                        {
-                                            updateValues.COMPOSER_NAME = artistName[1];
-                                            mask |= UpdateSongsMask.COMPOSER_NAME;
-                                        }
-
-                                        // Nothing is written when no field qualified, which avoids
-                                        // empty updates.
-                                        if (mask != UpdateSongsMask.None)
-                                        {
-                                            this._dbMaster.UpdateSongs(0, trackIdDictionary[track_id], mask, updateValues);
-                                        }
-                                    }
-                                }
-                            }
-                        }
-                    }
-
-                    // All SongAtt, InfoTable and song updates of the batch commit together; an
-                    // exception before this point reaches the completion handler as Failed and
-                    // nothing is committed.
-                    trans.Commit();
-                }
+                ApplyLookupData(this._dbMaster, list);
             };
             // ライブラリ更新処理完了
             TaskStateChangeEventHandler completeMethod =
@@ -1040,6 +731,324 @@ namespace Zalnodor
             manager.TaskStateChangeEvent += completeMethod;
             manager.AddRequest(backgroundMethod, null);
             return;
+        }
+
+        /// <summary>
+        /// 楽曲検索の結果をライブラリに書き込み、置換設定に従って曲名、アーティスト名、アルバム名などを更新します
+        /// (バックグラウンド検索と楽曲検索ダイアログの両方から呼ばれます)
+        /// </summary>
+        internal static void ApplyLookupData(IMasterDatabase2 dbMaster, IList<BackgroundFingerPrintAnalyzer.TableUpdateData> list)
+        {
+            List<string> songIdList = new List<string>();
+            List<string> artistList = new List<string>();
+            List<string> albumList = new List<string>();
+
+            MasterDBObject3 db3 = dbMaster as MasterDBObject3;
+
+            FunctionDelegate<IDbTransaction> begin = delegate
+            {
+                // Large batches (at least C_DELETE_PROGRESS_ITEM_MIN_COUNT items) use
+                // BeginTrans2 when the database is a MasterDBObject3; otherwise the plain
+                // transaction is used.
+                if (db3 != null && C_DELETE_PROGRESS_ITEM_MIN_COUNT <= list.Count)
+                {
+                    return db3.BeginTrans2();
+                }
+                else
+                {
+                    return dbMaster.BeginTrans();
+                }
+            };
+
+            using (IDbTransaction trans = begin())
+            {
+                List<string> releaseIdList = new List<string>();
+                Dictionary<string, XmlDocument> releaseIdDictionary = new Dictionary<string, XmlDocument>();
+                Dictionary<string, XmlDocument> performerIdDictionary = new Dictionary<string, XmlDocument>();
+                Dictionary<string, List<string>> trackIdDictionary = new Dictionary<string, List<string>>();
+
+                // ライブラリ変更
+                foreach (BackgroundFingerPrintAnalyzer.TableUpdateData data in list)
+                {
+                    // ライブラリの更新
+                    switch (data.TableType)
+                    {
+                        // SongAttTable 更新
+                        case BackgroundFingerPrintAnalyzer.TableUpdateData.TableTypeEnum.SongAttTable:
+                            dbMaster.SetSongAtt(data.Key, data.AttID, data.SubID, data.IntValues, data.StrValues);
+                            if (!songIdList.Contains(data.Key))
+                            {
+                                songIdList.Add(data.Key);
+                            }
+
+                            // The artist and album names are collected without duplicates and
+                            // skip empty strings; lookups use target 0.
+                            ISongInfo songInfo = dbMaster.FindSongByID(0, data.Key);
+                            if (songInfo != null)
+                            {
+                                // アーティスト、アルバム更新
+                                if (songInfo.ARTIST_NAME != string.Empty && !artistList.Contains(songInfo.ARTIST_NAME))
+                                {
+                                    artistList.Add(songInfo.ARTIST_NAME);
+                                }
+                                if (songInfo.ALBUM_NAME != string.Empty && !albumList.Contains(songInfo.ALBUM_NAME))
+                                {
+                                    albumList.Add(songInfo.ALBUM_NAME);
+                                }
+                            }
+
+                            // IntValues[0] == 2 marks a row whose StrValues[0] carries a file
+                            // (track) ID; several songs can share one ID, so each ID maps to a
+                            // list of song keys that are all updated together later.
+                            if (data.IntValues[0] == 2)
+                            {
+                                // ファイルID 更新
+                                string fileId = data.StrValues[0];
+                                List<string> songIdAry = null;
+                                if (trackIdDictionary.ContainsKey(fileId))
+                                {
+                                    songIdAry = trackIdDictionary[fileId];
+                                }
+                                else
+                                {
+                                    songIdAry = new List<string>();
+                                    trackIdDictionary.Add(fileId, songIdAry);
+                                }
+                                songIdAry.Add(data.Key);
+                            }
+
+                            // IntValues[1] == 2 marks a row whose release ID is in
+                            // StrValues[3]; only the ID is collected here, and the release XML
+                            // is resolved after all rows are applied so InfoTable rows from
+                            // the same batch are visible.
+                            if (data.IntValues[1] == 2)
+                            {
+                                // リリース ID 更新
+                                string releaseId = data.StrValues[3];
+                                if (!releaseIdList.Contains(releaseId))
+                                {
+                                    releaseIdList.Add(releaseId);
+                                }
+                            }
+                            break;
+                        // T_INFONATION のリリース情報を更新
+                        case BackgroundFingerPrintAnalyzer.TableUpdateData.TableTypeEnum.InfoTable:
+                            dbMaster.SetInfoTableValue(data.AttID, data.SubID, data.Key, data.IntValues, data.StrValues);
+                            // Attribute 1004 holds cached XML: sub ID 1 is a release document,
+                            // sub ID 2 a performer document. Only the first document per key
+                            // is kept; later duplicates in the batch are ignored.
+                            if (data.AttID == 1004)
+                            {
+                                Dictionary<string, XmlDocument> disc = null;
+                                switch (data.SubID)
+                                {
+                                    case 1:
+                                        disc = releaseIdDictionary;
+                                        break;
+                                    case 2:
+                                        disc = performerIdDictionary;
+                                        break;
+                                }
+
+                                if (disc != null && !disc.ContainsKey(data.Key))
+                                {
+                                    XmlDocument doc = new XmlDocument();
+                                    doc.LoadXml(data.StrValues[0]);
+                                    disc.Add(data.Key, doc);
+                                }
+                            }
+                            break;
+                    }
+                }
+
+                LassoPropertyReplaceSettingsChecker setupChecker = new LassoPropertyReplaceSettingsChecker();
+
+                // リリース更新
+                foreach (string key in releaseIdList)
+                {
+                    XmlDocument doc = null;
+                    if (releaseIdDictionary.ContainsKey(key))
+                    {
+                        doc = (XmlDocument)releaseIdDictionary[key];
+                    }
+                    else
+                    {
+                        // Release XML not delivered in this batch falls back to the stored
+                        // InfoTable row with the same attribute, sub ID and key; if none
+                        // exists, that release is skipped.
+                        string filter = string.Format("{0}={1} and {2}={3} and {4}='{5}'"
+                            , InfoItemsColumnNames.ATT_ID, 1004
+                            , InfoItemsColumnNames.ATT_SUB_ID, 1
+                            , InfoItemsColumnNames.KEY, key);
+                        DataRow[] rows = dbMaster.GetInfoTable().Select(filter);
+                        if (0 < rows.Length)
+                        {
+                            string xml = (string)rows[0][InfoItemsColumnNames.STR_VALUE1];
+                            doc = new XmlDocument();
+                            doc.LoadXml(xml);
+                            releaseIdDictionary.Add(key, doc);
+                        }
+                    }
+
+                    if (doc != null)
+                    {
+                        string album = string.Empty;
+                        string published = string.Empty;
+                        string publisher = string.Empty;
+
+                        // The release data is read from the first child of the document
+                        // element; all album, date and label values come from that one node.
+                        XmlNode album_node = doc.DocumentElement.FirstChild;
+                        album = XMLUtil.GetNodeValueIndirect(album_node, "title");//アルバム名 
+                        // Only releases whose media is non-empty and not DVD or VHS are
+                        // considered, so the year and label come from an audio release.
+                        string date = XMLUtil.GetNodeValueIndirect(album_node, "releases/release[\r\n                                releaseMedia != '' and\r\n                                releaseMedia != 'DVD' and\r\n                                releaseMedia != 'VHS']/date");
+                        if (!string.IsNullOrEmpty(date))
+                        {
+                            // Only the leading space-separated token is kept and must parse as
+                            // an integer, e.g. "1998 05" gives "1998"; a date that does not
+                            // start with a number leaves the year empty and it is not written.
+                            string[] dates = date.Split(' ');
+                            int year;
+                            if (dates.Length > 0 && Int32.TryParse(dates[0], out year))
+                                published = year.ToString();//リリース
+                        }
+
+                        publisher = XMLUtil.GetNodeValueIndirect(album_node, "releases/release[\r\n                                releaseMedia != '' and\r\n                                releaseMedia != 'DVD' and\r\n                                releaseMedia != 'VHS']/releaseLabel");//発売元   
+
+                        foreach (XmlNode tn in album_node.SelectNodes("discs/disc"))
+                        {
+                            XmlNodeList tracks = tn.SelectNodes("tracks/track");
+                            // Track numbers are 1-based positions within their disc, so the
+                            // counter resets for every disc and a second disc starts again at
+                            // 1.
+                            for (int track_counter = 0; track_counter < tracks.Count; track_counter++)
+                            {
+                                XmlNode track_node = tracks[track_counter];
+                                string track_id = XMLUtil.GetNodeValueIndirect(track_node, "trackID");
+                                // Only tracks whose ID was reported for a song in this batch
+                                // are written; other tracks of the same release are ignored.
+                                if (trackIdDictionary.ContainsKey(track_id))
+                                {
+                                    int track = track_counter + 1;
+                                    string song = XMLUtil.GetNodeValueIndirect(track_node, "title");//曲名
+                                    // Index 0 is the performer and index 1 the composer; the
+                                    // later ARTIST_NAME and COMPOSER_NAME updates rely on this
+                                    // order.
+                                    string[] performer = new string[] { XMLUtil.GetNodeValueIndirect(track_node, "performers/shortPerformer/ID")
+                                                                       ,XMLUtil.GetNodeValueIndirect(track_node, "composers/shortComposer/ID")};//演奏者、作曲者の ID
+                                    string[] artistName = new string[performer.Length];
+                                    string genre = XMLUtil.GetNodeValueIndirect(track_node, "genreDesc");//ジャンル
+
+                                    for (int performer_counter = 0; performer_counter < performer.Length; performer_counter++)
+                                    {
+                                        string key2 = performer[performer_counter];
+                                        XmlDocument doc2 = null;
+                                        if (performerIdDictionary.ContainsKey(key2))
+                                        {
+                                            doc2 = (XmlDocument)performerIdDictionary[key2];
+                                        }
+                                        else
+                                        {
+                                            // Same fallback as for releases, using sub ID 2 for
+                                            // performer documents; a missing document yields an
+                                            // empty name, which then blocks that field's update.
+                                            string filter2 = string.Format("{0}={1} and {2}={3} and {4}='{5}'"
+                                                , InfoItemsColumnNames.ATT_ID, 1004
+                                                , InfoItemsColumnNames.ATT_SUB_ID, 2
+                                                , InfoItemsColumnNames.KEY, key2);
+                                            DataRow[] rows2 = dbMaster.GetInfoTable().Select(filter2);
+                                            if (0 < rows2.Length)
+                                            {
+                                                string xml2 = (string)rows2[0][InfoItemsColumnNames.STR_VALUE1];
+                                                doc2 = new XmlDocument();
+                                                doc2.LoadXml(xml2);
+                                                performerIdDictionary.Add(key2, doc2);
+                                            }
+                                        }
+
+                                        if (doc2 != null)
+                                        {
+                                            artistName[performer_counter] = XMLUtil.GetNodeValueIndirect(doc2, "/dmrResponse/performer/performerName");
+                                        }
+                                        else
+                                        {
+                                            artistName[performer_counter] = string.Empty;
+                                        }
+                                    }
+
+                                    // Each field is added to the mask only when the user
+                                    // setting allows replacement and the looked-up value is
+                                    // non-empty, so empty service data never overwrites
+                                    // existing library values.
+                                    UpdateSongsMask mask = UpdateSongsMask.None;
+                                    ISongInfo updateValues = new SongInfo();
+                                    // テーブル更新
+                                    if (setupChecker.IsReplaceSongName && !string.IsNullOrEmpty(song))
+                                    {
+                                        updateValues.SONG_NAME = song;
+                                        mask |= UpdateSongsMask.SONG_NAME;
+                                    }
+
+                                    if (setupChecker.IsReplaceArtistName && !string.IsNullOrEmpty(artistName[0]))
+                                    {
+                                        updateValues.ARTIST_NAME = artistName[0];
+                                        mask |= UpdateSongsMask.ARTIST_NAME;
+                                    }
+
+                                    if (setupChecker.IsReplaceAlbumName && !string.IsNullOrEmpty(album))
+                                    {
+                                        updateValues.ALBUM_NAME = album;
+                                        mask |= UpdateSongsMask.ALBUM_NAME;
+                                    }
+
+                                    if (setupChecker.IsReplaceGenreName && !string.IsNullOrEmpty(genre))
+                                    {
+                                        updateValues.GENRE_NAME = genre;
+                                        mask |= UpdateSongsMask.GENRE_NAME;
+                                    }
+
+                                    if (setupChecker.IsReplaceAlbumTrack && track != 0)
+                                    {
+                                        updateValues.ALBUM_TRACK = track;
+                                        mask |= UpdateSongsMask.ALBUM_TRACK;
+                                    }
+
+                                    if (setupChecker.IsReplaceYear && !string.IsNullOrEmpty(published))
+                                    {
+                                        updateValues.YEAR = published;
+                                        mask |= UpdateSongsMask.YEAR;
+                                    }
+
+                                    if (setupChecker.IsReplacePublisher && !string.IsNullOrEmpty(publisher))
+                                    {
+                                        updateValues.PUBLISHER = publisher;
+                                        mask |= UpdateSongsMask.PUBLISHER;
+                                    }
+
+                                    if (setupChecker.IsReplaceComposerName && !string.IsNullOrEmpty(artistName[1]))
+                                    {
+                                        updateValues.COMPOSER_NAME = artistName[1];
+                                        mask |= UpdateSongsMask.COMPOSER_NAME;
+                                    }
+
+                                    // Nothing is written when no field qualified, which avoids
+                                    // empty updates.
+                                    if (mask != UpdateSongsMask.None)
+                                    {
+                                        dbMaster.UpdateSongs(0, trackIdDictionary[track_id], mask, updateValues);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+
+                // All SongAtt, InfoTable and song updates of the batch commit together; an
+                // exception before this point reaches the completion handler as Failed and
+                // nothing is committed.
+                trans.Commit();
+            }
         }
 
         void backgroundFP_NotifyLookupSuspendedResumedEvent(bool suspended)

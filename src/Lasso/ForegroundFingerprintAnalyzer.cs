@@ -11,7 +11,7 @@ namespace Zalnodor.Lasso
 {
     /// <summary>
     /// 選択された曲だけを検索します。選択曲の行だけの作業テーブル(Lasso状態を未検索に戻したもの)で
-    /// BackgroundFingerPrintAnalyzer を動かし、結果をそのままライブラリに書きます。
+    /// BackgroundFingerPrintAnalyzer を動かし、結果をバックグラウンド検索と同じ MainFrameForm.ApplyLookupData でライブラリに書きます。
     /// </summary>
     public class ForegroundFingerprintAnalyzer
     {
@@ -75,21 +75,17 @@ namespace Zalnodor.Lasso
         {
             // 書込み中は止め、書込み後に再開(呼出し元がリストを使い終えてから)
             this.analyzer.Suspend();
+            MainFrameForm.ApplyLookupData(this.db, list);
             foreach (BackgroundFingerPrintAnalyzer.TableUpdateData data in list)
             {
                 if (data.TableType == BackgroundFingerPrintAnalyzer.TableUpdateData.TableTypeEnum.SongAttTable)
                 {
-                    this.db.SetSongAtt(data.Key, data.AttID, data.SubID, data.IntValues, data.StrValues);
                     foreach (DataRow row in this.tblSong.Select(string.Format("SONG_ID='{0}'", data.Key.Replace("'", "''"))))
                     {
                         row["_AMG_TRK_STS"] = data.IntValues[0];
                         row["_AMG_ALB_STS"] = data.IntValues[1];
                         row["_AMG_ART_STS"] = data.IntValues[2];
                     }
-                }
-                else
-                {
-                    this.db.SetInfoTableValue(data.AttID, data.SubID, data.Key, data.IntValues, data.StrValues);
                 }
             }
             this.context.Post(delegate { this.analyzer.Resume(); }, null);

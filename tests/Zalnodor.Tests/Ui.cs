@@ -17,12 +17,14 @@ namespace Zalnodor.Tests
 
         /// <summary>
         /// Mono also sends Windows Forms' posted work to the thread that made the first control, so that
-        /// thread is this one: a control is made here as soon as the test assembly loads.
+        /// thread is this one: a control is made here as soon as the test assembly loads. MainFrameForm takes
+        /// the thread that first touches the class for its UI thread, so it is touched here too, as Program does.
         /// </summary>
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void MakeTheFirstControlHere()
         {
             Run(() => { using (var control = new Control()) { control.CreateControl(); } }).Wait();
+            Run(() => System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(MainFrameForm).TypeHandle)).Wait();
         }
 
         static Thread Start()
