@@ -90,7 +90,8 @@ namespace Zalnodor.Music.File
                         info.DURATION = (int)prop.Duration.TotalSeconds;
                         info.BIT_RATE = prop.AudioBitrate * 1000;
                         info.SAMPLE_RATE = prop.AudioSampleRate;
-                        info.SAMPLE_BIT = prop.BitsPerSample;
+                        // 圧縮形式(MP3、WMA、AAC)は量子化ビット数を持たない。再生時の 16bit とする
+                        info.SAMPLE_BIT = (prop.BitsPerSample != 0) ? prop.BitsPerSample : 16;
                         info.SAMPLE_CH = prop.AudioChannels;
                         foreach (TagLib.ICodec codec in prop.Codecs)
                         {
