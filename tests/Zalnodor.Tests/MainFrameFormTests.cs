@@ -124,16 +124,31 @@ namespace Zalnodor.Tests
                 old[v.Key] = Environment.GetEnvironmentVariable(v.Key);
                 Environment.SetEnvironmentVariable(v.Key, Path.Combine(home, v.Value));
             }
+            // Lookups go to this machine, where nothing answers on that port, unless the test started a lookup server
+            old["ZALNODOR_LASSO_SERVER"] = Environment.GetEnvironmentVariable("ZALNODOR_LASSO_SERVER");
+            Environment.SetEnvironmentVariable("ZALNODOR_LASSO_SERVER", old["ZALNODOR_LASSO_SERVER"] ?? "http://127.0.0.1:9");
             var errors = new List<Exception>();
             ThreadExceptionEventHandler onError = (s, e) => errors.Add(e.Exception);
             Application.ThreadException += onError;
-            var answered = new HashSet<Form>();
+            var answered = new Dictionary<Form, DateTime>();
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
                 foreach (Form f in new System.Collections.ArrayList(Application.OpenForms))
                 {
-                    if (f is MainFrameForm || f is SplashScreenForm || !f.Modal || !answered.Add(f)) { continue; }
+                    if (f is MainFrameForm || f is SplashScreenForm || !f.Modal) { continue; }
+                    if (answered.TryGetValue(f, out DateTime at))
+                    {
+                        // A dialog that its answer left open would hold the test, and the whole run, for good
+                        if (DateTime.Now - at > TimeSpan.FromSeconds(60))
+                        {
+                            errors.Add(new TimeoutException(f.GetType().Name + " \"" + f.Text + "\" stayed open after its answer"));
+                            answered[f] = DateTime.MaxValue;
+                            f.DialogResult = DialogResult.Cancel;
+                        }
+                        continue;
+                    }
+                    answered[f] = DateTime.Now;
                     if (answer != null && !(f is ConfirmStartupFileImportForm)) { answer(f); } else { f.DialogResult = DialogResult.No; }
                 }
             };
@@ -147,7 +162,8 @@ namespace Zalnodor.Tests
                 var form = new MainFrameForm();
                 form.Show();
                 Assert.True(Ui.PumpUntil(() => Tree(form).Nodes.Count > 0, 10000));
-                job(form, home);
+                try { job(form, home); }
+                catch (Exception e) when (errors.Count > 0) { errors.Insert(0, e); throw new AggregateException(errors); }
                 form.Close();
                 Assert.True(Ui.PumpUntil(() => form.IsDisposed, 5000), "the window did not close");
                 // The program ends with its window; here the next test's window follows in the same process
@@ -419,13 +435,18 @@ namespace Zalnodor.Tests
             Assert.True(string.IsNullOrEmpty(db.GetPlaylistID(target, "Road")));
         }, RegisteredStick, f => f.DialogResult = DialogResult.Yes);
 
-        /// <summary>Chooses the file in the file dialog Mono's Windows Forms shows, as a user types its name and opens it.</summary>
+        /// <summary>
+        /// Chooses the file in the file dialog Mono's Windows Forms shows: the dialog's file name is the file and the
+        /// dialog ends with OK, which it takes as its Open button's (not a close, which it takes as Cancel). The Open
+        /// button is not pressed: it takes a folder selected in the dialog's file list over the typed name, and that
+        /// list is filled from a worker thread, so what it does depends on timing.
+        /// </summary>
         internal static void OpenInFileDialog(Form dialog, string path)
         {
-            var controls = new List<Control> { dialog };
-            for (int i = 0; i < controls.Count; i++) { foreach (Control c in controls[i].Controls) { controls.Add(c); } }
-            controls.Find(c => c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown && c.GetType() == typeof(ComboBox)).Text = path;
-            ((Button)controls.Find(c => c is Button && c.Text == "Open")).PerformClick();
+            var fileDialog = (FileDialog)dialog.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+            fileDialog.FileName = path;
+            typeof(FileDialog).GetField("disable_form_closed_event", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(fileDialog, true);
+            dialog.DialogResult = DialogResult.OK;
         }
 
         [Fact]
