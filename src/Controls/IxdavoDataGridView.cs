@@ -1277,7 +1277,7 @@ namespace Zalnodor.Controls
             string[] songIds = null;
             // The result is null rather than an empty array when nothing is selected, and callers
             // must check for that. OnMouseMove only calls this when SelectedRows.Count > 0.
-            if (songIdList.Count > 0)
+            if (songIdList != null && songIdList.Count > 0)
             {
                 songIds = songIdList.ToArray();
             }
