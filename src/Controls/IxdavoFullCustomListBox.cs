@@ -303,7 +303,7 @@ namespace Zalnodor.Controls
         {
             get
             {
-                if (_startClick < 0 || _items.Count <= _lastClick)
+                if (_startClick < 0 || _items.Count <= _startClick)
                     return -1;
                 return _startClick;
             }
@@ -489,7 +489,7 @@ namespace Zalnodor.Controls
                             {
                                 // With no valid anchor, the range starts at the nearest selected
                                 // row above the clicked one, or at row 0 if there is none.
-                                if (_startClick < 0 || _items.Count <= _lastClick)
+                                if (_startClick < 0 || _items.Count <= _startClick)
                                 {
                                     _startClick = 0;
                                     for (int i = nIndex - 1; 0 <= i; i--)
