@@ -145,6 +145,7 @@ namespace Zalnodor.Controls
     /// </summary>
     public void ClearItem()
     {
+      this.DataSource = null;
       this.Items.Clear();
       this.itemInfoList.Clear();
     }
