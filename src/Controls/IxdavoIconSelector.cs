@@ -163,7 +163,7 @@ namespace Zalnodor.Controls
 		private void ixdavoIconSelector_DrawItemForeground(DrawItemEventArgs ev)
 		{
 			ev.Graphics.DrawImage(_imageTable[ev.Index],
-				new Rectangle(ev.Bounds.Left + _margin, _margin, _imageWidth, _imageHeight));
+				new Rectangle(ev.Bounds.Left + _margin, ev.Bounds.Top + _margin, _imageWidth, _imageHeight));
 		}
 
 		private void IxdavoIconSelector_SelectedIndexChanged(object sender, System.EventArgs e)
