@@ -99,12 +99,8 @@ namespace Zalnodor.Controls
       int index = GetItemData(text, out itemData);
       if (index > -1)
       {
-        if (itemData.State != state)
-        {
-          itemData.State = state;
-          int myState = itemData.State;
-          return myState;
-        }
+        int myState = itemData.State;
+        return myState;
       }
 
       return _allSelectionState;
