@@ -43,7 +43,7 @@ namespace Zalnodor.Controls
         /// <summary>
         /// 境界線スタイル。
         /// </summary>
-        private BorderRoundStyle _BoarderStyle;
+        private BorderRoundStyle _BoarderStyle = BorderRoundStyle.RoundRect;
 
         /// <summary>
         /// 境界線の色。
@@ -190,10 +190,11 @@ namespace Zalnodor.Controls
                 // client area. For a 100x50 client the right edge lands on x=99, the last visible
                 // column.
                 rect.Inflate(-1, -1);
-                Point[] pts = getBevelPath(rect, 2);
+                Point[] pts = getBevelPath(rect, this._BoarderStyle == BorderRoundStyle.RoundRect ? 2 : 0);
 
                 e.Graphics.FillPolygon(b, pts);
-                e.Graphics.DrawPolygon(p, pts);
+                if (this._BoarderStyle != BorderRoundStyle.None)
+                    e.Graphics.DrawPolygon(p, pts);
 
             }
             finally
