@@ -613,7 +613,7 @@ namespace Zalnodor.Controls
                     int relativePos = mouseX - _voluemRect.X;
 
                     // Truncates toward zero. For example, 55 px / 1.1 gives 50.
-                    _volumeNowValue = (int)(relativePos / _volumeStepWidth);
+                    _volumeNowValue = _volumeMinValue + (int)(relativePos / _volumeStepWidth);
                 }
                 else
                 {
@@ -635,7 +635,7 @@ namespace Zalnodor.Controls
                 {
                     int relativePos = mouseX - _voluemRect.X;
 
-                    _volumeNowValue = (int)(relativePos / _volumeStepWidth);
+                    _volumeNowValue = _volumeMinValue + (int)(relativePos / _volumeStepWidth);
                 }
                 else
                 {
@@ -661,7 +661,7 @@ namespace Zalnodor.Controls
         {
             // Centres the knob on the value position. With X 7, value 50, step 1.1 and a 16 px
             // knob: 7 + 55 - 8 = 54.
-            Point p = new Point((int)(_voluemRect.X + (this.NowVolumeValue * _volumeStepWidth) - (_volumeKnobSize.Width >> 1)), _marginY);
+            Point p = new Point((int)(_voluemRect.X + ((this.NowVolumeValue - this.MinVolumeValue) * _volumeStepWidth) - (_volumeKnobSize.Width >> 1)), _marginY);
 
             // The hit and draw box is always 10x10, whatever the knob image size; the image is
             // scaled into it.
