@@ -102,10 +102,10 @@ namespace Zalnodor
         /// </summary>
         public void SetProgress(int now, int max)
         {
-            // Truncates rather than rounds, so 3 of 8 gives 37. The result is not clamped the way
-            // ProgressPercentage is.
-            int progress = (int)(((float)now / (float)max) * 100);
-            progressBar.Value = progress;
+            // Truncates rather than rounds, so 3 of 8 gives 37. The result is clamped through
+            // ProgressPercentage.
+            int progress = max == 0 ? 0 : (int)(((float)now / (float)max) * 100);
+            ProgressPercentage = progress;
         }
 
         public void FormCloseAfterWait(int waitTimeMS)
@@ -156,7 +156,11 @@ namespace Zalnodor
         {
             // Cancelled is true only if the DoWork handler saw CancellationPending and set
             // e.Cancel.
-            if (e.Cancelled)
+            if (e.Error != null)
+            {
+                DialogResult = DialogResult.Abort;
+            }
+            else if (e.Cancelled)
             {
                 DialogResult = DialogResult.Cancel;
             }
