@@ -95,7 +95,7 @@ namespace Zalnodor {
 
                             // my music フォルダは削除する
                             DirectoryInfo myMusicDirInfo = new DirectoryInfo(realPath + @"\MyMusic");
-                            if (myMusicDirInfo.Exists)
+                            if (realPath != null && realPath != "" && myMusicDirInfo.Exists)
                             {
                                 try
                                 {
