@@ -697,6 +697,7 @@ namespace Zalnodor
                     {
                         ExceptionLog.Write(args.OccuredException, "Background Lookup Database Update");
                     }
+                    backgroundFP.Resume();
                     return;
                 }
 
