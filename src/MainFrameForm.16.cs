@@ -81,10 +81,10 @@ namespace Zalnodor
         private void ButtonBackgroundAnalysisSetting_MouseClick_EventHandler(object sender, MouseEventArgs e)
         {
             // Only the left button toggles. Other buttons do nothing here.
-            if (e.Button == MouseButtons.Left)
+            if (e.Button == MouseButtons.Left && _backgroundAnalyzeModule != null)
             {
-                // The click inverts the current state. Unlike analysisProgressBar_MouseClick, this
-                // handler does not check _backgroundAnalyzeModule for null first.
+                // The click inverts the current state. Like analysisProgressBar_MouseClick, this
+                // handler ignores the click when _backgroundAnalyzeModule is null.
                 if (_backgroundAnalyzeModule.IsSusspend)
                 {
                     // The setting is saved before the state changes: 1 when resuming, 0 when
