@@ -43,6 +43,7 @@ namespace Zalnodor
       {
         // The grid is filtered by the list-box selection, so its first row supplies the album
         // name.
+        if ( filelist.DataGridView.Rows.Count <= 0 ) return;
         DataGridViewRow row = filelist.DataGridView.Rows[0];
         sAlbumName = (string)row.Cells["ALBUM_NAME"].Value;
         // artist list?
@@ -166,6 +167,13 @@ namespace Zalnodor
           return;
         }
         string url = string.Format( node_lst[0].Value );
+        Uri detailUri;
+        if ( !Uri.TryCreate( url, UriKind.Absolute, out detailUri ) ||
+          ( detailUri.Scheme != Uri.UriSchemeHttp && detailUri.Scheme != Uri.UriSchemeHttps ) )
+        {
+          msgBox( Resources.String_Message_ErrorHasOccurred );
+          return;
+        }
         Process proc = new Process();
         proc.StartInfo.FileName = url;
         proc.Start();
