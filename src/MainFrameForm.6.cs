@@ -124,23 +124,36 @@ namespace Zalnodor
 										frm.DoWorkMethod = delegate ()
 										{
 											this.filelist.DataGridView.Rows.GetFirstRow(DataGridViewElementStates.Selected);
+											bool existsDynamicPlaylistSong = false;
 											foreach (DataGridViewRow rw in this.filelist.DataGridView.SelectedRows) {
-												// 解析済み数の計算用
-												if (!(rw.Cells["_ANA_F"].Value is DBNull) && (int)rw.Cells["_ANA_F"].Value == 0) {
-													deletedNoAnalyzeSongCount++;
-												}
-												///*****パフォーマンス改善*****
-												rw.Selected = false;
+												//動的プレイリストに楽曲追加されていないかどうかチェック
+												if (!this.ContainsDynamicPlaylistSongs(rw)) {
+													// 解析済み数の計算用
+													if (!(rw.Cells["_ANA_F"].Value is DBNull) && (int)rw.Cells["_ANA_F"].Value == 0) {
+														deletedNoAnalyzeSongCount++;
+													}
+													///*****パフォーマンス改善*****
+													rw.Selected = false;
 
 
-												string songId = (string)rw.Cells["SONG_ID"].Value;
-												songList.Add(songId);
-												this.filelist.DataGridView.RemoveCurrentGridSelectionFromSaveList(songId,(int)rw.Cells["LISTSONG_ID"].Value);
-												if (IsPlayingSongDeleted(targetId,songId)) {
-													isDeletedPlayingSong = true;
+													string songId = (string)rw.Cells["SONG_ID"].Value;
+													songList.Add(songId);
+													this.filelist.DataGridView.RemoveCurrentGridSelectionFromSaveList(songId,(int)rw.Cells["LISTSONG_ID"].Value);
+													if (IsPlayingSongDeleted(targetId,songId)) {
+														isDeletedPlayingSong = true;
+													}
+												} else {
+													existsDynamicPlaylistSong = true;
 												}
 												frm.ProgressBar.Value += 1;
 												Application.DoEvents();
+											}
+											//プレイリストにある楽曲の削除はレコード削除できないというメッセージ表示
+											if (existsDynamicPlaylistSong) {
+												MessageBox.Show(Properties.Resources.String_Message_CanNotDeleteDongInPlaylist,
+																this.ProductName,
+																MessageBoxButtons.OK,
+																MessageBoxIcon.Asterisk);
 											}
 											// Returning false from this delegate only ends the
 											// work method. The outer method continues to its
