@@ -534,13 +534,13 @@ namespace Zalnodor
                 // nothing is reselected.
                 foreach (string name in this._songFilterParams.ArtistNames)
                 {
-                    guideArtists.Add(name.ToUpper(), name);
+                    guideArtists[name.ToUpper()] = name;
                 }
                 if (guideArtists.Count == 0)
                 {
                     foreach (IxdavoMultiSelectableListBoxItemData selected in this.filelist.ArtistListBox.SelectedItems)
                     {
-                        guideArtists.Add(selected.Text.ToUpper(), selected.Text);
+                        guideArtists[selected.Text.ToUpper()] = selected.Text;
                     }
                 }
             }
@@ -641,13 +641,13 @@ namespace Zalnodor
                 // current selection. After a reset none are kept.
                 foreach (string name in this._songFilterParams.AlbumNames)
                 {
-                    guideAlbums.Add(name.ToUpper(), name);
+                    guideAlbums[name.ToUpper()] = name;
                 }
                 if (guideAlbums.Count == 0)
                 {
                     foreach (IxdavoMultiSelectableListBoxItemData selected in this.filelist.AlbumListBox.SelectedItems)
                     {
-                        guideAlbums.Add(selected.Text.ToUpper(), selected.Text);
+                        guideAlbums[selected.Text.ToUpper()] = selected.Text;
                     }
                 }
             }
