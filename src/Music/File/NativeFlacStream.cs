@@ -142,9 +142,9 @@ namespace Zalnodor.Music.File {
 
                 case SeekOrigin.End:
                 default:
-                    // End and any other origin count back from Length, so a positive offset lands
+                    // End and any other origin are relative to Length, so a negative offset lands
                     // before the end.
-                    o = _decoder.Length - o;
+                    o = _decoder.Length + o;
                     break;
                 }
 
