@@ -32,6 +32,7 @@ namespace Zalnodor.Music.Player
         {
             AxQTControl old = _qt;
             _qt = qt;
+            _cashedMovie = null;
             return old;
         }
 
