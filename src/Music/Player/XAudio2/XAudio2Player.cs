@@ -298,7 +298,12 @@ namespace Zalnodor.Music.Player.XAudio2
 		public void Dispose()
 		{
 			// After an error in checkPlayerStatus, _isAvailable is already false, so the control
-			// is not disposed a second time. The timer is not disposed here.
+			// is not disposed a second time. The timer is stopped and disposed here.
+			if ( _timer != null )
+			{
+				_timer.Stop();
+				_timer.Dispose();
+			}
 			if ( IsAvailable )
 			{
 				((IDisposable)_control).Dispose();
