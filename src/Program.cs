@@ -68,9 +68,14 @@ namespace Zalnodor
           // later exceptions are not labelled as QuickTime init errors.
           Application.ThreadException += myHandler;
 
-          initFrm.ShowDialog();
-
-          Application.ThreadException -= myHandler;
+          try
+          {
+            initFrm.ShowDialog();
+          }
+          finally
+          {
+            Application.ThreadException -= myHandler;
+          }
         }
         catch (System.Runtime.InteropServices.COMException)
         {
