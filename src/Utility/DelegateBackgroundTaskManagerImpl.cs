@@ -141,16 +141,19 @@ namespace Zalnodor.Utility {
             }
 
             if (ob_TaskStateChangeEvent != null) {
-                asyncOp.Post((state) => {
-                    try {
-                        this.ob_TaskStateChangeEvent(args);
-                    } finally {
-                        // Set in finally so the worker is released even when a handler throws.
-                        evWaitToReturn.Set();
-                    }
-                }, null);
+                // One worker at a time posts and waits, so each signal reaches its own waiter.
+                lock (evWaitToReturn) {
+                    asyncOp.Post((state) => {
+                        try {
+                            this.ob_TaskStateChangeEvent(args);
+                        } finally {
+                            // Set in finally so the worker is released even when a handler throws.
+                            evWaitToReturn.Set();
+                        }
+                    }, null);
 
-                evWaitToReturn.WaitOne();
+                    evWaitToReturn.WaitOne();
+                }
             }
         }
 
@@ -245,7 +248,11 @@ namespace Zalnodor.Utility {
 
                     // TaskCanceled is true when Cancel or CalcelAll removed the entry while it
                     // ran. It must be computed before removeRequest below deletes the entry.
-                    args = new TaskStateChangeArgs(task.requestID, task.userParams, task.taskState, occuredException, !this.dictRequests.ContainsKey(task.requestID));
+                    bool bCanceled;
+                    lock (oLock) {
+                        bCanceled = !this.dictRequests.ContainsKey(task.requestID);
+                    }
+                    args = new TaskStateChangeArgs(task.requestID, task.userParams, task.taskState, occuredException, bCanceled);
                     removeRequest(task.requestID);
                     this.raiseTaskStateChange(args, task.asyncOp);
                 }
@@ -254,6 +261,8 @@ namespace Zalnodor.Utility {
             lock (oLock) {
                 activeThreadCount -= 1;
             }
+            // A request added while this worker was leaving may have found no free slot.
+            if (PendingRequestCount > 0) { this.pumpPendingQueue(); }
         }
 
 
