@@ -49,6 +49,7 @@ namespace Zalnodor.Utility {
             return _indexMap[item];
         }
         public virtual void Insert(int index, T item) {
+            if( _indexMap.ContainsKey( item ) ) throw new ArgumentException( "item" );
             _list.Insert( index, item );
             refreshMap();
         }
@@ -63,6 +64,8 @@ namespace Zalnodor.Utility {
             // works. An item held at another index throws.
             set {
                 if( index < _list.Count ) {
+                    int existing;
+                    if( _indexMap.TryGetValue( value, out existing ) && existing != index ) throw new ArgumentException( "value" );
                     var removeItem = _list[index];
                     if( _indexMap.ContainsKey( removeItem ) ) {
                         _indexMap.Remove( removeItem );
