@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -155,6 +156,33 @@ namespace Zalnodor.Tests
                 Field<Button>(f, "buttonOk").PerformClick();
             }
             else { f.DialogResult = DialogResult.No; }
+        });
+
+        [Fact]
+        public Task ArtistsAndAlbumsThatDifferOnlyInCaseStaySelectedWhenAnImportRefreshesTheLists() => WithWindow((form, home) =>
+        {
+            string[] names = { "abc", "ABC" };
+            for (int i = 0; i < names.Length; i++)
+            {
+                string wav = Wav(home, "song" + i);
+                using (var f = TagLib.File.Create(wav)) { f.Tag.Performers = new[] { names[i] }; f.Tag.Album = names[i]; f.Save(); }
+                Assert.Equal(1, (int)Call(form, "FileImportExecute", wav, false));
+            }
+            var panel = Field<AppFileListBrowsePanel>(form, "filelist");
+            Assert.True(Ui.PumpUntil(() => panel.ArtistListBox.Items.Count == 3 && panel.AlbumListBox.Items.Count == 3));
+            foreach (ListBox list in new ListBox[] { panel.ArtistListBox, panel.AlbumListBox })
+            {
+                list.SelectedIndex = 1;
+                list.SetSelected(2, true);
+                Application.DoEvents();
+            }
+
+            Assert.Equal(1, (int)Call(form, "FileImportExecute", Wav(home, "other"), false));
+            foreach (ListBox list in new ListBox[] { panel.ArtistListBox, panel.AlbumListBox })
+            {
+                Assert.Equal(names, list.SelectedItems.Cast<Controls.IxdavoMultiSelectableListBoxItemData>().Select(item => item.Text));
+            }
+            Assert.Equal(2, Grid(form).Rows.Count);
         });
 
         [Fact]
