@@ -181,7 +181,7 @@ namespace Zalnodor.Tests
                     Assert.Equal(0, loaded.LoadBackgroundAnalysisSetting());
                     Assert.False(loaded.Items[0].visible);
                     Assert.Equal(0xFDu, loaded.LoadLookupSongSettingInfo().MaskFlag);
-                    // 同期 (MainFrameForm.2.cs) は保存した番号を列挙値として読む
+                    // 同期 (MainFrameForm.Synchronization.cs) は保存した番号を列挙値として読む
                     Assert.Equal((int)TrnasSettingSameName.AlwaysOverwrite, loaded.SameNameSetting);
                     Assert.Equal((int)TrnasSettingNotTrnas.Continue, loaded.NotTransferSetting);
                 }
