@@ -617,8 +617,7 @@ namespace Zalnodor
 					break;
 				unitmask = (unitmask >> 1);
 			}
-			string firstDrive = ((char)(i + 'A')).ToString();
-			return firstDrive;
+			return ((char)(i + 'A')).ToString();
 		}
 
 		private void InitializeSplitContainer()

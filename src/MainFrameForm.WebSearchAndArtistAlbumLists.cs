@@ -247,8 +247,7 @@ namespace Zalnodor
 
       // The URL is rebuilt from the same host, path and sorted query that were signed, so the
       // parameter order sent matches the signature.
-      string signedUrl = string.Format( "{0}://{1}{2}?{3}", uri.Scheme, uri.Host, uri.LocalPath, query );
-      return signedUrl;
+      return string.Format( "{0}://{1}{2}?{3}", uri.Scheme, uri.Host, uri.LocalPath, query );
     }
 
     /// <summary>

@@ -338,8 +338,7 @@ namespace Zalnodor
         {
             // The fields are mutable, so the copy lets a caller change one row's state without
             // touching the original.
-            PlaylistRowOrderChaged obj = new PlaylistRowOrderChaged(SongId, ListSongId, Selected, PlaybackSong);
-            return obj;
+            return new PlaylistRowOrderChaged(SongId, ListSongId, Selected, PlaybackSong);
         }
     }
 

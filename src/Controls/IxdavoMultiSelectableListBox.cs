@@ -64,8 +64,7 @@ namespace Zalnodor.Controls
     {
       IxdavoMultiSelectableListBoxItemData listData = new IxdavoMultiSelectableListBoxItemData(text, state);
 
-      int index = Items.Add(listData);
-      return index;
+      return Items.Add(listData);
     }
 
 
@@ -99,8 +98,7 @@ namespace Zalnodor.Controls
       int index = GetItemData(text, out itemData);
       if (index > -1)
       {
-        int myState = itemData.State;
-        return myState;
+        return itemData.State;
       }
 
       return _allSelectionState;

@@ -64,8 +64,7 @@ namespace Zalnodor.Utility
         public static float ToMegabytes(long memorySize)
         {
             // Binary megabytes, so 5242880 bytes gives 5.
-            float mbSize = (float)(memorySize / (1024.0 * 1024.0));
-            return mbSize;
+            return (float)(memorySize / (1024.0 * 1024.0));
         }
 
 

@@ -36,16 +36,14 @@ namespace Zalnodor.Music.Database {
             // The stream stays open because GDI+ needs the source stream for the whole life of a
             // Bitmap created from it.
             var bin = new MemoryStream(this.Bytes);
-            var bitmap = new Bitmap(bin);
-            return bitmap;
+            return new Bitmap(bin);
         }
 
         public Bitmap CreateBitmap(Size bounds) {
             // The decoded original is disposed here. The resized Bitmap is a separate copy owned
             // by the caller.
             using (var original = this.CreateBitmap()) {
-                var resized = new Bitmap(original, bounds);
-                return resized;
+                return new Bitmap(original, bounds);
             }
         }
     }

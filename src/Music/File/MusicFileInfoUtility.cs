@@ -20,29 +20,25 @@ namespace Zalnodor.Music.File
 
 		public static string ToDurationDisplayString( int duration )
 		{
-			string output = StringFunctions.FormatLocalizedDuration( duration );
-			return output;
+			return StringFunctions.FormatLocalizedDuration( duration );
 		}
 
 		public static string ToSamplingRateDisplayString( int samplingRate )
 		{
 			// Example: 44100 gives "44.100 kHz", using the current culture's decimal separator.
-			string output = string.Format( "{0:f3} {1}", ( float )samplingRate / 1000f, _kHzString );
-			return output;
+			return string.Format( "{0:f3} {1}", ( float )samplingRate / 1000f, _kHzString );
 		}
 
 		public static string ToBitrateDisplayString( int bitrate )
 		{
 			// Integer division truncates. Example: 128999 gives "128 kbps".
-			string output = string.Format( "{0} {1}", bitrate / 1000, _kbpsString );
-			return output;
+			return string.Format( "{0} {1}", bitrate / 1000, _kbpsString );
 		}
 
 		public static string ToDateTimeDiplayString( string dateTime )
 		{
 			DateTime date = StringFunctions.ParseKMEDateTime( dateTime ).ToLocalTime();
-			string output = date.ToShortDateString() + " " + date.ToShortTimeString();
-			return output;
+			return date.ToShortDateString() + " " + date.ToShortTimeString();
 		}
 	}
 }
