@@ -78,27 +78,27 @@ namespace Zalnodor
 			return true;
 		}
 
-		private void testMenu_Click(object sender, EventArgs e)
+		private void fingerprintAnalysisMenu_Start_Click(object sender, EventArgs e)
 		{
 
 			// The same menu item starts and stops the analysis by swapping its Click handler, so
 			// exactly one handler is attached at any time.
-			ToolStripMenuItem testMenu = (ToolStripMenuItem)sender;
-			testMenu.Click -= testMenu_Click;
-			testMenu.Click += testMenu_Click2;
-			testMenu.Text = "フィンガープリント解析の終了";
+			ToolStripMenuItem fingerprintAnalysisMenu = (ToolStripMenuItem)sender;
+			fingerprintAnalysisMenu.Click -= fingerprintAnalysisMenu_Start_Click;
+			fingerprintAnalysisMenu.Click += fingerprintAnalysisMenu_Stop_Click;
+			fingerprintAnalysisMenu.Text = "フィンガープリント解析の終了";
 
 			backgroundFP.Start(GetLookupCulture());
 		}
 
-		private void testMenu_Click2(object sender, EventArgs e)
+		private void fingerprintAnalysisMenu_Stop_Click(object sender, EventArgs e)
 		{
-			// Reverses testMenu_Click: puts back the start handler and label, then stops the
-			// fingerprint analysis.
-			ToolStripItem testMenu = (ToolStripItem)sender;
-			testMenu.Click -= testMenu_Click2;
-			testMenu.Click += testMenu_Click;
-			testMenu.Text = "全曲フィンガープリント解析";
+			// Reverses fingerprintAnalysisMenu_Start_Click: puts back the start handler and label,
+			// then stops the fingerprint analysis.
+			ToolStripItem fingerprintAnalysisMenu = (ToolStripItem)sender;
+			fingerprintAnalysisMenu.Click -= fingerprintAnalysisMenu_Stop_Click;
+			fingerprintAnalysisMenu.Click += fingerprintAnalysisMenu_Start_Click;
+			fingerprintAnalysisMenu.Text = "全曲フィンガープリント解析";
 
 			backgroundFP.Stop();
 		}
