@@ -911,7 +911,7 @@ namespace Zalnodor
                             // real value.
                             if (!playlistProperty.AutoUpdate)
                             {
-                                _dbMaster.SetPlaylistAtt(targetId, NewToBK_Id, 2002, 1, new int[] { 1 }, new string[] { functionCode });
+                                _dbMaster.SetPlaylistAtt(targetId, NewToBK_Id, PlaylistAttTableColumnName.SmartPlaylist.ATT_ID, PlaylistAttTableColumnName.SmartPlaylist.ATT_SUB_ID, new int[] { 1 }, new string[] { functionCode });
                                 List<string> songIDs = new List<string>();
                                 using (DataView view = _dbMaster.CreateCustomFilteredView(targetId, NewToGUI_Id, null, null))
                                 {
@@ -928,7 +928,7 @@ namespace Zalnodor
                                 // from the rule.
                                 _dbMaster.ReplacePlaylistSong(targetId, NewToGUI_Id, new string[0]);
                             }
-                            _dbMaster.SetPlaylistAtt(targetId, NewToBK_Id, 2002, 1, new int[] { autoUpdate }, new string[] { functionCode });
+                            _dbMaster.SetPlaylistAtt(targetId, NewToBK_Id, PlaylistAttTableColumnName.SmartPlaylist.ATT_ID, PlaylistAttTableColumnName.SmartPlaylist.ATT_SUB_ID, new int[] { autoUpdate }, new string[] { functionCode });
                             this.RefreshTargetPlaylist(targetId, NewToGUI_Id);
                             this.UpdateTargetFreeSpace();
                         }

@@ -493,7 +493,7 @@ namespace Zalnodor
                     // edits prop in place, so prop holds the user's changes after OK.
                     string pid = this._dbMaster.GetPlaylistID(targetID, playlistName);
                     PlaylistAttTableInfo info = this._dbMaster.GetPlaylistTableInfo(targetID, pid,
-                        2002, 1);
+                        PlaylistAttTableColumnName.SmartPlaylist.ATT_ID, PlaylistAttTableColumnName.SmartPlaylist.ATT_SUB_ID);
                     SmartPlaylistProperty prop = SmartPlaylistFunction.FromString(info.STR_VALUE1);
 
                     using (SmartPlaylistForm dialog = new SmartPlaylistForm(AutoplaylistEditMode.Propery, prop))
@@ -512,8 +512,8 @@ namespace Zalnodor
                             if (!prop.AutoUpdate)
                             {
                                 this._dbMaster.SetPlaylistAtt(targetID, pid,
-                                    2002,
-                                    1, new int[] { 1 }, new string[] { str_value1 });
+                                    PlaylistAttTableColumnName.SmartPlaylist.ATT_ID,
+                                    PlaylistAttTableColumnName.SmartPlaylist.ATT_SUB_ID, new int[] { 1 }, new string[] { str_value1 });
 
                                 List<String> songs = new List<String>();
                                 using (DataView playlistView = this._dbMaster.CreateCustomFilteredView(targetID, playlistName, null, null))
@@ -534,8 +534,8 @@ namespace Zalnodor
                                 UpdateTargetFreeSpace();
                             }
                             this._dbMaster.SetPlaylistAtt(targetID, pid,
-                                   2002,
-                                   1, new int[] { int_value1 }, new string[] { str_value1 });
+                                   PlaylistAttTableColumnName.SmartPlaylist.ATT_ID,
+                                   PlaylistAttTableColumnName.SmartPlaylist.ATT_SUB_ID, new int[] { int_value1 }, new string[] { str_value1 });
 
                             // On a duplicate name, playlistName keeps the old value, so the
                             // refresh and reselection below still find the existing playlist.

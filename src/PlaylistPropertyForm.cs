@@ -228,7 +228,7 @@ namespace Zalnodor
 
 			// プレイリストアトリビュートからクロスフェード情報を取得
 			PlaylistAttTableInfo crossfadeInfo =
-				_dbMaster.GetPlaylistTableInfo( _targetId, _playlistId, 2001, 1 );
+				_dbMaster.GetPlaylistTableInfo( _targetId, _playlistId, PlaylistAttTableColumnName.CrossFade.ATT_ID, PlaylistAttTableColumnName.CrossFade.ATT_SUB_ID );
 
 			if ( crossfadeInfo != null )
 			{
@@ -404,7 +404,7 @@ namespace Zalnodor
 			bool isChangedPreference = false;
 
 			PlaylistAttTableInfo crossfadeInfo =
-				_dbMaster.GetPlaylistTableInfo( _targetId, _playlistId, 2001, 1 );
+				_dbMaster.GetPlaylistTableInfo( _targetId, _playlistId, PlaylistAttTableColumnName.CrossFade.ATT_ID, PlaylistAttTableColumnName.CrossFade.ATT_SUB_ID );
 
 			if ( crossfadeInfo != null )
 			{
@@ -452,7 +452,7 @@ namespace Zalnodor
 					// 0.
 					crossfadeInfo.INT_VALUE4 = 1;	// 各設定値のどれかが変更されたときにセット
 				}
-				_dbMaster.SetPlaylistAtt( _targetId, _playlistId, 2001, 1, crossfadeInfo.IntValues, crossfadeInfo.StrValues );
+				_dbMaster.SetPlaylistAtt( _targetId, _playlistId, PlaylistAttTableColumnName.CrossFade.ATT_ID, PlaylistAttTableColumnName.CrossFade.ATT_SUB_ID, crossfadeInfo.IntValues, crossfadeInfo.StrValues );
 				success = true;
 			}
 

@@ -121,9 +121,9 @@ namespace Zalnodor.Music.Database
                 PlaylistModel.EnumKind kind = PlaylistModel.EnumKind.Static;
                 // Dynamic is checked before Crossfade, so a playlist with both attributes is
                 // reported as Dynamic. One with neither is Static.
-                if (dbMaster.GetPlaylistTableInfo(targetID, id, 2002, 1) != null)
+                if (dbMaster.GetPlaylistTableInfo(targetID, id, PlaylistAttTableColumnName.SmartPlaylist.ATT_ID, PlaylistAttTableColumnName.SmartPlaylist.ATT_SUB_ID) != null)
                     kind = PlaylistModel.EnumKind.Dynamic;
-                else if (dbMaster.GetPlaylistTableInfo(targetID, id, 2001, 1) != null)
+                else if (dbMaster.GetPlaylistTableInfo(targetID, id, PlaylistAttTableColumnName.CrossFade.ATT_ID, PlaylistAttTableColumnName.CrossFade.ATT_SUB_ID) != null)
                     kind = PlaylistModel.EnumKind.Crossfade;
 
                 yield return new DeletedPlaylist(id, name, kind);
@@ -238,8 +238,8 @@ namespace Zalnodor.Music.Database
             DataRow[] rows = tbl.Select(
                     string.Format(
                         "{0}={1} and {2}={3} and {4}<>{5}",
-                            "ATT_ID", 2002,
-                            "ATT_SUB_ID", 1,
+                            "ATT_ID", PlaylistAttTableColumnName.SmartPlaylist.ATT_ID,
+                            "ATT_SUB_ID", PlaylistAttTableColumnName.SmartPlaylist.ATT_SUB_ID,
                             "TARGET_ID", 0
                         ),
                     string.Format(
