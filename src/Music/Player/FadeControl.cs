@@ -39,7 +39,8 @@ namespace Zalnodor.Music.Player {
         }
 
         private bool isFadeOut(uint current) {
-            // True from the later of startTime and endTime - 3000 up to endTime. The uint cast wraps on overflow.
+            // True from the later of startTime and endTime - 3000 up to endTime. The uint cast wraps
+            // on overflow.
             return this._startTime <= current && current <= this._endTime && !((uint)(current + this._outCompartment.Length * 100) < this._endTime);
         }
             
