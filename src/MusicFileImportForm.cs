@@ -58,12 +58,12 @@ namespace Zalnodor
 
         private System.Threading.EventWaitHandle? _syncConfirmOverwriteWaitHandle = new System.Threading.EventWaitHandle(false, System.Threading.EventResetMode.AutoReset);
         private delegate void ConfirmOverwriteAlreadyRegisteredDelegate(string overwriteFile);
-        private ConfirmOverwriteAlreadyRegisteredDelegate? fm;
+        private ConfirmOverwriteAlreadyRegisteredDelegate? _confirmOverwriteHandler;
         private DialogResult _overWriteState;
 
         private System.Threading.EventWaitHandle? _syncConfirmDRMErrorWaitHandle = new System.Threading.EventWaitHandle(false, System.Threading.EventResetMode.AutoReset);
         private delegate void ConfirmDRMErrorDelegate(string overwriteFile);
-        private ConfirmDRMErrorDelegate? fn;
+        private ConfirmDRMErrorDelegate? _confirmDRMErrorHandler;
 
         private FileMask _fileMask;
 
@@ -93,8 +93,8 @@ namespace Zalnodor
             _staBackgroundWorker.ProgressChanged += new System.ComponentModel.ProgressChangedEventHandler(fileAccessBackgroundWorker_ProgressChanged);
             _staBackgroundWorker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(fileAccessBackgroundWorker_RunWorkerCompleted);
 
-            fm = ConfirmOverwriteAlreadyRegisteredShowDialog;
-            fn = ConfirmDRMErrorShowDialog;
+            _confirmOverwriteHandler = ConfirmOverwriteAlreadyRegisteredShowDialog;
+            _confirmDRMErrorHandler = ConfirmDRMErrorShowDialog;
         }
 
         /// <summary>
@@ -932,30 +932,30 @@ namespace Zalnodor
         {
             add
             {
-                // Lock-free add: the combined delegate is stored only if fm is still the value
-                // read; otherwise the loop retries with the newer value.
-                ConfirmOverwriteAlreadyRegisteredDelegate a = fm;
-                ConfirmOverwriteAlreadyRegisteredDelegate b;
+                // Lock-free add: the combined delegate is stored only if the field still holds the
+                // value read; otherwise the loop retries with the newer value.
+                ConfirmOverwriteAlreadyRegisteredDelegate current = _confirmOverwriteHandler;
+                ConfirmOverwriteAlreadyRegisteredDelegate expected;
                 do
                 {
-                    b = a;
-                    ConfirmOverwriteAlreadyRegisteredDelegate d = (ConfirmOverwriteAlreadyRegisteredDelegate)Delegate.Combine(b, value);
-                    a = System.Threading.Interlocked.CompareExchange<ConfirmOverwriteAlreadyRegisteredDelegate>(ref fm, d, b);
+                    expected = current;
+                    ConfirmOverwriteAlreadyRegisteredDelegate updated = (ConfirmOverwriteAlreadyRegisteredDelegate)Delegate.Combine(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange<ConfirmOverwriteAlreadyRegisteredDelegate>(ref _confirmOverwriteHandler, updated, expected);
                 }
-                while ((object)a != b);
+                while ((object)current != expected);
             }
             remove
             {
                 // Same compare-and-swap retry as add, so concurrent removals are not lost.
-                ConfirmOverwriteAlreadyRegisteredDelegate a = fm;
-                ConfirmOverwriteAlreadyRegisteredDelegate b;
+                ConfirmOverwriteAlreadyRegisteredDelegate current = _confirmOverwriteHandler;
+                ConfirmOverwriteAlreadyRegisteredDelegate expected;
                 do
                 {
-                    b = a;
-                    ConfirmOverwriteAlreadyRegisteredDelegate d = (ConfirmOverwriteAlreadyRegisteredDelegate)Delegate.Remove(b, value);
-                    a = System.Threading.Interlocked.CompareExchange<ConfirmOverwriteAlreadyRegisteredDelegate>(ref fm, d, b);
+                    expected = current;
+                    ConfirmOverwriteAlreadyRegisteredDelegate updated = (ConfirmOverwriteAlreadyRegisteredDelegate)Delegate.Remove(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange<ConfirmOverwriteAlreadyRegisteredDelegate>(ref _confirmOverwriteHandler, updated, expected);
                 }
-                while ((object)a != b);
+                while ((object)current != expected);
             }
         }
 
@@ -976,16 +976,16 @@ namespace Zalnodor
 
         private bool ConfirmOverwriteAlreadyRegistered(string overwriteFile)
         {
-            if (null != fm)
+            if (null != _confirmOverwriteHandler)
             {
-                var a = fm.Target as System.ComponentModel.ISynchronizeInvoke;
-                if (a != null && a.InvokeRequired)
+                var invoker = _confirmOverwriteHandler.Target as System.ComponentModel.ISynchronizeInvoke;
+                if (invoker != null && invoker.InvokeRequired)
                 {
-                    a.Invoke(fm, new object[] { overwriteFile });
+                    invoker.Invoke(_confirmOverwriteHandler, new object[] { overwriteFile });
                 }
                 else
                 {
-                    fm.Invoke(overwriteFile);
+                    _confirmOverwriteHandler.Invoke(overwriteFile);
                 }
 
                 // AutoReset handle: each Set from the dialog method is consumed by exactly one
@@ -1013,27 +1013,27 @@ namespace Zalnodor
         {
             add
             {
-                ConfirmDRMErrorDelegate a = fn;
-                ConfirmDRMErrorDelegate b;
+                ConfirmDRMErrorDelegate current = _confirmDRMErrorHandler;
+                ConfirmDRMErrorDelegate expected;
                 do
                 {
-                    b = a;
-                    ConfirmDRMErrorDelegate d = (ConfirmDRMErrorDelegate)Delegate.Combine(b, value);
-                    a = System.Threading.Interlocked.CompareExchange<ConfirmDRMErrorDelegate>(ref fn, d, b);
+                    expected = current;
+                    ConfirmDRMErrorDelegate updated = (ConfirmDRMErrorDelegate)Delegate.Combine(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange<ConfirmDRMErrorDelegate>(ref _confirmDRMErrorHandler, updated, expected);
                 }
-                while ((object)a != b);
+                while ((object)current != expected);
             }
             remove
             {
-                ConfirmDRMErrorDelegate a = fn;
-                ConfirmDRMErrorDelegate b;
+                ConfirmDRMErrorDelegate current = _confirmDRMErrorHandler;
+                ConfirmDRMErrorDelegate expected;
                 do
                 {
-                    b = a;
-                    ConfirmDRMErrorDelegate d = (ConfirmDRMErrorDelegate)Delegate.Remove(b, value);
-                    a = System.Threading.Interlocked.CompareExchange<ConfirmDRMErrorDelegate>(ref fn, d, b);
+                    expected = current;
+                    ConfirmDRMErrorDelegate updated = (ConfirmDRMErrorDelegate)Delegate.Remove(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange<ConfirmDRMErrorDelegate>(ref _confirmDRMErrorHandler, updated, expected);
                 }
-                while ((object)a != b);
+                while ((object)current != expected);
             }
         }
         private void ConfirmDRMErrorShowDialog(string overwriteFile)
@@ -1055,19 +1055,19 @@ namespace Zalnodor
 
         private void ConfirmMusicFileWithDRM(string overwriteFile)
         {
-            if (null != fn)
+            if (null != _confirmDRMErrorHandler)
             {
-                var a = fn.Target as System.ComponentModel.ISynchronizeInvoke;
-                if (a != null && a.InvokeRequired)
+                var invoker = _confirmDRMErrorHandler.Target as System.ComponentModel.ISynchronizeInvoke;
+                if (invoker != null && invoker.InvokeRequired)
                 {
                     // BeginInvoke returns at once, and the WaitOne below then holds the worker
                     // until the message box is closed, so no further files are imported while the
                     // warning is shown.
-                    a.BeginInvoke(fn, new object[] { overwriteFile });
+                    invoker.BeginInvoke(_confirmDRMErrorHandler, new object[] { overwriteFile });
                 }
                 else
                 {
-                    fn.Invoke(overwriteFile);
+                    _confirmDRMErrorHandler.Invoke(overwriteFile);
                 }
 
                 _syncConfirmDRMErrorWaitHandle.WaitOne();

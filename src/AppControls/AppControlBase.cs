@@ -12,7 +12,7 @@ namespace Zalnodor.AppControls
 	/// </summary>
 	public class AppControlBase : UserControl
 	{
-		private EventHandler mh;
+		private EventHandler _setupChildControlEvent;
 
 		/// <summary>
 		/// コンストラクタ
@@ -49,31 +49,31 @@ namespace Zalnodor.AppControls
 			add
 			{
 				// Take a snapshot and try to swap in the combined delegate. If another thread
-				// changed mh in between, CompareExchange returns a different value and the loop
-				// retries.
-				EventHandler handler = mh;
-				EventHandler event2;
+				// changed _setupChildControlEvent in between, CompareExchange returns a different
+				// value and the loop retries.
+				EventHandler handler = _setupChildControlEvent;
+				EventHandler original;
 				do
 				{
-					event2 = handler;
-					System.Delegate delegate1 = System.Delegate.Combine(event2, value);
-					handler = Interlocked.CompareExchange(ref mh, (EventHandler)delegate1, event2);
+					original = handler;
+					System.Delegate combined = System.Delegate.Combine(original, value);
+					handler = Interlocked.CompareExchange(ref _setupChildControlEvent, (EventHandler)combined, original);
 				}
-				while ((object)handler != (object)event2);
+				while ((object)handler != original);
 			}
 			remove
 			{
-				// Same retry rule as add. Removing a handler that is not there leaves mh
-				// unchanged.
-				EventHandler handler = mh;
-				EventHandler event2;
+				// Same retry rule as add. Removing a handler that is not there leaves
+				// _setupChildControlEvent unchanged.
+				EventHandler handler = _setupChildControlEvent;
+				EventHandler original;
 				do
 				{
-					event2 = handler;
-					System.Delegate delegate1 = System.Delegate.Remove(event2, value);
-					handler = Interlocked.CompareExchange(ref mh, (EventHandler)delegate1, event2);
+					original = handler;
+					System.Delegate remaining = System.Delegate.Remove(original, value);
+					handler = Interlocked.CompareExchange(ref _setupChildControlEvent, (EventHandler)remaining, original);
 				}
-				while ((object)handler != (object)event2);
+				while ((object)handler != original);
 			}
 		}
 
@@ -82,9 +82,9 @@ namespace Zalnodor.AppControls
 		/// </summary>
 		protected virtual void OnSetupChildControlEvent()
 		{
-			if (mh != null)
+			if (_setupChildControlEvent != null)
 			{
-				mh(this, new EventArgs());
+				_setupChildControlEvent(this, new EventArgs());
 			}
 		}
 

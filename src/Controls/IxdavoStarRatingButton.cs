@@ -15,32 +15,32 @@ namespace Zalnodor.Controls
     {
         #region イベント
         /// <summary>5つの★をクリックした時に発生する</summary>
-        private SelectedStarChangedEventHandler hc = null;
+        private SelectedStarChangedEventHandler _selectedChangedHandler = null;
         [Category("選択変更イベント"), Description("選択が変化したときのイベントが発生します")]
         public event SelectedStarChangedEventHandler OnSelectedChanged
         {
-            // Lock-free add: retry the Combine until no other thread replaced hc between the read
-            // and the swap.
+            // Lock-free add: retry the Combine until no other thread replaced
+            // _selectedChangedHandler between the read and the swap.
             add
             {
-                SelectedStarChangedEventHandler hcTemp;
-                SelectedStarChangedEventHandler hcOriginal;
+                SelectedStarChangedEventHandler updated;
+                SelectedStarChangedEventHandler original;
                 do
                 {
-                    hcOriginal = hc;
-                    hcTemp = (SelectedStarChangedEventHandler)Delegate.Combine(hcOriginal, value);
-                } while (System.Threading.Interlocked.CompareExchange<SelectedStarChangedEventHandler>(ref hc, hcTemp, hcOriginal) != hcOriginal);
+                    original = _selectedChangedHandler;
+                    updated = (SelectedStarChangedEventHandler)Delegate.Combine(original, value);
+                } while (System.Threading.Interlocked.CompareExchange<SelectedStarChangedEventHandler>(ref _selectedChangedHandler, updated, original) != original);
             }
             // Same retry loop as add, using Remove.
             remove
             {
-                SelectedStarChangedEventHandler hcTemp;
-                SelectedStarChangedEventHandler hcOriginal;
+                SelectedStarChangedEventHandler updated;
+                SelectedStarChangedEventHandler original;
                 do
                 {
-                    hcOriginal = hc;
-                    hcTemp = (SelectedStarChangedEventHandler)Delegate.Remove(hcOriginal, value);
-                } while (System.Threading.Interlocked.CompareExchange<SelectedStarChangedEventHandler>(ref hc, hcTemp, hcOriginal) != hcOriginal);
+                    original = _selectedChangedHandler;
+                    updated = (SelectedStarChangedEventHandler)Delegate.Remove(original, value);
+                } while (System.Threading.Interlocked.CompareExchange<SelectedStarChangedEventHandler>(ref _selectedChangedHandler, updated, original) != original);
             }
         }
 
@@ -336,9 +336,9 @@ namespace Zalnodor.Controls
                 // The value is committed before the event is raised, so handlers that read
                 // SelectedStars see the new value.
                 this._fixSelectedStars = this._selectedStars;
-                if (this.hc != null)
+                if (this._selectedChangedHandler != null)
                 {
-                    this.hc(this, EventArgs.Empty);
+                    this._selectedChangedHandler(this, EventArgs.Empty);
                 }
             }
         }
