@@ -242,12 +242,12 @@ namespace Zalnodor
 				Zalnodor.Utility.STABackgroundWorker backWarker = ( Zalnodor.Utility.STABackgroundWorker )sender;
 
 				this.StatuaMessagNotifyEvent( Resources.String_Progress_ScanMissingFiles );
-				string[] extensionArray = new string[] { _rootDir };
+				string[] searchPaths = new string[] { _rootDir };
 				int allFileCount = 0;
 				Zalnodor.Music.File.SongFinder.GetFind2CountDelegate getFind2Count = new Zalnodor.Music.File.SongFinder.GetFind2CountDelegate( Zalnodor.Music.File.SongFinder.GetFind2Count );
 				// The total is counted asynchronously. Until the callback stores it, allFileCount
 				// stays 0, no percentage is computed and the bar stays in marquee.
-				getFind2Count.BeginInvoke( extensionArray, ( ar ) =>
+				getFind2Count.BeginInvoke( searchPaths, ( ar ) =>
 				{
 					allFileCount = getFind2Count.EndInvoke( ar );
 				}, null );
@@ -295,7 +295,7 @@ namespace Zalnodor
 					track.ShortFileName = shortPath.Substring( ii );
 				};
 
-				foreach( string filePath in LoopContext.Counter( SongFinder.enumFiles( extensionArray ) ) )
+				foreach( string filePath in LoopContext.Counter( SongFinder.enumFiles( searchPaths ) ) )
 				{
 					if( backWarker.CancellationPending )
 					{
@@ -428,8 +428,8 @@ namespace Zalnodor
 						throw new ApplicationException( Resources.String_Message_TooManyFiles );
 					}
 
-					IManagedFilePath mvc = _ctx.GetManagedPath( _rootDir );
-					StandardTargetDevice.CreateUSBDevice( string.Empty, mvc, 0, null, Zalnodor.Music.Types.FileMask.All );
+					IManagedFilePath rootManagedPath = _ctx.GetManagedPath( _rootDir );
+					StandardTargetDevice.CreateUSBDevice( string.Empty, rootManagedPath, 0, null, Zalnodor.Music.Types.FileMask.All );
 
 					string dapSystemRoot = System.IO.Path.Combine( _rootDir, "zalnodor.dap" );
 					string dapAudioPath = System.IO.Path.Combine( dapSystemRoot, "music.dap" );

@@ -229,12 +229,12 @@ namespace Zalnodor
 			public ProgressForm frmProgress;
 			public IList<string> failAlbums;
 
-			public void CloseProgress(object s1, EventArgs e1)
+			public void CloseProgress(object sender, EventArgs e)
 			{
 				frmProgress.Close();
 			}
 
-			public void StartLookup(object s0, EventArgs e0)
+			public void StartLookup(object sender, EventArgs e)
 			{
 				AlbumTrackLookupManager lasso = new AlbumTrackLookupManager();
 				lasso.SetupForAlbumLookup(LassoConst.Server, LassoConst.SAK, Context.Owner._dbMaster.GetInfoTable(), new AlbumTrackLookupManager.SetInfoTableDelegate(Context.Owner._dbMaster.SetInfoTableValue));

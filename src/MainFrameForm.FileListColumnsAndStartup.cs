@@ -764,9 +764,9 @@ namespace Zalnodor
 			{
 				if (Settings.Default.IsDisplayUnavailableQT.Equals(true))
 				{
-					using (QuickTimeNotInstalledForm quickTimeInstalledForm = new QuickTimeNotInstalledForm())
+					using (QuickTimeNotInstalledForm quickTimeNotInstalledForm = new QuickTimeNotInstalledForm())
 					{
-						if (quickTimeInstalledForm.ShowDialog().Equals(DialogResult.OK))
+						if (quickTimeNotInstalledForm.ShowDialog().Equals(DialogResult.OK))
 						{
 							Settings.Default.IsDisplayUnavailableQT = false;
 							Settings.Default.Save();

@@ -310,17 +310,17 @@ namespace Zalnodor
                         int gridSongCount = this.filelist.DataGridView.Rows.Count;
                         for (int i = 0; i < gridSongCount; i++)
                         {
-                            DataGridViewRow grid = this.filelist.DataGridView.Rows[i];
+                            DataGridViewRow row = this.filelist.DataGridView.Rows[i];
 
                             var rowSource = new PlaylistRowOrderChaged(
-                                    (string)grid.Cells["SONG_ID"].Value,
-                                    (int)grid.Cells["LISTSONG_ID"].Value,
-                                    grid.Selected);
+                                    (string)row.Cells["SONG_ID"].Value,
+                                    (int)row.Cells["LISTSONG_ID"].Value,
+                                    row.Selected);
 
-                            if (grid.Index == playSongIndex) rowSource.PlaybackSong = true;
+                            if (row.Index == playSongIndex) rowSource.PlaybackSong = true;
                             sourceList.Add(rowSource);
 
-                            if (grid.Selected)
+                            if (row.Selected)
                             {
                                 // 選択済みレコードの再生位置アイコン更新用レコードを追加
                                 PlaylistRowOrderChaged selectSongRecord = rowSource.Clone();
@@ -329,13 +329,13 @@ namespace Zalnodor
 
                                 // 選択状態された場合はリストを確保しておき、元のプレイリストから削除
                                 playlistSongIdList.Add("");
-                                grid.Selected = false;
+                                row.Selected = false;
                                 selectList.Add(string.Empty);
                             }
                             else
                             {
                                 // 元のプレイリストを更新
-                                playlistSongIdList.Add(grid.Cells["SONG_ID"].Value.ToString());
+                                playlistSongIdList.Add(row.Cells["SONG_ID"].Value.ToString());
                                 selectList.Add("false");
                             }
                         }

@@ -562,11 +562,11 @@ namespace Zalnodor
                 // this same list.
                 state = lookup[name];
 
-                var items = new IxdavoMultiSelectableListBoxItemData(
+                var item = new IxdavoMultiSelectableListBoxItemData(
                     name,
                     (int)state);
 
-                selectedIndex = this.filelist.ArtistListBox.Items.Add(items);
+                selectedIndex = this.filelist.ArtistListBox.Items.Add(item);
                 if (guideArtists.ContainsKey(name.ToUpper()))
                 {
                     this.filelist.ArtistListBox.SelectedIndices.Add(selectedIndex);

@@ -189,7 +189,7 @@ namespace Zalnodor
 										}
 									} else {
 										this.filelist.DataGridView.Rows.GetFirstRow(DataGridViewElementStates.Selected);
-										bool existsDynamicPlaylistCount = false;
+										bool existsDynamicPlaylistSong = false;
 										foreach (DataGridViewRow rw in this.filelist.DataGridView.SelectedRows) {
 											//動的プレイリストに楽曲追加されていないかどうかチェック
 											//true:動的プレイリストに入ったままのものがある、false:なし
@@ -207,11 +207,11 @@ namespace Zalnodor
 													isDeletedPlayingSong = true;
 												}
 											} else {
-												existsDynamicPlaylistCount = true;
+												existsDynamicPlaylistSong = true;
 											}
 										}
 										//プレイリストにある楽曲の削除はレコード削除できないというメッセージ表示
-										if (existsDynamicPlaylistCount) {
+										if (existsDynamicPlaylistSong) {
 											MessageBox.Show(Properties.Resources.String_Message_CanNotDeleteDongInPlaylist,
 															this.ProductName,
 															MessageBoxButtons.OK,
@@ -760,9 +760,9 @@ namespace Zalnodor
 				uint targetID = this._songSelectParams.TargetDevice;
 				ITargetDictionary dict = this._dbMaster.ReadDevices();
 				ITargetDevice dev = null;
-                bool b = dict.TryGetValue(targetID,	out dev);
+                bool found = dict.TryGetValue(targetID,	out dev);
 				string result = null;
-				if (b) {
+				if (found) {
 					if (dev.TargetKind == TargetKind.None) {
 						result = string.Empty;
 					} else {

@@ -201,19 +201,19 @@ namespace Zalnodor {
 			// and flash-update nodes by the first character of their drive letter (char). Later
 			// lookups rely on this split.
 			Dictionary<object, IxdavoLibraryTargetTreeNode> nodemap = new Dictionary<object, IxdavoLibraryTargetTreeNode>();
-			foreach (IxdavoLibraryTargetTreeNode name in CastUtility.Cast<IxdavoLibraryTargetTreeNode>(libraryTargetTreeView.Nodes)) {
-				switch (name.Type) {
+			foreach (IxdavoLibraryTargetTreeNode node in CastUtility.Cast<IxdavoLibraryTargetTreeNode>(libraryTargetTreeView.Nodes)) {
+				switch (node.Type) {
 					case IxdavoLibraryTargetTreeViewNodeType.Target:
-						if (! nodemap.ContainsKey(name.TargetID)) {
-							nodemap.Add(name.TargetID, name);
+						if (! nodemap.ContainsKey(node.TargetID)) {
+							nodemap.Add(node.TargetID, node);
 						}
 						break;
 					case IxdavoLibraryTargetTreeViewNodeType.UnresistTarget:
 					case IxdavoLibraryTargetTreeViewNodeType.FlashUpdateTarget:
 						// DriveLetter is expected to be at least one character for these node
 						// kinds; an empty string throws here.
-						if (!nodemap.ContainsKey(name.DriveLetter[0])) {
-							nodemap.Add(name.DriveLetter[0], name);
+						if (!nodemap.ContainsKey(node.DriveLetter[0])) {
+							nodemap.Add(node.DriveLetter[0], node);
 						}
 						break;
 				}

@@ -262,21 +262,21 @@ namespace Zalnodor
 
             try
             {
-                bool isPlaylistFile = false;
+                bool distinct = false;
                 string[] targets;
                 if (!isPlaylist(_playlistName))
                 {
                     targets = zipFiles;
-                    isPlaylistFile = true;
+                    distinct = true;
                 }
                 else
                 {
                     targets = paths;
-                    isPlaylistFile = false;
+                    distinct = false;
                     _allFileCount = targets.Length;
                 }
 
-                foreach (string path in SongFinder.enumFiles(targets, isPlaylistFile))
+                foreach (string path in SongFinder.enumFiles(targets, distinct))
                 {
                     var percentage = -1;
 

@@ -127,9 +127,9 @@ namespace Zalnodor
       {
         try
         {
-          Process currentProcess = GetPreviousProcess();
-          if (currentProcess != null && currentProcess.MainWindowHandle != IntPtr.Zero)
-            WakeupAlreadyStartedWindow(currentProcess.MainWindowHandle);
+          Process previousProcess = GetPreviousProcess();
+          if (previousProcess != null && previousProcess.MainWindowHandle != IntPtr.Zero)
+            WakeupAlreadyStartedWindow(previousProcess.MainWindowHandle);
         }
         finally
         {

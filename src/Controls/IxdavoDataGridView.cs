@@ -2300,10 +2300,10 @@ namespace Zalnodor.Controls
         {
             AnalzeStatus retVal = AnalzeStatus.NotYet;
             // 選択数を取得
-            int rowIndex = Rows.GetRowCount(DataGridViewElementStates.Selected);
+            int selectedCount = Rows.GetRowCount(DataGridViewElementStates.Selected);
 
             // 解析状態を判定
-            if (rowIndex == 1)
+            if (selectedCount == 1)
             {
                 retVal = GetAnalyzeStatus(this.SelectedRows[0].Index);
             }
@@ -2320,10 +2320,10 @@ namespace Zalnodor.Controls
             string songId = null;
 
             // 選択数を取得
-            int rowIndex = Rows.GetRowCount(DataGridViewElementStates.Selected);
+            int selectedCount = Rows.GetRowCount(DataGridViewElementStates.Selected);
 
             // 解析状態を判定
-            if (rowIndex == 1)
+            if (selectedCount == 1)
             {
                 uint targetId = NowTargetID;
 
@@ -2357,10 +2357,10 @@ namespace Zalnodor.Controls
             targetId = 0;
 
             // 選択数を取得
-            int rowIndex = Rows.GetRowCount(DataGridViewElementStates.Selected);
+            int selectedCount = Rows.GetRowCount(DataGridViewElementStates.Selected);
 
             // 解析状態を判定
-            if (rowIndex == 1)
+            if (selectedCount == 1)
             {
                 DataGridViewRow row = this.SelectedRows[0];
                 if (GetAlayzeData(row.Index, ref valueX, ref valueY, ref zapTime) == AnalzeStatus.Analyzed)
@@ -2446,13 +2446,13 @@ namespace Zalnodor.Controls
 
                     DataGridViewRow row;
                     string selectedSongId;
-                    DragSongInfo songList;
+                    DragSongInfo songInfo;
                     for (int i = 0; i < rowCount; i++)
                     {
                         row = SelectedRows[i];
                         selectedSongId = row.Cells["SONG_ID"].Value.ToString();
-                        songList = new DragSongInfo(row.Index, selectedSongId);
-                        rowRowList.Add(songList);
+                        songInfo = new DragSongInfo(row.Index, selectedSongId);
+                        rowRowList.Add(songInfo);
                     }
                     rowRowList.Sort();
                     result = rowRowList[0].RowIndex;    // リストの一番上
@@ -3718,7 +3718,7 @@ namespace Zalnodor.Controls
                 {
                     e.Handled = true;
                     string value = e.FormattedValue.ToString();
-                    Color foreColor2 = e.CellStyle.ForeColor;
+                    Color foreColor = e.CellStyle.ForeColor;
                     // The folder cell paints its own background only when unselected, so selected
                     // rows keep the gradient. PathEllipsis shortens the middle of a long path, not
                     // its end.
@@ -3728,10 +3728,10 @@ namespace Zalnodor.Controls
                     }
                     else if (this.Focused)
                     {
-                        foreColor2 = e.CellStyle.SelectionForeColor;
+                        foreColor = e.CellStyle.SelectionForeColor;
                     }
                     TextFormatFlags flags = TextFormatFlags.NoPrefix | TextFormatFlags.PathEllipsis | TextFormatFlags.VerticalCenter | TextFormatFlags.PreserveGraphicsClipping;
-                    TextRenderer.DrawText(e.Graphics, value, e.CellStyle.Font, e.CellBounds, foreColor2, flags);
+                    TextRenderer.DrawText(e.Graphics, value, e.CellStyle.Font, e.CellBounds, foreColor, flags);
                     e.Paint(e.CellBounds, DataGridViewPaintParts.Border);
                 }
                 else if ((e.State & DataGridViewElementStates.Selected) != 0)

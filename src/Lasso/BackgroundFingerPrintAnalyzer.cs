@@ -1102,20 +1102,20 @@ namespace Zalnodor.Lasso
                         if (data.TableType == TableUpdateData.TableTypeEnum.SongAttTable)
                         {
                             string songID = data.Key;
-                            string trackID = null;
+                            string performerID = null;
                             string albumID = null;
                             // The second string value holds the performer ID here, not the track
                             // ID, so that is what the sub ID 2 notification receives. An empty
                             // string is sent on as null.
                             if (data.StrValues[1] != "")
                             {
-                                trackID = (string)data.StrValues[1];
+                                performerID = data.StrValues[1];
                             }
                             if (data.StrValues[3] != "")
                             {
-                                albumID = (string)data.StrValues[3];
+                                albumID = data.StrValues[3];
                             }
-                            this.notifyLookuped(2, songID, trackID);
+                            this.notifyLookuped(2, songID, performerID);
                             this.notifyLookuped(1, songID, albumID);
                         }
                     }

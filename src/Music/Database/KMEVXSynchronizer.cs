@@ -658,8 +658,8 @@ namespace Zalnodor.Music.Database
                                 album2SlidContId.Add(albName, slidContList);
                                 track.AlbumSlideshowPicts = slidContList;
 
-                                IList<IPictureContents> evilList = _dbMaster.ReadPictureList(0, albName);
-                                foreach (IPictureContents pict in evilList)
+                                IList<IPictureContents> albumPicts = _dbMaster.ReadPictureList(0, albName);
+                                foreach (IPictureContents pict in albumPicts)
                                 {
                                     // The "_sld" suffix marks a slideshow picture. The art
                                     // resolver and the art copy rely on it to choose the BMP

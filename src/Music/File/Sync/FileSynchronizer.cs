@@ -975,7 +975,7 @@ namespace Zalnodor.Music.File.Sync
 										// When the times differ, the old copy is deleted and
 										// forgotten, and control falls through to a fresh copy at
 										// the new path.
-										SubDelegate CatchThis = () =>
+										SubDelegate TryDelete = () =>
 											{
 												if (infoOld != null && infoOld.Exists)
 													infoMan.Delete(infoOld);
@@ -985,7 +985,7 @@ namespace Zalnodor.Music.File.Sync
 													copiedFiles.Remove(toFilePathOld);
 											};
 										FunctionDelegate<FileSyncAnswer, Exception> Catch = (exception) => problemCallback(FileSyncProblem.DeleteError, string.Empty, toFilePathOld, exception);
-										if (!AutoRetry(CatchThis, Catch))
+										if (!AutoRetry(TryDelete, Catch))
 											continue;
 									}
 								}
