@@ -182,7 +182,7 @@ namespace Zalnodor
                     e.Value = GetLocalizedTime((string)e.Value);
                 }
             }
-            else if (col.Name == "PLAY_STATUS_IMAGE" && e.Value == (object)SongListView.PlayStateIconDefault)
+            else if (col.Name == "PLAY_STATUS_IMAGE" && e.Value == SongListView.PlayStateIconDefault)
             {
                 // 再生対象外のファイルを選択した場合は再生不可に変更
                 var encType = SongListView.Rows[e.RowIndex].Cells["ENC_TYPE"].Value as string;

@@ -190,7 +190,7 @@ namespace Zalnodor
                             // The message is resent straight to the control under the pointer,
                             // with the original wheel delta and position. The original is then
                             // swallowed so the focused control does not scroll as well.
-                            Win32.Win32API.SendMessage(message.HWnd, message.Msg, (int)(IntPtr)message.WParam, (int)((IntPtr)message.LParam));
+                            Win32.Win32API.SendMessage(message.HWnd, message.Msg, (int)message.WParam, (int)message.LParam);
                             return true;
                         default:
                             // Wheel messages aimed at any other control under the pointer are

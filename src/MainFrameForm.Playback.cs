@@ -870,7 +870,7 @@ namespace Zalnodor
                     XmlDocument doc = null;
                     if (releaseIdDictionary.ContainsKey(key))
                     {
-                        doc = (XmlDocument)releaseIdDictionary[key];
+                        doc = releaseIdDictionary[key];
                     }
                     else
                     {
@@ -947,7 +947,7 @@ namespace Zalnodor
                                         XmlDocument doc2 = null;
                                         if (performerIdDictionary.ContainsKey(key2))
                                         {
-                                            doc2 = (XmlDocument)performerIdDictionary[key2];
+                                            doc2 = performerIdDictionary[key2];
                                         }
                                         else
                                         {

@@ -280,7 +280,7 @@ namespace Zalnodor {
 							ITargetDictionary targetDevices = _dbMaster.ReadDevices();
 							// Indexing assumes the registered device is still in the database; a
 							// missing entry throws here.
-							ITargetDevice device = targetDevices[(uint)target.TargetID];
+							ITargetDevice device = targetDevices[target.TargetID];
 							
 							IxdavoLibraryTargetTreeNode newNode = libraryTargetTreeView.ChangeTargetInfo(target.TargetID, target.Text, device.Icon.CreateBitmap(), new FlashUpdateTargetUserData(false));
 							if (newNode != null)

@@ -309,7 +309,7 @@ namespace Zalnodor
                     // XMLファイルに記載されている関連ファイルサイズ分はプラスで引かない
                     if (totalSize > usedByteSize)
                     {
-                        availableFreeSpace = (ulong)(totalSize - usedByteSize);
+                        availableFreeSpace = totalSize - usedByteSize;
                     }
                     else
                     {

@@ -990,7 +990,7 @@ namespace Zalnodor
         {
           // Disposed in finally so the form is released even if ShowDialog throws.
           if ( form != null )
-            ( (IDisposable)form ).Dispose();
+            form.Dispose();
         }
       }
       return res;

@@ -136,11 +136,11 @@ namespace Zalnodor
         {
             // Asked once, before the worker starts. The answer applies to every file in this
             // import.
-            if (((DialogResult)MessageBox.Show(
+            if (MessageBox.Show(
                 Resources.String_IsAnalyzeSommelierData,
                 ProductName,
                 MessageBoxButtons.YesNo,
-                MessageBoxIcon.Question)).Equals(DialogResult.Yes))
+                MessageBoxIcon.Question).Equals(DialogResult.Yes))
             {
                 _IsAnalyzeImpressionData = true;
             }
@@ -603,11 +603,11 @@ namespace Zalnodor
                                     // update.
                                     var mask = UpdateSongsMask.ForReCreate;
                                     // 「取込み日」にクリアしない
-                                    mask &= ((UpdateSongsMask)(~UpdateSongsMask.InputDate));
+                                    mask &= ~UpdateSongsMask.InputDate;
 
                                     if (song_info.PICT_ID == null)
                                     {
-                                        mask &= ((UpdateSongsMask)(~UpdateSongsMask.PicData));
+                                        mask &= ~UpdateSongsMask.PicData;
                                     }
 
                                     ((MasterDBObject3)_dbMaster).updateSongsCore(new string[] { song_info.SONG_ID },

@@ -107,7 +107,7 @@ namespace Zalnodor.Music.Player
             CurrentPositionChangedEvent(currentPosition);
 
             // 再生終了時間の初期化
-            _playingTime = (uint)transQtMovieTimeToMsec(this.axQTControl.Movie.Time, this.axQTControl.Movie.TimeScale);
+            _playingTime = transQtMovieTimeToMsec(this.axQTControl.Movie.Time, this.axQTControl.Movie.TimeScale);
 
             // ジャブ再生の終了時間を再生したか
             if (IsZapPlayEndTime(currentPosition))
@@ -271,7 +271,7 @@ namespace Zalnodor.Music.Player
                 this.axQTControl.Movie.EventListeners.Add(
                     QTOLibrary.QTEventClassesEnum.qtEventClassStateChange,
                     QTOLibrary.QTEventIDsEnum.qtEventMovieDidEnd,
-                    (int)0,
+                    0,
                     null);              // NULL指定
 
                 result = true;
