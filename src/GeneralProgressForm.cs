@@ -104,8 +104,7 @@ namespace Zalnodor
         {
             // Truncates rather than rounds, so 3 of 8 gives 37. The result is clamped through
             // ProgressPercentage.
-            int progress = max == 0 ? 0 : (int)(((float)now / (float)max) * 100);
-            ProgressPercentage = progress;
+            ProgressPercentage = max == 0 ? 0 : (int)(((float)now / (float)max) * 100);
         }
 
         public void FormCloseAfterWait(int waitTimeMS)

@@ -437,8 +437,7 @@ namespace Zalnodor
 
         private int FileImportExecute(string filePath, bool IsDragDrop)
         {
-            string[] filePaths = new string[] { filePath };
-            return FileImportExecute(filePaths, IsDragDrop);
+            return FileImportExecute(new string[] { filePath }, IsDragDrop);
         }
 
         private int FileImportExecute(string[] filePaths, bool IsDragDrop)
@@ -537,8 +536,7 @@ namespace Zalnodor
                         if (string.IsNullOrEmpty(srcColumn.DataPropertyName))
                         {
                             // Expacial column, use grid column property.
-                            DataColumn column = new DataColumn(srcColumn.Name, srcColumn.ValueType);
-                            tTable.Columns.Add(column);
+                            tTable.Columns.Add(new DataColumn(srcColumn.Name, srcColumn.ValueType));
                             continue;
                         }
                         
@@ -818,8 +816,7 @@ namespace Zalnodor
             if (openFileImportDialog.ShowDialog().Equals(DialogResult.OK))
             {
                 // File Import.
-                string[] filePaths = openFileImportDialog.FileNames;
-                FileImportExecute(filePaths, false);
+                FileImportExecute(openFileImportDialog.FileNames, false);
                 this.Refresh();
             }
 

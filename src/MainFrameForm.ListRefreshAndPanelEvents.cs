@@ -253,8 +253,7 @@ namespace Zalnodor
             // grid is left as it was.
             if (this.filelist.DataGridView.DataSource == null)
             {
-                StackTrace st = new StackTrace();
-                ExceptionLog.Write("DataSource is null.\n{0}", st.ToString());
+                ExceptionLog.Write("DataSource is null.\n{0}", new StackTrace().ToString());
                 return;
             }
 

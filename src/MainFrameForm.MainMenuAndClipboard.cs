@@ -792,8 +792,7 @@ namespace Zalnodor
 						if (0 < updateSongIds.Count)
 						{
 							System.Windows.Forms.DataObject data = new System.Windows.Forms.DataObject();
-							string[] songIdList = updateSongIds.ToArray();
-							data.SetData(Music.Types.DragDropDataFormats.SongID, songIdList);
+							data.SetData(Music.Types.DragDropDataFormats.SongID, updateSongIds.ToArray());
 							data.SetData(Music.Types.DragDropDataFormats.TargetId, srcTargetID);
 							System.Windows.Forms.Clipboard.SetDataObject(data);
 						}

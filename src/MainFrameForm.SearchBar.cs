@@ -442,8 +442,7 @@ namespace Zalnodor
         {
             if (visible)
             {
-                bool tmp = searchPanel.SearchFavoriteButton.Visible;
-                if (tmp.Equals(false))
+                if (searchPanel.SearchFavoriteButton.Visible.Equals(false))
                 {
                     // In star mode the text box is hidden and the star button is placed 4 pixels
                     // inside its left edge, so it takes the text box's place.
@@ -458,8 +457,7 @@ namespace Zalnodor
             }
             else
             {
-                bool tmp = searchPanel.SearchFavoriteButton.Visible;
-                if (tmp.Equals(true))
+                if (searchPanel.SearchFavoriteButton.Visible.Equals(true))
                 {
                     // Leaving star mode clears the text, restores the text box and resets the
                     // stars to zero. The next star search then starts from no selection.

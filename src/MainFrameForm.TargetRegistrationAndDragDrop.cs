@@ -328,8 +328,7 @@ namespace Zalnodor {
 
         private static bool ExistsTocRequest(char chDrive)
         {
-            string requestFilePath = MakeUpdateRequestFilePath(chDrive);
-            return File.Exists(requestFilePath);
+            return File.Exists(MakeUpdateRequestFilePath(chDrive));
         }
 
         /// <summary>
@@ -511,9 +510,8 @@ namespace Zalnodor {
                                 MessageBox.Show(this, message, this.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                 return FileSyncAnswer.Stop;
                             });
-                            FileSyncCallback cb = exceptCallback; 
                             //-------------------------------------------------------------------
-                            if (databaseOutputProgressForm.Run(_managedPathContext, cb))
+                            if (databaseOutputProgressForm.Run(_managedPathContext, exceptCallback))
                             {
                                 // 成功したら
                                 this.libraryTargetTreeView.RemoveTarget(sDriveLetter);

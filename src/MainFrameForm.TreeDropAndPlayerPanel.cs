@@ -706,14 +706,12 @@ namespace Zalnodor
 
             // Nothing is opened if the player is not ready or the file is missing. Both cases
             // return false.
-            bool result = _musicPlayer.SetPlayFileInfo(
+            return _musicPlayer.SetPlayFileInfo(
                                     this.PlayerPanelInfo.FilePath,
                                     this.PlayerPanelInfo.ZapTime,
                                     this.PlayerPanelInfo.ZapPlayTime,
                                     this.PlayerPanelInfo.Duration,
                                     this.playerPanel.Volume.NowVolumeValue);
-
-            return result;
         }
 
         #region Volume

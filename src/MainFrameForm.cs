@@ -401,8 +401,7 @@ namespace Zalnodor
         {
             // The device record for the target shown in the panel is written back before sync
             // starts.
-            ITargetDevice targetDevice = _dbMaster.TargetDevices[_orgTargetId];
-            _dbMaster.UpdateDevice(targetDevice);
+            _dbMaster.UpdateDevice(_dbMaster.TargetDevices[_orgTargetId]);
         }
 
         private void ButtonChangeIcon_Click(object sender, EventArgs e)
@@ -708,8 +707,7 @@ namespace Zalnodor
 
             // The device is taken from _songSelectParams.TargetDevice, not from the tree
             // selection. An unknown id leaves isActive false.
-            bool result = tDic.TryGetValue(this._songSelectParams.TargetDevice, out target);
-            if (result)
+            if (tDic.TryGetValue(this._songSelectParams.TargetDevice, out target))
             {
                 string path = this._managedPathContext.GetRealPath(target.TargetFolder);
                 if (string.IsNullOrEmpty(path))

@@ -892,9 +892,7 @@ namespace Zalnodor
 
         private string GetFileNumberString(int value)
         {
-            string returnString = String.Format("{0} {1}", _completedFileNumberString, value);
-
-            return returnString;
+            return String.Format("{0} {1}", _completedFileNumberString, value);
         }
 
         private void UpdateImportFileProgressDisplay(string? file, int value, int importedFiles)

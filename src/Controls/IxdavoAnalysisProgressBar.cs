@@ -417,9 +417,7 @@ namespace Zalnodor.Controls
         private double GetParcentageValue()
         {
             // Value divided by maximum, for example 25 / 200 = 0.125.
-            double par = (double)this.ProgressValue / (double)this.ProgressMaximumValue;
-
-            return par;
+            return (double)this.ProgressValue / (double)this.ProgressMaximumValue;
         }
 
         #endregion

@@ -37,7 +37,7 @@ namespace Zalnodor.Music.Database
             public static IList<int> SetIntValue(bool crossFadeOn, int overlapTime, int bitrate, uint fileSize)
             {
 
-                List<int> intValue = new List<int>()
+                return new List<int>()
                 {
                     crossFadeOn ? 1 : 0,
                     overlapTime,
@@ -46,8 +46,6 @@ namespace Zalnodor.Music.Database
                     (int)fileSize,
                     
                 };
-
-                return intValue;
             }
 
             /// <summary>
@@ -60,7 +58,7 @@ namespace Zalnodor.Music.Database
             public static IList<string> SetStrValue(string fileName, string updateTime, string playlistTableUpdate)
             {
 
-                List<string> strValue = new List<string>()
+                return new List<string>()
                 {
                     fileName, 
                     updateTime, 
@@ -68,8 +66,6 @@ namespace Zalnodor.Music.Database
                     string.Empty,
                     string.Empty                        
                 };
-
-                return strValue;
             }
         }
 

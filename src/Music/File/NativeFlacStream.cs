@@ -83,9 +83,7 @@ namespace Zalnodor.Music.File {
                     throw new InvalidOperationException("Length Invoked when not initialized.");
                 try {
                     // Example: 44100 frames of 16-bit stereo are 44100 × 2 × 2 = 176400 bytes.
-                    long length = _decoder.Length * _decoder.Format.Channels * (_decoder.Format.BitsPerSample / 8);
-
-                    return length;
+                    return _decoder.Length * _decoder.Format.Channels * (_decoder.Format.BitsPerSample / 8);
                 } catch (Exception x) {
                     throw new IOException("NativeFlacStream::Length(" + _path + ")", x);
                 }
@@ -98,9 +96,7 @@ namespace Zalnodor.Music.File {
                     throw new InvalidOperationException("Position Invoked when not initialized.");
 
                 try {
-                    long position = _decoder.Position * _decoder.Format.Channels * _decoder.Format.BitsPerSample / 8;
-
-                    return position;
+                    return _decoder.Position * _decoder.Format.Channels * _decoder.Format.BitsPerSample / 8;
                 } catch (Exception x) {
                     throw new IOException("NativeFlacStream::Position(" + _path + ")", x);
                 }
@@ -115,9 +111,7 @@ namespace Zalnodor.Music.File {
                 throw new InvalidOperationException("Read() Invoked when not initialized.");
 
             try {
-                int readBytes = _decoder.Read(buffer, offset, count);
-
-                return readBytes;
+                return _decoder.Read(buffer, offset, count);
             } catch (Exception x) {
                 throw new IOException("NativeFlacStream::Read(" + offset.ToString() + ", " + count.ToString() + ") " + _path, x);
             }
@@ -160,9 +154,7 @@ namespace Zalnodor.Music.File {
 
                 // Returns the byte position the decoder actually landed on, which can be lower
                 // than the one requested.
-                long n = _decoder.Position * (_decoder.Format.BitsPerSample / 8) * _decoder.Format.Channels;
-
-                return n;
+                return _decoder.Position * (_decoder.Format.BitsPerSample / 8) * _decoder.Format.Channels;
             } catch (Exception x) {
                 throw new IOException("NativeFlacStream::Seek(" + offset.ToString() + ", " + origin.ToString() + ") " + _path, x);
             }

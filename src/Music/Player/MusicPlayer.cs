@@ -612,8 +612,7 @@ namespace Zalnodor.Music.Player
                 SetVolumeMute();
                 PlayStateChange(PlayState.Ready);
                 
-                CurrentPositionChangedEventArgs eventInfo = new CurrentPositionChangedEventArgs(0, duration);
-                CurrentPositionChangeEvnet(eventInfo);                
+                CurrentPositionChangeEvnet(new CurrentPositionChangedEventArgs(0, duration));                
             }
             setupFireChangeFileInfo(new PlayFileInfo(filePath, zapTime, zapPlaybackTime, duration, volume));
 

@@ -140,9 +140,7 @@ namespace Zalnodor.Music.Player
         {
             if (OnCurrentPositionChanged != null)
             {
-                int playingTime = currentPosition;
-
-                CurrentPositionChangedEventArgs e = new CurrentPositionChangedEventArgs(playingTime, _duration);
+                CurrentPositionChangedEventArgs e = new CurrentPositionChangedEventArgs(currentPosition, _duration);
 
                 OnCurrentPositionChanged(this, e);
             }
