@@ -838,7 +838,7 @@ namespace Zalnodor
                             // Attribute 1004 holds cached XML: sub ID 1 is a release document,
                             // sub ID 2 a performer document. Only the first document per key
                             // is kept; later duplicates in the batch are ignored.
-                            if (data.AttID == 1004)
+                            if (data.AttID == (int)MusicDatabaseTags.AttributeType.EX_INFO_TYPE)
                             {
                                 Dictionary<string, XmlDocument> disc = null;
                                 switch (data.SubID)
@@ -878,7 +878,7 @@ namespace Zalnodor
                         // InfoTable row with the same attribute, sub ID and key; if none
                         // exists, that release is skipped.
                         string filter = string.Format("{0}={1} and {2}={3} and {4}='{5}'"
-                            , InfoItemsColumnNames.ATT_ID, 1004
+                            , InfoItemsColumnNames.ATT_ID, (int)MusicDatabaseTags.AttributeType.EX_INFO_TYPE
                             , InfoItemsColumnNames.ATT_SUB_ID, 1
                             , InfoItemsColumnNames.KEY, key);
                         DataRow[] rows = dbMaster.GetInfoTable().Select(filter);
@@ -955,7 +955,7 @@ namespace Zalnodor
                                             // performer documents; a missing document yields an
                                             // empty name, which then blocks that field's update.
                                             string filter2 = string.Format("{0}={1} and {2}={3} and {4}='{5}'"
-                                                , InfoItemsColumnNames.ATT_ID, 1004
+                                                , InfoItemsColumnNames.ATT_ID, (int)MusicDatabaseTags.AttributeType.EX_INFO_TYPE
                                                 , InfoItemsColumnNames.ATT_SUB_ID, 2
                                                 , InfoItemsColumnNames.KEY, key2);
                                             DataRow[] rows2 = dbMaster.GetInfoTable().Select(filter2);

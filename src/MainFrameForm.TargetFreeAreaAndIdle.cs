@@ -934,7 +934,7 @@ namespace Zalnodor
                     _dbMaster.SetPlaylistAtt(targetId,
                                  playlistID,
                                  (int)PlaylistAttribute.DynamicPlaylistModified,
-                                 1,
+                                 PlaylistAttTableColumnName.SmartPlaylist.ATT_SUB_ID,
                                  new int[] { 1 },
                                  new string[] { xmlProperty });
 
@@ -968,7 +968,7 @@ namespace Zalnodor
                 _dbMaster.SetPlaylistAtt(targetId,
                               playlistID,
                               (int)PlaylistAttribute.DynamicPlaylistModified,
-                              1,
+                              PlaylistAttTableColumnName.SmartPlaylist.ATT_SUB_ID,
                               new int[] { autoUpdate },
                               new string[] { xmlProperty });
 

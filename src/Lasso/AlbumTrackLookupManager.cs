@@ -86,7 +86,7 @@ namespace Zalnodor.Lasso
             intValues = new int[5];
             strValues = new string[] { string.Empty, string.Empty, string.Empty, string.Empty, string.Empty };
             string escapedKey = (key == null) ? key : key.Replace("'", "''");
-            string filteter = string.Format("{0}={1} and {2}={3} and {4}='{5}'", "ATT_ID", 1004, "ATT_SUB_ID", subID, "KEY", escapedKey);
+            string filteter = string.Format("{0}={1} and {2}={3} and {4}='{5}'", "ATT_ID", (int)MusicDatabaseTags.AttributeType.EX_INFO_TYPE, "ATT_SUB_ID", subID, "KEY", escapedKey);
             DataRow[] rows = this.tblInfo.Select(filteter);
             if (0 < rows.Length)
             {
@@ -107,7 +107,7 @@ namespace Zalnodor.Lasso
 
         private void SetInfoTableValue(int subID, string key, Int32[] intValues, string[] strValues)
         {
-            setInfoValue(1004, subID, key, intValues, strValues);
+            setInfoValue((int)MusicDatabaseTags.AttributeType.EX_INFO_TYPE, subID, key, intValues, strValues);
         }
 
         public void SetupForAlbumLookup(string lassoServer, string lassoSak, DataTable tblInfo, SetInfoTableDelegate setInfoValue)
@@ -124,7 +124,7 @@ namespace Zalnodor.Lasso
             this.setInfoValue = setInfoValue;
             viewLassoInfo = new DataView();
             viewLassoInfo.Table = tblInfo;
-            viewLassoInfo.RowFilter = string.Format("{0}={1}", "ATT_ID", 1004);
+            viewLassoInfo.RowFilter = string.Format("{0}={1}", "ATT_ID", (int)MusicDatabaseTags.AttributeType.EX_INFO_TYPE);
             // The sort order (sub ID, then key) must match the two-value keys passed to
             // viewLassoInfo.Find.
             viewLassoInfo.Sort = string.Format("{0}, {1}", "ATT_SUB_ID", "KEY");

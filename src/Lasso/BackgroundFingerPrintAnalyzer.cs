@@ -234,7 +234,7 @@ namespace Zalnodor.Lasso
             this.viewLassoInfo.Table = tbl;
             // The lookup info view is keyed by sub ID and then key, which is what the two-part
             // Find calls rely on. Sub ID 1 holds albums, 2 holds artists and 3 holds tracks.
-            this.viewLassoInfo.RowFilter = string.Format("{0}={1}", "ATT_ID", 1004);
+            this.viewLassoInfo.RowFilter = string.Format("{0}={1}", "ATT_ID", (int)MusicDatabaseTags.AttributeType.EX_INFO_TYPE);
             this.viewLassoInfo.Sort = string.Format("{0}, {1}", "ATT_SUB_ID", "KEY");
 
             // An empty candidate set still raises completion, with OK, and Start returns false.
@@ -382,7 +382,7 @@ namespace Zalnodor.Lasso
             strValues = new string[] { string.Empty, string.Empty, string.Empty, string.Empty, string.Empty };
             // The key is inserted into the filter between quotes without escaping, so a key
             // containing a quote breaks the filter expression.
-            string filter = string.Format("{0}={1} and {2}={3} and {4}='{5}'", "ATT_ID", 1004, "ATT_SUB_ID", subID, "KEY", key);
+            string filter = string.Format("{0}={1} and {2}={3} and {4}='{5}'", "ATT_ID", (int)MusicDatabaseTags.AttributeType.EX_INFO_TYPE, "ATT_SUB_ID", subID, "KEY", key);
             DataRow[] arrRows = tblInfo.Select(filter);
             if (0 < arrRows.Length)
             {
@@ -998,7 +998,7 @@ namespace Zalnodor.Lasso
                         tmpIntValues[0] = 2;
                         tmpStrValues[0] = doc.DocumentElement.OuterXml;
                         tmpStrValues[1] = name;
-                        this.listTableUpdateData.Add(new TableUpdateData(TableUpdateData.TableTypeEnum.InfoTable, 1004, subID, key, tmpIntValues, tmpStrValues));
+                        this.listTableUpdateData.Add(new TableUpdateData(TableUpdateData.TableTypeEnum.InfoTable, (int)MusicDatabaseTags.AttributeType.EX_INFO_TYPE, subID, key, tmpIntValues, tmpStrValues));
                         continue;
                     }
                 }
@@ -1017,7 +1017,7 @@ namespace Zalnodor.Lasso
                                 tmpIntValues[0] = 2;
                                 tmpStrValues[0] = lookupInfo.Xml.OuterXml;
                                 tmpStrValues[1] = lookupInfo.ArtistName;
-                                this.listTableUpdateData.Add(new TableUpdateData(TableUpdateData.TableTypeEnum.InfoTable, 1004, 2, perfomerID, tmpIntValues, tmpStrValues));
+                                this.listTableUpdateData.Add(new TableUpdateData(TableUpdateData.TableTypeEnum.InfoTable, (int)MusicDatabaseTags.AttributeType.EX_INFO_TYPE, 2, perfomerID, tmpIntValues, tmpStrValues));
                             }
                         }
                     }

@@ -249,7 +249,7 @@ namespace Zalnodor.Music.Player
                 }
             }
             
-            if (isSongFile(ext, _extensions[2]))
+            if (isSongFile(ext, _extensions[EXT_FOR_STREAMING_PLAYER]))
             {
                 if (_player.IsAvailable)
                 {

@@ -72,9 +72,9 @@ namespace Zalnodor.Utility.Win32 {
 			public int nFileSizeLow;
 			public int dwReserved0;
 			public int dwReserved1;
-			[MarshalAs(UnmanagedType.ByValTStr, SizeConst=260)]
+			[MarshalAs(UnmanagedType.ByValTStr, SizeConst=MAX_PATH)]
 			public string cFileName;
-			[MarshalAs(UnmanagedType.ByValTStr, SizeConst=14)]
+			[MarshalAs(UnmanagedType.ByValTStr, SizeConst=MAX_ALTERNATE)]
 			public string cAlternate;
 		}
 		[DllImport("kernel32", CharSet=CharSet.Unicode, EntryPoint="FindFirstFile", SetLastError=true)]

@@ -77,7 +77,7 @@ namespace Zalnodor.Music.Database.DAP
 
 		private object oLock = new object();
 
-		private Phase phase = 0;
+		private Phase phase = Phase.None;
 
 		private int index = -1;
 

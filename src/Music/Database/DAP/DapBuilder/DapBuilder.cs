@@ -936,13 +936,13 @@ namespace Zalnodor.Music.Database.DAP.DapBuilder
 			this.extendBrowsToc.ExtensiblePlaylist_Pointer = (WinDef.DWORD)0;
 			// Each extensible-playlist header takes 32 bytes, and the playlists' data follows
 			// after all the headers.
-			this.extendBrowsToc.ExtensiblePlaylist_Size = (WinDef.WORD)32;
+			this.extendBrowsToc.ExtensiblePlaylist_Size = (WinDef.WORD)DapExtensiblePlaylist.HeaderSize;
 			this.extendBrowsToc.ExtensiblePlaylist_Count = (WinDef.WORD)0;
 			if (0 < this.ExPlaylists.Count)
 			{
 				this.extendBrowsToc.ExtensiblePlaylist_Pointer = offset;
 				this.extendBrowsToc.ExtensiblePlaylist_Count   = (WinDef.WORD)this.ExPlaylists.Count;
-				offset = offset + 32 * (WinDef.DWORD)this.ExPlaylists.Count;
+				offset = offset + DapExtensiblePlaylist.HeaderSize * (WinDef.DWORD)this.ExPlaylists.Count;
 				foreach (DapExtensiblePlaylist playlist in this.ExPlaylists)
 				{
 					offset = offset + playlist.GetDataSize();
