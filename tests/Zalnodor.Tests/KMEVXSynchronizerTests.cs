@@ -138,6 +138,15 @@ namespace Zalnodor.Tests
         }
 
         [Fact]
+        public void IndexSavedWithoutABaseFolderKeepsAbsolutePaths()
+        {
+            string song = Path.Combine(_root, "00", "alpha.mp3");
+            string index = Path.Combine(_root, "music.sync");
+            FileSynchronizer.SaveSyncXML(index, "", new Dictionary<string, string> { { song, "alpha.mp3" } }, f => 0);
+            Assert.Equal(new[] { song }, FileSynchronizer.LoadSyncXML(index, "").Keys);
+        }
+
+        [Fact]
         public void FullTargetStopsTheSync()
         {
             Process mount = Process.Start("mount", "-t tmpfs -o size=48k tmpfs \"" + _drive + "\"");
@@ -153,6 +162,15 @@ namespace Zalnodor.Tests
                 // the index lists only files that are on the device
                 foreach (string copied in FileSynchronizer.LoadSyncXML(OnDrive("zalnodor.dap", "music.sync"), _drive).Keys)
                     Assert.True(File.Exists(copied), copied);
+
+                // an index that fits only once a copied file is dropped is written, and the drop is told
+                string filler = OnDrive("00", "filler.mp3");
+                Directory.CreateDirectory(OnDrive("00"));
+                try { File.WriteAllBytes(filler, new byte[1 << 20]); } catch (IOException) { }
+                var index = new Dictionary<string, string> { { filler, "filler.mp3" } };
+                Assert.Throws<DiskFullException>(() => FileSynchronizer.SaveSyncXML(OnDrive("zalnodor.dap", "full.sync"), _drive, index, f => new FileInfo(f).Length));
+                Assert.False(File.Exists(filler));
+                Assert.True(File.Exists(OnDrive("zalnodor.dap", "full.sync")));
             }
             finally
             {

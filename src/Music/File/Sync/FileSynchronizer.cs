@@ -495,8 +495,10 @@ namespace Zalnodor.Music.File.Sync
 			{
 				string name = Path.GetFileName(writeTo);
 				// Stripping baseFolder turns "D:\m\00" into "\00", which is stored as "/00/".
-				string path = Path.GetDirectoryName(writeTo).Replace(baseFolder, "")
-					.Replace(Path.DirectorySeparatorChar, '/');
+				string path = Path.GetDirectoryName(writeTo);
+				if (path.StartsWith(baseFolder, StringComparison.OrdinalIgnoreCase))
+					path = path.Substring(baseFolder.Length);
+				path = path.Replace(Path.DirectorySeparatorChar, '/');
 				string readFrom = dict[writeTo];
 				long size = 0;
 				try
@@ -567,7 +569,6 @@ namespace Zalnodor.Music.File.Sync
 						fileStream.Write(content, 0, content.Length);
 						// A full disk may only show when the buffer is written, so that happens here.
 						fileStream.Flush();
-						lastException = null;
 						bOk = true;
 					}
 					catch (IOException ex)
