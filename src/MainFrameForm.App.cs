@@ -739,7 +739,7 @@ namespace Zalnodor
 
         /// <summary>
         /// While synchronization is running, closing only triggers an abort and is cancelled, so
-        /// the user must close again. The player is still disposed in that branch.
+        /// the user must close again. The player is kept for the window that stays open.
         /// </summary>
         private void MainFrameForm_FormClosing(object sender, FormClosingEventArgs e)
         {
@@ -747,6 +747,7 @@ namespace Zalnodor
             {
                 syncAbortButton_Click(this, EventArgs.Empty);
                 e.Cancel = true;
+                return;
             }
             else
             {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -82,6 +83,17 @@ namespace Zalnodor.Tests
                 Assert.Equal(1, (int)Call(form, "FileImportExecute", Wav(home, name), false));
             }
             Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == names.Length));
+        }
+
+        /// <summary>Puts the first listed song in a playlist of the target "Stick" and starts its sync.</summary>
+        internal static void SyncTheFirstSongToTheStick(MainFrameForm form)
+        {
+            var db = Field<IMasterDatabase2>(form, "_dbMaster");
+            uint stick = db.TargetDevices.Values.Single(d => d.TargetName == "Stick").TargetID;
+            db.AddNewPlaylist(stick, "PL", PlaylistContentsKind.Song);
+            db.AddPlaylistSongs(stick, "PL", 0, new[] { (string)Grid(form).Rows[0].Cells["SONG_ID"].Value }, null);
+            Select(form, "Stick");
+            Click(form, "SyncButton_Click");
         }
 
         /// <summary>
@@ -361,6 +373,24 @@ namespace Zalnodor.Tests
             var syncing = form.GetType().GetProperty("IsSynchronousProcessing", BindingFlags.Instance | BindingFlags.NonPublic);
             Assert.True(Ui.PumpUntil(() => !(bool)syncing.GetValue(form), 10000));
             Assert.True(File.Exists(Path.Combine(drive, "00", "song.wav")) && File.Exists(Path.Combine(drive, "zalnodor.dap", "music.dap")));
+        }, RegisteredStick);
+
+        [Fact]
+        public Task ClosingTheWindowDuringASyncAbortsItAndTheWindowStillPlays() => WithWindow((form, home) =>
+        {
+            // a FLAC song is played by the streaming player, which a dispose would end
+            Assert.Equal(1, (int)Call(form, "FileImportExecute", PlayerTests.MakeFlac(home, "song.flac", 3), false));
+            Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 1));
+            SyncTheFirstSongToTheStick(form);
+            form.Close();
+            Assert.False(form.IsDisposed);
+            var syncing = form.GetType().GetProperty("IsSynchronousProcessing", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.True(Ui.PumpUntil(() => !(bool)syncing.GetValue(form), 10000));
+
+            Select(form, "Library\\All songs");
+            Grid(form).Rows[0].Selected = true;
+            Click(form, "mainMenu_PlayMenu_Play_Click");
+            Assert.Equal(Zalnodor.Music.Player.PlayState.Playing, Field<Zalnodor.Music.Player.MusicPlayer>(form, "_musicPlayer").PlayState);
         }, RegisteredStick);
 
         [Fact]

@@ -45,9 +45,9 @@ namespace Zalnodor.Tests
         [DllImport("libFLAC.so.12")] static extern void FLAC__stream_encoder_delete(IntPtr e);
 
         /// 8 kHz stereo 16bit tone, encoded by libFLAC
-        string MakeFlac(string name, double seconds)
+        internal static string MakeFlac(string dir, string name, double seconds)
         {
-            string path = Path.Combine(_dir, name);
+            string path = Path.Combine(dir, name);
             int frames = (int)(8000 * seconds);
             int[] pcm = new int[frames * 2];
             for (int i = 0; i < pcm.Length; i++) pcm[i] = (int)(1000 * Math.Sin(i / 8.0));
@@ -129,7 +129,7 @@ namespace Zalnodor.Tests
             {
                 var wmp = new AxWindowsMediaPlayer();
                 WMPWrapper.ControlBuilderInjection = dummy => wmp;
-                string flac = MakeFlac("b.flac", 3);
+                string flac = MakeFlac(_dir, "b.flac", 3);
                 var player = new MusicPlayer();
                 var rec = new Recorder(player);
 
@@ -203,7 +203,7 @@ namespace Zalnodor.Tests
         [Fact]
         public void FlacTagsAreWrittenAndReadThroughTheMetaIterator()
         {
-            string flac = MakeFlac("c.flac", 0.2);
+            string flac = MakeFlac(_dir, "c.flac", 0.2);
             IntPtr chain = LibFlacBridge.FLAC__metadata_chain_new();
             Assert.True(LibFlacBridge.IsSuccess(LibFlacBridge.FLAC__metadata_chain_read(chain, flac)));
             using (var it = new NativeFlacMetaIterator(chain, flac))

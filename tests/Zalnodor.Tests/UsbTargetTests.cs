@@ -1,10 +1,7 @@
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Xunit;
-using Zalnodor.Music.Database;
-using Zalnodor.Music.Types;
 using static Zalnodor.Tests.MainFrameFormTests;
 
 namespace Zalnodor.Tests
@@ -21,13 +18,7 @@ namespace Zalnodor.Tests
         {
             Assert.Equal(1, (int)Call(form, "FileImportExecute", Wav(home, "long", 100), false));
             Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 1));
-            var db = Field<IMasterDatabase2>(form, "_dbMaster");
-            uint stick = db.TargetDevices.Values.Single(d => d.TargetName == "Stick").TargetID;
-            db.AddNewPlaylist(stick, "PL", PlaylistContentsKind.Song);
-            db.AddPlaylistSongs(stick, "PL", 0, new[] { (string)Grid(form).Rows[0].Cells["SONG_ID"].Value }, null);
-
-            Select(form, "Stick");
-            Click(form, "SyncButton_Click");
+            SyncTheFirstSongToTheStick(form);
             var syncing = form.GetType().GetProperty("IsSynchronousProcessing", BindingFlags.Instance | BindingFlags.NonPublic);
             Assert.True(Ui.PumpUntil(() => !(bool)syncing.GetValue(form), 10000));
             Assert.True(File.Exists(Path.Combine(home, "drives", "E:", "00", "long.wav")));
