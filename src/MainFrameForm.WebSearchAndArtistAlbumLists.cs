@@ -917,7 +917,7 @@ namespace Zalnodor
       using ( DataView plAtts = new DataView() )
       {
         plAtts.Table = _dbMaster.GetPlaylistAttTable();
-        plAtts.RowFilter = string.Format( "TARGET_ID={0} and ATT_ID={1} and ATT_SUB_ID={2}", targetId, (int)PlaylistAttributeType.CROSSFADE, (int)PlaylistCrossfadeAttributeType.FADING_STATE );
+        plAtts.RowFilter = string.Format( "TARGET_ID={0} and ATT_ID={1} and ATT_SUB_ID={2}", (int)targetId, (int)PlaylistAttributeType.CROSSFADE, (int)PlaylistCrossfadeAttributeType.FADING_STATE );
         if ( plAtts.Count > 0 )
         {
           for ( int i = 0; i < plAtts.Count; i++ )
@@ -978,7 +978,9 @@ namespace Zalnodor
             foreach ( string plId in overPlaylist )
             {
               // リセット
-              _dbMaster.GetPlaylistTableInfo( targetId, plId, (int)PlaylistAttributeType.CROSSFADE, (int)PlaylistCrossfadeAttributeType.FADING_STATE );
+              PlaylistAttTableInfo fading = _dbMaster.GetPlaylistTableInfo( targetId, plId, (int)PlaylistAttributeType.CROSSFADE, (int)PlaylistCrossfadeAttributeType.FADING_STATE );
+              fading.INT_VALUE1 = 0;
+              _dbMaster.SetPlaylistAtt( targetId, plId, (int)PlaylistAttributeType.CROSSFADE, (int)PlaylistCrossfadeAttributeType.FADING_STATE, fading.IntValues, fading.StrValues );
             }
           }
           else

@@ -96,6 +96,30 @@ namespace Zalnodor.Tests
             Click(form, "SyncButton_Click");
         }
 
+        /// <summary>The library of a previous run that registered the folder cd as the CD target "CD" with the given ID and model type.</summary>
+        internal static void RegisteredCd(string home, uint id, string modelType)
+        {
+            Directory.CreateDirectory(Path.Combine(home, "cd", "zalnodor.dap"));
+            string dbPath = (Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\DALVITRO_ZALNODOR_Corporation\\KMEVX2\\zalnodor.db").Replace('\\', '/');
+            Directory.CreateDirectory(Path.GetDirectoryName(dbPath));
+            DatabaseUpdater.CreateDatabase(dbPath);
+            IMasterDatabase2 db = DatabaseObjectBuilder.CreateMasterDBObject2();
+            db.OpenDatabase(dbPath);
+            ManagedPathContext ctx = ManagedPathContext.Create();
+            using (Bitmap icon = new Bitmap(16, 16))
+            {
+                string root = Path.Combine(home, "cd") + Path.DirectorySeparatorChar;
+                ITargetDevice dev = new StandardCDRDevice(id, "CD", 700, ctx.GetManagedPath(root), ctx.GetManagedPath(root + "zalnodor.dap" + Path.DirectorySeparatorChar),
+                    ctx.GetManagedPath(root), ctx.GetManagedPath(root), PictureContents.FromImage(icon), FileMask.All);
+                TargetExtendInfo ext = default(TargetExtendInfo);
+                ext.ModelType = modelType;
+                ext.ModelName = "KME-VX2";
+                TargetExtendInfo.SetTargetExtendInfo(dev, ext);
+                db.AddDevice(dev);
+            }
+            db.CloseDatabase();
+        }
+
         /// <summary>
         /// The library of a previous run that registered the drive E: as the target "Stick" (or the given drive).
         /// </summary>
@@ -514,6 +538,25 @@ namespace Zalnodor.Tests
         });
 
         [Fact]
+        public Task SyncToAFadingTargetConfirmedWithYesTurnsFadingOffForAPlaylistOverEightyMinutes() => WithWindow((form, home) =>
+        {
+            // a target ID above 2^31 is stored as a negative number
+            const uint cd = 0x80000001;
+            Assert.Equal(1, (int)Call(form, "FileImportExecute", Wav(home, "minute", 60), false));
+            Assert.True(Ui.PumpUntil(() => Grid(form).Rows.Count == 1));
+            var db = Field<IMasterDatabase2>(form, "_dbMaster");
+            db.AddNewPlaylist(cd, "PL", PlaylistContentsKind.Song);
+            db.AddPlaylistSongs(cd, "PL", 0, Enumerable.Repeat((string)Grid(form).Rows[0].Cells["SONG_ID"].Value, 81).ToArray(), null);
+            string pl = db.GetPlaylistID(cd, "PL");
+            db.SetPlaylistAtt(cd, pl, PlaylistAttTableColumnName.CrossFade.ATT_ID, PlaylistAttTableColumnName.CrossFade.ATT_SUB_ID, new[] { 1, 10, 128, 0, 0 }, new string[5]);
+            Select(form, "CD");
+            Click(form, "SyncButton_Click");
+            var syncing = form.GetType().GetProperty("IsSynchronousProcessing", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.True(Ui.PumpUntil(() => !(bool)syncing.GetValue(form), 10000));
+            Assert.Equal(0, db.GetPlaylistTableInfo(cd, pl, PlaylistAttTableColumnName.CrossFade.ATT_ID, PlaylistAttTableColumnName.CrossFade.ATT_SUB_ID).INT_VALUE1);
+        }, home => RegisteredCd(home, 0x80000001, "09"), f => f.DialogResult = f is ConfirmSyncContinueForm ? DialogResult.Yes : DialogResult.No);
+
+        [Fact]
         public Task DeletingACdTargetWithItsDataDeletesTheSyncedSongs() => WithWindow((form, home) =>
         {
             Import(form, home, "song");
@@ -531,27 +574,7 @@ namespace Zalnodor.Tests
             Click(form, "mainMenu_EditMenu_Delete_Click");
             Assert.Null(Node(Tree(form).Nodes, "CD"));
             Assert.False(File.Exists(written[0]));
-        }, home =>
-        {
-            Directory.CreateDirectory(Path.Combine(home, "cd", "zalnodor.dap"));
-            string dbPath = (Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\DALVITRO_ZALNODOR_Corporation\\KMEVX2\\zalnodor.db").Replace('\\', '/');
-            Directory.CreateDirectory(Path.GetDirectoryName(dbPath));
-            DatabaseUpdater.CreateDatabase(dbPath);
-            IMasterDatabase2 db = DatabaseObjectBuilder.CreateMasterDBObject2();
-            db.OpenDatabase(dbPath);
-            ManagedPathContext ctx = ManagedPathContext.Create();
-            using (Bitmap icon = new Bitmap(16, 16))
-            {
-                string root = Path.Combine(home, "cd") + Path.DirectorySeparatorChar;
-                ITargetDevice dev = new StandardCDRDevice(1, "CD", 700, ctx.GetManagedPath(root), ctx.GetManagedPath(root + "zalnodor.dap" + Path.DirectorySeparatorChar),
-                    ctx.GetManagedPath(root), ctx.GetManagedPath(root), PictureContents.FromImage(icon), FileMask.All);
-                TargetExtendInfo ext = default(TargetExtendInfo);
-                ext.ModelName = "KME-VX2";
-                TargetExtendInfo.SetTargetExtendInfo(dev, ext);
-                db.AddDevice(dev);
-            }
-            db.CloseDatabase();
-        }, f =>
+        }, home => RegisteredCd(home, 1, null), f =>
         {
             if (f is DeleteCdFolderForm) { f.DialogResult = DialogResult.Yes; }
             else if (!(f is WaitModalForm)) { f.DialogResult = DialogResult.No; }
